@@ -1,0 +1,14 @@
+using Foundation;
+using ObjCRuntime;
+namespace BugSplat {
+	/// <summary>
+	/// Model protocol: subclasses override only the callbacks they need.
+	/// </summary>
+	[BaseType (typeof(NSObject))]
+	[Model]
+	[Protocol]
+	interface BugSplatDelegate {
+		[Export ("bugSplat:willHandleSystemException:")]
+		void WillHandleSystemException (BugSplat bugSplat, NSException exception);
+	}
+}

@@ -1,0 +1,64 @@
+namespace A
+{
+	/// <summary>
+	/// Contract for loading backup device data. Loading is started through EB, and DB raises an
+	/// event on success.
+	/// </summary>
+	internal 	interface 	GGI
+	{ 
+		/// <summary>The libfunfun</summary>
+		CBI  I 
+		{ 
+			get;
+			set;
+		} 
+
+		/// <summary>The backup_dev</summary>
+		CBI  Z 
+		{ 
+			get;
+			set;
+		} 
+
+		/// <summary>Ises the load data sync.</summary>
+		bool  AB 
+		{ 
+			// These status flags are read-only. Only the implementing class changes them.
+			get;
+		} 
+
+		/// <summary>Ises the contains info.</summary>
+		bool  BB 
+		{ 
+			get;
+		} 
+
+		/// <summary>Ises the load data success.</summary>
+		bool  CB 
+		{ 
+			get;
+		} 
+		/// <summary>Occurs when [load data success].</summary>
+		event System.EventHandler  DB;
+		/// <summary>Futures the load data.</summary>
+		void  EB(bool I);
+
+		/// <summary>Adds the and load backup dev.</summary>
+		/// <param name="info">The information.</param>
+		/// <param name="isCloud">if set to <c>true</c> [is cloud].</param>
+		void  FB(CBI I, bool Z);
+		/// <summary>
+		/// Takes a single parameter with no shown meaning, so its meaning rests with the
+		/// implementation.
+		/// </summary>
+		void  GB(VIK I);
+
+		/// <summary>Connects the test.</summary>
+		FGI  HB();
+
+		/// <summary>Connects the specified info.</summary>
+		/// <param name="info">The information.</param>
+		/// <param name="isCloud">if set to <c>true</c> [is cloud].</param>
+		void  IB(KIK I, bool Z);
+	} 
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+	/// <summary>
+	/// Holds a single process-wide static field, which is null until it is assigned.
+	/// </summary>
+	internal 	sealed 	class 	HPI 
+	{ 
+		internal static 	HCI 	I;
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal 	sealed 	class 	NLI 
+	{ 
+		internal static 	object 	I;
+	}
+}

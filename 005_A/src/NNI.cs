@@ -1,0 +1,7 @@
+namespace A
+{
+	internal 	sealed 	class 	NNI 
+	{ 
+		internal static 	LCI 	I;
+	}
+}

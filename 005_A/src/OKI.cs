@@ -1,0 +1,7 @@
+namespace A
+{
+	internal 	sealed 	class 	OKI 
+	{ 
+		internal static 	string 	I;
+	}
+}

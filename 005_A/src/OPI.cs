@@ -1,0 +1,7 @@
+namespace A
+{
+	internal 	sealed 	class 	OPI 
+	{ 
+		internal static 	CDI 	I;
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal 	sealed 	class 	PLI 
+	{ 
+		internal static 	MonoMac . Foundation . NSError 	I;
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal 	sealed 	class 	PNI 
+	{ 
+		internal static 	FHK 	I;
+	}
+}

@@ -1,0 +1,7 @@
+namespace A
+{
+	internal 	sealed 	class 	SPI 
+	{ 
+		internal static 	WIE 	I;
+	}
+}
