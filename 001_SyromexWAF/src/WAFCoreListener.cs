@@ -1,6 +1,6 @@
 using System;
-using Foundation;
-using ObjCRuntime;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
 
 namespace Syromex.WAF{
 	/// <summary>

@@ -1,6 +1,5 @@
-using CoreGraphics;
-using Foundation;
-using ObjCRuntime;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
 
 namespace Syromex.WAF
 {

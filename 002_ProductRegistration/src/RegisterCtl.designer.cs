@@ -1,9 +1,9 @@
 using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
-using Foundation;
-using AppKit;
-using ObjCRuntime;
+using MonoMac.Foundation;
+using MonoMac.AppKit;
+using MonoMac.ObjCRuntime;
 using Registration_new_x64;
 
 namespace Product.Registration

@@ -1,22 +1,17 @@
 using System;
 using System.ComponentModel;
-using Foundation;
-using ObjCRuntime;
-using AppKit;
-using CoreGraphics;
-using CoreMedia;
-using CoreAnimation;
-using AVFoundation;
-using MediaPlayer;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
+using MonoMac.AppKit;
 
 namespace Product.Registration {
-	[Foundation.Register("RegisterCtlDelegate", false)]
-	[Foundation.Model]
-	public partial class RegisterCtlDelegate : global::Foundation.NSObject {
+	[MonoMac.Foundation.Register("RegisterCtlDelegate", false)]
+	[MonoMac.Foundation.Model]
+	public partial class RegisterCtlDelegate : global::MonoMac.Foundation.NSObject {
 		private static IntPtr selInitHandle = Selector.GetHandle ("init");
 
 		[EditorBrowsable (EditorBrowsableState.Advanced)]
-		[global::Foundation.Export ("init")]
+		[global::MonoMac.Foundation.Export ("init")]
 		public RegisterCtlDelegate () : base (NSObjectFlag.Empty)
 		{
 			IsDirectBinding = GetType ().Assembly == global::Registration_new_x64.Messaging.this_assembly;
@@ -39,40 +34,40 @@ namespace Product.Registration {
 			IsDirectBinding = GetType ().Assembly == global::Registration_new_x64.Messaging.this_assembly;
 		}
 
-		[global::Foundation.Export ("isRegistered")]
+		[global::MonoMac.Foundation.Export ("isRegistered")]
 		public virtual bool IsRegistered ()
 		{
-			throw new global::Foundation.You_Should_Not_Call_base_In_This_Method ();
+			throw new global::MonoMac.Foundation.You_Should_Not_Call_base_In_This_Method ();
 		}
 
-		[global::Foundation.Export ("regEmail")]
+		[global::MonoMac.Foundation.Export ("regEmail")]
 		public virtual string RegEmail ()
 		{
-			throw new global::Foundation.You_Should_Not_Call_base_In_This_Method ();
+			throw new global::MonoMac.Foundation.You_Should_Not_Call_base_In_This_Method ();
 		}
 
-		[global::Foundation.Export ("regSN")]
+		[global::MonoMac.Foundation.Export ("regSN")]
 		public virtual string RegSN ()
 		{
-			throw new global::Foundation.You_Should_Not_Call_base_In_This_Method ();
+			throw new global::MonoMac.Foundation.You_Should_Not_Call_base_In_This_Method ();
 		}
 
-		[global::Foundation.Export ("remainCount")]
+		[global::MonoMac.Foundation.Export ("remainCount")]
 		public virtual int RemainCount ()
 		{
-			throw new global::Foundation.You_Should_Not_Call_base_In_This_Method ();
+			throw new global::MonoMac.Foundation.You_Should_Not_Call_base_In_This_Method ();
 		}
 
-		[global::Foundation.Export ("remainDays")]
+		[global::MonoMac.Foundation.Export ("remainDays")]
 		public virtual int RemainDays ()
 		{
-			throw new global::Foundation.You_Should_Not_Call_base_In_This_Method ();
+			throw new global::MonoMac.Foundation.You_Should_Not_Call_base_In_This_Method ();
 		}
 
-		[global::Foundation.Export ("registerEmail:sn:")]
+		[global::MonoMac.Foundation.Export ("registerEmail:sn:")]
 		public virtual bool Sn (string email, string sn)
 		{
-			throw new global::Foundation.You_Should_Not_Call_base_In_This_Method ();
+			throw new global::MonoMac.Foundation.You_Should_Not_Call_base_In_This_Method ();
 		}
 	}
 }

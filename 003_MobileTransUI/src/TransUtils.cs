@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
-using Foundation;
-using ObjCRuntime;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
 using Transface_Main_x64;
 
 namespace MobileTrans.UI {
@@ -20,14 +20,14 @@ namespace MobileTrans.UI {
 		/// Selector handles are looked up once at type load and reused on every call, so these
 		/// strings must match the native selector names exactly.
 		/// </summary>
-		static readonly IntPtr selAddingPercentEncoding_Handle = ObjCRuntime.Selector.GetHandle ("addingPercentEncoding:");
-		static readonly IntPtr selAutoSaveUpdateReserveHandle = ObjCRuntime.Selector.GetHandle ("autoSaveUpdateReserve");
-		static readonly IntPtr selOsVersionBugFixHandle = ObjCRuntime.Selector.GetHandle ("osVersionBugFix");
-		static readonly IntPtr selOsVersionMajorHandle = ObjCRuntime.Selector.GetHandle ("osVersionMajor");
-		static readonly IntPtr selOsVersionMinorHandle = ObjCRuntime.Selector.GetHandle ("osVersionMinor");
-		static readonly IntPtr selRemovingPercentEncoding_Handle = ObjCRuntime.Selector.GetHandle ("removingPercentEncoding:");
-		static readonly IntPtr selRunOneInstanceHandle = ObjCRuntime.Selector.GetHandle ("runOneInstance");
-		static readonly IntPtr selWarnRegistration_ExitApplication_Handle = ObjCRuntime.Selector.GetHandle ("warnRegistration:exitApplication:");
+		static readonly IntPtr selAddingPercentEncoding_Handle = MonoMac.ObjCRuntime.Selector.GetHandle ("addingPercentEncoding:");
+		static readonly IntPtr selAutoSaveUpdateReserveHandle = MonoMac.ObjCRuntime.Selector.GetHandle ("autoSaveUpdateReserve");
+		static readonly IntPtr selOsVersionBugFixHandle = MonoMac.ObjCRuntime.Selector.GetHandle ("osVersionBugFix");
+		static readonly IntPtr selOsVersionMajorHandle = MonoMac.ObjCRuntime.Selector.GetHandle ("osVersionMajor");
+		static readonly IntPtr selOsVersionMinorHandle = MonoMac.ObjCRuntime.Selector.GetHandle ("osVersionMinor");
+		static readonly IntPtr selRemovingPercentEncoding_Handle = MonoMac.ObjCRuntime.Selector.GetHandle ("removingPercentEncoding:");
+		static readonly IntPtr selRunOneInstanceHandle = MonoMac.ObjCRuntime.Selector.GetHandle ("runOneInstance");
+		static readonly IntPtr selWarnRegistration_ExitApplication_Handle = MonoMac.ObjCRuntime.Selector.GetHandle ("warnRegistration:exitApplication:");
 
 		/// <summary>
 		/// Every static method below sends to this class object, so a native class named TransUtils
@@ -43,9 +43,9 @@ namespace MobileTrans.UI {
 			// the superclass via msgSendSuper rather than to this object's own class.
 			IsDirectBinding = GetType ().Assembly == Messaging.this_assembly;
 			if (IsDirectBinding) {
-				InitializeHandle (Messaging.IntPtr_objc_msgSend (this.Handle, ObjCRuntime.Selector.GetHandle ("init")), "init");
+				InitializeHandle (Messaging.IntPtr_objc_msgSend (this.Handle, MonoMac.ObjCRuntime.Selector.GetHandle ("init")), "init");
 			} else {
-				InitializeHandle (Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, ObjCRuntime.Selector.GetHandle ("init")), "init");
+				InitializeHandle (Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, MonoMac.ObjCRuntime.Selector.GetHandle ("init")), "init");
 			}
 		}
 

@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
-using Foundation;
-using ObjCRuntime;
-using AppKit;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
+using MonoMac.AppKit;
 using Transface_Main_x64;
 
 namespace MobileTrans.UI

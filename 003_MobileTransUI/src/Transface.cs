@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
  
-using Foundation;
-using AppKit;
-using ObjCRuntime;
+using MonoMac.Foundation;
+using MonoMac.AppKit;
+using MonoMac.ObjCRuntime;
  
 namespace MobileTrans.UI
 {
@@ -378,9 +378,9 @@ namespace MobileTrans.UI
 			var native_phoneName = NSString.CreateNative (phoneName);
 			NSAlert ret;
 			if (IsDirectBinding) {
-				ret = global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_IntPtr_IntPtr (this.Handle, selClearDataAlert_WithPhone_Handle, transferContents.Handle, native_phoneName));
+				ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_IntPtr_IntPtr (this.Handle, selClearDataAlert_WithPhone_Handle, transferContents.Handle, native_phoneName));
 			} else {
-				ret = global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selClearDataAlert_WithPhone_Handle, transferContents.Handle, native_phoneName));
+				ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selClearDataAlert_WithPhone_Handle, transferContents.Handle, native_phoneName));
 			}
 			// The phone name is released only after the native alert has been built, so the alert
 			// must keep its own reference if it displays the name later.
@@ -416,9 +416,9 @@ namespace MobileTrans.UI
 		public virtual NSAlert CommonAlert (TransferAlertID nAlertID)
 		{
 			if (IsDirectBinding) {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int (this.Handle, selCommonAlert_Handle, (int) nAlertID));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int (this.Handle, selCommonAlert_Handle, (int) nAlertID));
 			} else {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int (this.SuperHandle, selCommonAlert_Handle, (int) nAlertID));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int (this.SuperHandle, selCommonAlert_Handle, (int) nAlertID));
 			}
 		}
 
@@ -430,9 +430,9 @@ namespace MobileTrans.UI
 			var native_aString = NSString.CreateNative (aString);
 			NSAlert ret;
 			if (IsDirectBinding) {
-				ret = global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int_IntPtr (this.Handle, selCommonAlert_WithString_Handle, (int) nAlertID, native_aString));
+				ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int_IntPtr (this.Handle, selCommonAlert_WithString_Handle, (int) nAlertID, native_aString));
 			} else {
-				ret = global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int_IntPtr (this.SuperHandle, selCommonAlert_WithString_Handle, (int) nAlertID, native_aString));
+				ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int_IntPtr (this.SuperHandle, selCommonAlert_WithString_Handle, (int) nAlertID, native_aString));
 			}
 			NSString.ReleaseNative (native_aString);
 			return ret;
@@ -453,9 +453,9 @@ namespace MobileTrans.UI
 			var native_destinationPhoneName = NSString.CreateNative (destinationPhoneName);
 			NSAlert ret;
 			if (IsDirectBinding) {
-				ret = global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_IntPtr_IntPtr (this.Handle, selConfirmContentAlert_DestinationPhone_Handle, native_sourcePhoneName, native_destinationPhoneName));
+				ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_IntPtr_IntPtr (this.Handle, selConfirmContentAlert_DestinationPhone_Handle, native_sourcePhoneName, native_destinationPhoneName));
 			} else {
-				ret = global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selConfirmContentAlert_DestinationPhone_Handle, native_sourcePhoneName, native_destinationPhoneName));
+				ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selConfirmContentAlert_DestinationPhone_Handle, native_sourcePhoneName, native_destinationPhoneName));
 			}
 			NSString.ReleaseNative (native_sourcePhoneName);
 			NSString.ReleaseNative (native_destinationPhoneName);
@@ -466,9 +466,9 @@ namespace MobileTrans.UI
 		public virtual NSAlert ConnectFailReasonAlert (MobileSystemType nType)
 		{
 			if (IsDirectBinding) {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int (this.Handle, selConnectFailReasonAlert_Handle, (int) nType));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int (this.Handle, selConnectFailReasonAlert_Handle, (int) nType));
 			} else {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int (this.SuperHandle, selConnectFailReasonAlert_Handle, (int) nType));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSAlert> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int (this.SuperHandle, selConnectFailReasonAlert_Handle, (int) nType));
 			}
 		}
 
@@ -557,9 +557,9 @@ namespace MobileTrans.UI
 		public virtual NSThread RegistVerifyThread ()
 		{
 			if (IsDirectBinding) {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSThread> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selRegistVerifyThreadHandle));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSThread> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selRegistVerifyThreadHandle));
 			} else {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSThread> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selRegistVerifyThreadHandle));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSThread> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selRegistVerifyThreadHandle));
 			}
 		}
 
@@ -847,9 +847,9 @@ namespace MobileTrans.UI
 		public virtual NSWindow displayiOSRecoveryModeView (int mode)
 		{
 			if (IsDirectBinding) {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int (this.Handle, selDisplayiOSRecoveryModeView_Handle, mode));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend_int (this.Handle, selDisplayiOSRecoveryModeView_Handle, mode));
 			} else {
-				return global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int (this.SuperHandle, selDisplayiOSRecoveryModeView_Handle, mode));
+				return global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper_int (this.SuperHandle, selDisplayiOSRecoveryModeView_Handle, mode));
 			}
 		}
 
@@ -1041,9 +1041,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selAndroidAuthorizeTipWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selAndroidAuthorizeTipWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selAndroidAuthorizeTipWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selAndroidAuthorizeTipWindowHandle));
 				}
 				return ret;
 			}
@@ -1054,9 +1054,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selAndroidRecommendationWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selAndroidRecommendationWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selAndroidRecommendationWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selAndroidRecommendationWindowHandle));
 				}
 				return ret;
 			}
@@ -1067,9 +1067,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selAndroidReconnectTipWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selAndroidReconnectTipWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selAndroidReconnectTipWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selAndroidReconnectTipWindowHandle));
 				}
 				return ret;
 			}
@@ -1098,9 +1098,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selConnectWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selConnectWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selConnectWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selConnectWindowHandle));
 				}
 				return ret;
 			}
@@ -1128,9 +1128,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selFeedbackWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selFeedbackWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selFeedbackWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selFeedbackWindowHandle));
 				}
 				return ret;
 			}
@@ -1144,9 +1144,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selInstallDeamonWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selInstallDeamonWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selInstallDeamonWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selInstallDeamonWindowHandle));
 				}
 				return ret;
 			}
@@ -1157,9 +1157,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selLGPTPWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selLGPTPWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selLGPTPWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selLGPTPWindowHandle));
 				}
 				return ret;
 			}
@@ -1170,9 +1170,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selTransferWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selTransferWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selTransferWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selTransferWindowHandle));
 				}
 				return ret;
 			}
@@ -1183,9 +1183,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selTrialLimitWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selTrialLimitWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selTrialLimitWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selTrialLimitWindowHandle));
 				}
 				return ret;
 			}
@@ -1199,9 +1199,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selUsbDebugTipWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selUsbDebugTipWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selUsbDebugTipWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selUsbDebugTipWindowHandle));
 				}
 				return ret;
 			}
@@ -1215,9 +1215,9 @@ namespace MobileTrans.UI
 			get {
 				NSWindow ret;
 				if (IsDirectBinding) {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selIosRecommendationWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSend (this.Handle, selIosRecommendationWindowHandle));
 				} else {
-					ret = global::ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selIosRecommendationWindowHandle));
+					ret = global::MonoMac.ObjCRuntime.Runtime.GetNSObject<NSWindow> (Transface_Main_x64.Messaging.IntPtr_objc_msgSendSuper (this.SuperHandle, selIosRecommendationWindowHandle));
 				}
 				return ret;
 			}

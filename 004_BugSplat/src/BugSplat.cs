@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
-using Foundation;
-using ObjCRuntime;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
 namespace BugSplat {
 	/// <summary>
 	/// Binding definition: Xamarin generates the managed class from these attributes, so members

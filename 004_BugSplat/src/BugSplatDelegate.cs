@@ -1,5 +1,5 @@
-using Foundation;
-using ObjCRuntime;
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
 namespace BugSplat {
 	/// <summary>
 	/// Model protocol: subclasses override only the callbacks they need.

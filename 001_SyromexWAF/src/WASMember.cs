@@ -1,0 +1,11 @@
+using MonoMac.Foundation;
+using MonoMac.ObjCRuntime;
+
+namespace Syromex.WAF
+{
+	// @interface WASMember : NSObject
+	[BaseType (typeof(NSObject))]
+	interface WASMember
+	{
+	}
+}
