@@ -5,6 +5,7 @@ using System.Linq;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
 using WMM.Device;
+using MobileTrans.UI;
 namespace A
 {
 	/// <summary>
@@ -68,7 +69,7 @@ namespace A
 
 		private IBI supportedTypes;
 
-		protected GIK controller;
+		protected Transface controller;
 
 		/// <summary>
 		/// Starts with a handler attached, so the event is non-null before anyone subscribes.
@@ -77,7 +78,7 @@ namespace A
 
 		public event VJI InstallError = AQI.I;
 
-		public DataInstaller (GIK controller)
+		public DataInstaller (Transface controller)
 		{
 			this.controller = controller;
 			// Brings a new installer to the same starting state as a later Reset.
@@ -234,7 +235,7 @@ namespace A
 				// An empty answer from the controller cancels the step instead of continuing with
 				// no value.
 				if (stepName == "ContinueOrStop") {
-					string text = this.controller.RC ();
+					string text = this.controller.PassWordFromiOSBackupEncryWindow ();
 					if (!string.IsNullOrEmpty (text)) {
 						e.UserValue = text;
 					}
@@ -244,15 +245,15 @@ namespace A
 				}
 				else if (stepName == "GivenFamilyName") {
 					if (e.Status == FGK.Waiting) {
-						this.ShowAlert (QIK.GivenFamilyName, null);
+						this.ShowAlert (TransferAlertID.kTransferAlertID_iOS7Authorization, null);
 					}
 				}
 			}
 		}
 
-		public EGI ShowAlert (QIK kind, string text)
+		public EGI ShowAlert (TransferAlertID kind, string text)
 		{
-			NSAlert alert = this.controller.RB (kind);
+			NSAlert alert = this.controller.CommonAlert (kind);
 			EGI result = (EGI)alert.RunSheetModal (this.controller.TransferWindow);
 			return result;
 		}
@@ -403,7 +404,7 @@ namespace A
 
 	public class MusicInstaller : DataInstaller
 	{
-		public MusicInstaller (GIK controller) : base (controller)
+		public MusicInstaller (Transface controller) : base (controller)
 		{
 			Name = "Music";
 		}
@@ -454,7 +455,7 @@ namespace A
 
 	public class PhotoInstaller : DataInstaller
 	{
-		public PhotoInstaller (GIK controller) : base (controller)
+		public PhotoInstaller (Transface controller) : base (controller)
 		{
 			Name = "Photo";
 		}
@@ -501,7 +502,7 @@ namespace A
 				// before counting.
 				BEI[] array = CQI.I (this.device.KB.DBB.Count);
 				this.device.KB.DBB.CopyTo (array, 0);
-				for (int i = 0; i < DQI.I (array); i++) {
+				for (int i = 0; (nuint)i < DQI.I (array); i++) {
 					BEI item = array [i];
 					if (item.HBB.SyncState == ZGK.None || item.HBB.SyncState == ZGK.Outdated) {
 						AGK loadTask = item.HBB.Z ((SyncCompletedHandler)null, NLI.I);
@@ -532,7 +533,7 @@ namespace A
 
 	public class VideoInstaller : DataInstaller
 	{
-		public VideoInstaller (GIK controller) : base (controller)
+		public VideoInstaller (Transface controller) : base (controller)
 		{
 			Name = "Video";
 		}
@@ -590,7 +591,7 @@ namespace A
 
 	public class BookmarkInstaller : DataInstaller
 	{
-		public BookmarkInstaller (GIK controller) : base (controller)
+		public BookmarkInstaller (Transface controller) : base (controller)
 		{
 			Name = "Bookmark";
 		}
@@ -647,7 +648,7 @@ namespace A
 
 	public class MessageInstaller : DataInstaller
 	{
-		public MessageInstaller (GIK controller) : base (controller)
+		public MessageInstaller (Transface controller) : base (controller)
 		{
 			base.Name = "Message";
 		}
@@ -721,7 +722,7 @@ namespace A
 	{
 		private int lastErrorCode;
 
-		public ContactsInstaller (GIK controller) : base (controller)
+		public ContactsInstaller (Transface controller) : base (controller)
 		{
 			Name = "Contacts";
 		}
@@ -790,7 +791,7 @@ namespace A
 
 	public class CalendarInstaller : DataInstaller
 	{
-		public CalendarInstaller (GIK controller) : base (controller)
+		public CalendarInstaller (Transface controller) : base (controller)
 		{
 			Name = "Calendar";
 		}
@@ -852,7 +853,7 @@ namespace A
 
 	public class VoicemailInstaller : DataInstaller
 	{
-		public VoicemailInstaller (GIK controller) : base (controller)
+		public VoicemailInstaller (Transface controller) : base (controller)
 		{
 			Name = "Voicemail";
 		}

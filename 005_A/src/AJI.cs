@@ -1,6 +1,7 @@
 using System;
 using A;
-using ZALRELIN.Device;
+using MobileTrans.UI;
+using WMM.Device;
 
 namespace A
 {
@@ -16,7 +17,7 @@ namespace A
         public AJI(int index, CBI source, CBI target, GII owner)
             : base(index, source, target, owner)
         {
-            hp = KIK.TRANSFER_TO_DRIVER;
+            hp = TransferContent.kTransferContent_Video;
         }
 
         /// <summary>
@@ -25,11 +26,11 @@ namespace A
         /// </summary>
         protected override void I() 
         {
-            HB = BJN.I(MKI.I(18989), MKI.I(15749));
+            Name = BJN.I(MKI.I(18989), MKI.I(15749));
 
-            // The first assignment to HB is replaced straight away; a null source library gives 0
+            // A null source library gives a count of 0
             // here, yet the loop below still reads hl.NB.MW.
-            HB = hl.NB == null ? 0 : hl.NB.NM;
+            Weight = hl.NB == null ? 0 : hl.NB.NM;
 
             var itemIndex = hf + 1;
             foreach (var collectionObject in hl.NB.MW)
@@ -46,7 +47,7 @@ namespace A
 
                         hq += file.QB;
 
-                        HB.Add(item);
+                        Items.Add(item);
                     }
                 }
             }
@@ -72,7 +73,7 @@ namespace A
                 ho = driver.ZB(syncMode, null, NLI.I);
                 if (ho != null)
                 {
-                    ho.StepChanged += new IAsyncTaskStepEventHandler(HB);
+                    ho.StepChanged += new IAsyncTaskStepEventHandler(OnTaskStep);
                     bool synced = ho.BE();
                     // ho points at the running task only while BE runs, so anything watching ho
                     // sees just the step that is active.
@@ -198,7 +199,7 @@ namespace A
             LXH targetFile = targetCollection.HBB.I(targetName, sourceFile.RM);
             if (targetFile != null)
             {
-                if (!HB(sourceFile, targetFile, sourceName, targetName, hl.NB, hm.NB, convert, inBatch))
+                if (!CopyContent(sourceFile, targetFile, sourceName, targetName, hl.NB, hm.NB, convert, inBatch))
                 {
                     return null;
                 }
@@ -225,7 +226,7 @@ namespace A
             string targetRoot = XTB.I(hm.CC);
             string sourceRoot = hl.CC.UQ.CB;
 
-            bool useBatch = 0 != (target.BB & CHK.COLLECTION_MUSIC_ITUNES);
+            bool useBatch = 0 != (target.BB & DHK.SaveInBatches);
             FHK batch = PNI.I;
             if (useBatch)
             {
@@ -351,9 +352,9 @@ namespace A
                                             return;
                                         }
 
-                                        // hs is taken from HB[IB] on each pass, not from the
+                                        // hs is taken from Items[IB] on each pass, not from the
                                         // current item index.
-                                        hs = INI.I(HB[IB]);
+                                        hs = INI.I(Items[IB]);
                                         hs.Z = MII.DB;
                                     }
                                     break;
@@ -364,7 +365,7 @@ namespace A
                         ho = null;
                     }
 
-                    foreach (var itemObject in HB)
+                    foreach (var itemObject in Items)
                     {
                         var item = INI.I(itemObject);
                         if (hn.EB)
@@ -374,24 +375,24 @@ namespace A
 
                         // Stops once every item is used, so later source collections copy nothing
                         // more.
-                        if (itemIndex >= HB.Count)
+                        if (itemIndex >= Items.Count)
                         {
                             break;
                         }
-                        hs = INI.I(HB[itemIndex]);
+                        hs = INI.I(Items[itemIndex]);
 
-                        hs.Z = inBatch;
+                        hs.IsAsync = inBatch;
 
                         hs.Z = MII.AB;
 
-                        LXH sourceFile = QPI.I(item.Z);
+                        LXH sourceFile = QPI.I(item.Tag);
                         LXH copiedFile = CopyFile(sourceFile, targetCollection, inBatch);
 
                         // Progress moves on at once only outside a batch; batched files are
                         // counted when their batch commits.
                         if (!inBatch && copiedFile != null)
                         {
-                            HB(1, true);
+                            AddCompleted(1, true);
                         }
 
                         batchCount++;
@@ -441,9 +442,9 @@ namespace A
                 {
                     // Syncs only for targets with ACTION_SYNC but not ACTION_UNIBACKUP; other
                     // targets end in TII.DB directly.
-                    if ((target.BB & (CHK.ACTION_SYNC | CHK.ACTION_UNIBACKUP)) == CHK.ACTION_SYNC)
+                    if ((target.BB & (DHK.SaveAll | DHK.SaveItem)) == DHK.SaveAll)
                     {
-                        AGK syncTask = target.AB(new SyncCompletedHandler(HB), null, NLI.I);
+                        AGK syncTask = target.AB(new SyncCompletedHandler(OnSyncCompleted), null, NLI.I);
                         if (syncTask != null)
                         {
                             ho = syncTask;

@@ -1,3 +1,5 @@
+using MobileTrans.UI;
+
 namespace A
 {
 	/// <summary>
@@ -7,58 +9,58 @@ namespace A
 	internal 	interface 	GGI
 	{ 
 		/// <summary>The libfunfun</summary>
-		CBI  I 
+		CBI  Source 
 		{ 
 			get;
 			set;
 		} 
 
 		/// <summary>The backup_dev</summary>
-		CBI  Z 
+		CBI  Target 
 		{ 
 			get;
 			set;
 		} 
 
 		/// <summary>Ises the load data sync.</summary>
-		bool  AB 
+		bool  CanStart 
 		{ 
 			// These status flags are read-only. Only the implementing class changes them.
 			get;
 		} 
 
 		/// <summary>Ises the contains info.</summary>
-		bool  BB 
+		bool  HasSelection 
 		{ 
 			get;
 		} 
 
 		/// <summary>Ises the load data success.</summary>
-		bool  CB 
+		bool  SourceContactsSelected 
 		{ 
 			get;
 		} 
 		/// <summary>Occurs when [load data success].</summary>
-		event System.EventHandler  DB;
+		event System.EventHandler  StateChanged;
 		/// <summary>Futures the load data.</summary>
-		void  EB(bool I);
+		void  ResetItems(bool I);
 
 		/// <summary>Adds the and load backup dev.</summary>
 		/// <param name="info">The information.</param>
 		/// <param name="isCloud">if set to <c>true</c> [is cloud].</param>
-		void  FB(CBI I, bool Z);
+		void  LoadSource(CBI I, bool Z);
 		/// <summary>
 		/// Takes a single parameter with no shown meaning, so its meaning rests with the
 		/// implementation.
 		/// </summary>
-		void  GB(VIK I);
+		void  SetTransferMode(TransMode I);
 
 		/// <summary>Connects the test.</summary>
-		FGI  HB();
+		FGI  GetSelection();
 
 		/// <summary>Connects the specified info.</summary>
 		/// <param name="info">The information.</param>
 		/// <param name="isCloud">if set to <c>true</c> [is cloud].</param>
-		void  IB(KIK I, bool Z);
+		void  SetOptionChecked(TransferContent I, bool Z);
 	} 
 }

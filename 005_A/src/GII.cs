@@ -1,3 +1,5 @@
+using MobileTrans.UI;
+
 namespace A
 {
 	/// <summary>
@@ -6,12 +8,6 @@ namespace A
 	/// </summary>
 	public 	interface 	GII 
 	{ 
-		/// <summary>The prev I BB file path</summary>
-		string BB 
-		{ 
-			get;
-		} 
-
 		/// <summary>The F b_ iphon e_ found</summary>
 		bool FB 
 		{ 
@@ -45,7 +41,7 @@ namespace A
 		} 
 
 		/// <summary>The backu p_ info</summary>
-		GIK HB 
+		Transface HB 
 		{ 
 			get;
 		} 

@@ -24,7 +24,7 @@ namespace A
         {
             string account = string.Empty;
 
-            var encoded = SJI.I.Z.Z;
+            var encoded = TransPreferences.Instance.Preferences.BusinessLimitDeviceEmail;
 
             if ((encoded != null) && (HLI.I(encoded, string.Empty)))
             {
@@ -38,7 +38,7 @@ namespace A
         {
             string password = string.Empty;
 
-            var encoded = SJI.I.Z.I;
+            var encoded = TransPreferences.Instance.Preferences.DeviceInfoData;
 
             if ((encoded != null) && (HLI.I(encoded, string.Empty)))
             {
@@ -58,7 +58,7 @@ namespace A
 
         public static void I(string password)
         {
-            SJI.I.Z.I = Convert.ToBase64String(Encoding.BigEndianUnicode.GetBytes(password));
+            TransPreferences.Instance.Preferences.DeviceInfoData = Convert.ToBase64String(Encoding.BigEndianUnicode.GetBytes(password));
         }
 
         public static bool qj()

@@ -58,7 +58,8 @@ namespace A
             // gives 24 bytes, which encode to 32 Base64 characters. The id stays the same across
             // runs on the same hardware.
             _clientId = Convert.ToBase64String (Encoding.Unicode.GetBytes (cid));
-            _endpointUrl = new Uri (MKI.I(22127));
+            // The address comes from the STANDIN_ANALYTICS_URL setting, a collector on this machine.
+            _endpointUrl = new Uri (Environment.GetEnvironmentVariable ("STANDIN_ANALYTICS_URL") ?? "http://localhost:8125/collect");
         }
 
         /// <summary>

@@ -3,43 +3,43 @@ namespace A
     internal interface HGI
     {
         /// <summary>
+        /// Gets or sets the connection status
+        /// </summary>
+        IGI Status
+        {
+            get; set;
+        }
+        /// <summary>
+        /// Gets or sets the title
+        /// </summary>
+        string Title
+        {
+            get; set;
+        }
+        /// <summary>
         /// Gets or sets the device
         /// </summary>
-        IGI AB
+        CBI Device
         {
             get; set;
         }
         /// <summary>
-        /// Gets or sets the name
+        /// Occurs when the device changes.
         /// </summary>
-        string Z
-        {
-            get; set;
-        }
+        event System.EventHandler DeviceChanged;
         /// <summary>
-        /// Gets or sets the dev
+        /// Occurs when the device is connected.
         /// </summary>
-        CBI BB
-        {
-            get; set;
-        }
+        event System.EventHandler Connected;
         /// <summary>
-        /// Occurs when [on android connection finish].
+        /// Occurs when the device is disconnected.
         /// </summary>
-        event System.EventHandler CB;
+        event System.EventHandler Disconnected;
         /// <summary>
-        /// Occurs when [on android connection error].
+        /// Picks a connected device other than the two given.
         /// </summary>
-        event System.EventHandler DB;
-        /// <summary>
-        /// Occurs when [on andoird data load done].
-        /// </summary>
-        event System.EventHandler EB;
-        /// <summary>
-        /// Starts the android connection.
-        /// </summary>
-        /// <param name="ios_dev">The ios dev.</param>
-        /// <param name="android_dev">The android dev.</param>
-        void I(CBI I, CBI Z);
+        /// <param name="I">A device not to pick.</param>
+        /// <param name="Z">Another device not to pick.</param>
+        void SelectDevice(CBI I, CBI Z);
     }
 }

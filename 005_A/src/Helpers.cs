@@ -108,7 +108,7 @@ namespace A
     internal sealed class ONI { internal static OCI I(object value) { return (OCI)value; } }
     internal sealed class OOI { internal static BHK I(object value) { return value as BHK; } }
     internal sealed class PKI { internal static TFI I(object value) { return (TFI)value; } }
-    internal sealed class PMI { internal static DGI I(object value) { return (DGI)value; } }
+    internal sealed class PMI { internal static MobileTrans.DeviceController I(object value) { return (MobileTrans.DeviceController)value; } }
     internal sealed class POI { internal static AJI I(object value) { return value as AJI; } }
     internal sealed class PPI { internal static LXH I(object value) { return (LXH)value; } }
     /// <summary>
@@ -178,7 +178,7 @@ namespace A
     internal sealed class XPI { internal static VGK I(object value) { return (VGK)value; } }
     internal sealed class YKI { internal static nuint I(byte[] items) { return (nuint)items.Length; } }
     internal sealed class YLI { internal static nuint I(LVG[] items) { return (nuint)items.Length; } }
-    internal sealed class YMI { internal static DGI I(object value) { return value as DGI; } }
+    internal sealed class YMI { internal static MobileTrans.DeviceController I(object value) { return value as MobileTrans.DeviceController; } }
     internal sealed class YPI { internal static VJI I(object value) { return (VJI)value; } }
     internal sealed class ZKI { internal static string I(string first, string second) { return first + second; } }
     internal sealed class ZLI { internal static bool I(string left, string right) { return left == right; } }

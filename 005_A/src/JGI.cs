@@ -182,8 +182,8 @@ namespace A
 					}
 				}
 
-				// The cache is reused between calls, so writing restarts at position 0.
-				LKI.decryptedCache.Position = 0L;
+				// The cache is reused between calls, so it is emptied before writing.
+				LKI.decryptedCache.SetLength(0L);
 
 				ICryptoTransform transform = dESCryptoServiceProvider.CreateDecryptor();
 
@@ -226,7 +226,7 @@ namespace A
 							LKI.compressedCache.Capacity = LKI.compressedCacheSizeLimit;
 						}
 					}
-					LKI.compressedCache.Position = 0L;
+					LKI.compressedCache.SetLength(0L);
 					DeflateStream deflateStream = new DeflateStream(stream, CompressionMode.Decompress);
 					int bufferSize = 1000;
 					byte[] buffer = KQI.I(bufferSize);

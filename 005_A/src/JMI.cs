@@ -5,6 +5,6 @@ namespace A
 	/// </summary>
 	internal 	sealed 	class 	JMI 
 	{ 
-		internal static 	CHI 	I;
+		internal static 	MobileTrans.AppleScriptHrefVersion 	I;
 	}
 }

@@ -58,7 +58,7 @@ namespace A
 			this.owner = owner;
 			this.item = item;
 			this.showsSize = showsSize;
-			this.bf = item.I;
+			this.bf = item.Name;
 			if (showsSize)
 			{
 				// The size text is computed once, from the summed part sizes, with 1000 as the

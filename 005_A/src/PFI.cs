@@ -1,3 +1,5 @@
+using MobileTrans.UI;
+
 namespace A {
 	public class PFI : KJI {
 		public PFI () : base () {		
@@ -6,14 +8,14 @@ namespace A {
 		public string I (string text) {          
 			// Null or empty input returns null instead of being transformed.
 			if (!string.IsNullOrEmpty(text)) {
-				return IIK.Z (text);
+				return TransUtils.RemovingPercentEncoding (text);
 			}
 			return null;
 		}
 
 		public string Z (string text) {          
 			if (!string.IsNullOrEmpty(text)) {
-				return IIK.I (text);
+				return TransUtils.AddingPercentEncoding (text);
 			}
 			return null;
 		}

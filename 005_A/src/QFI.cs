@@ -2,149 +2,151 @@ using System;
 
 using MonoMac.AppKit;
 using MonoMac.Foundation;
+using MobileTrans;
+using MobileTrans.UI;
 
 namespace A {
 	/// <summary>
 	/// Passes interface callbacks on to the controller. Some members check for a null controller
 	/// and others do not, so those without the check throw if no controller was given.
 	/// </summary>
-	public class QFI : EIK  {
-		LHI controller;
+	public class QFI : TransfaceDelegate  {
+		MobileTransController controller;
 		AIJ statusProvider;
 
-		public QFI (LHI controller) : base () {
+		public QFI (MobileTransController controller) : base () {
 			this.controller = controller;		
 		}
 
-		public override void I (bool enabled) {
+		public override void setClearDestination (bool enabled) {
 			if (controller != null) {
-				controller.SB (enabled);
+				controller.SetClearBeforeCopy (enabled);
 			}
 		}
 
-		public override void Z () {
+		public override void CancelTransfer () {
 			// No null check here; a QFI built with a null controller throws.
-			controller.FC ();
+			controller.StopTransfer ();
 		}
 
-		public override void AB () {
-			controller.AC (null, EventArgs.Empty);
+		public override void RandomReplaceMobile () {
+			controller.OnDestinationPanelClicked (null, EventArgs.Empty);
 		}
 
-		public override void BB () {
+		public override void ReadSupportedList () {
 			TFI appDelegate = PKI.I (NSApplication.SharedApplication.Delegate);
 			appDelegate.Z ("ClearCopyBtn");
 		}
 
-		public override void CB () {
+		public override void StartTransfer () {
 			TFI appDelegate = PKI.I (NSApplication.SharedApplication.Delegate);
 			// The flag is set before the controller is told, so the controller can read it while
 			// handling the event.
 			appDelegate.IsCopyBtnClicked = true;
-			controller.ZB (this, EventArgs.Empty);
+			controller.OnStartClicked (this, EventArgs.Empty);
 		}
 		
-		public override void DB () {
-			controller.WB (this, EventArgs.Empty);
+		public override void SwapSourceAndDestination () {
+			controller.OnSwapClicked (this, EventArgs.Empty);
 		}
 
-		public override void EB (KIK item, bool state) {
+		public override void SetContentTransfering (TransferContent item, bool state) {
 			if (controller != null) {
-				controller.PB (item, state);
+				controller.SetContentChecked (item, state);
 			}
 		}
 
 		/// <summary>
-		/// JIK.I maps to VFI.I and any other side maps to VFI.Z.
+		/// The source maps to VFI.I and any other side maps to VFI.Z.
 		/// </summary>
-		public override void FB (JIK side) {
-			if (side == JIK.I) {
-				controller.PB (VFI.I);
+		public override void RetryConnectDevice (MobileIdentifier side) {
+			if (side == MobileIdentifier.kMobileIdentifier_Source) {
+				controller.ActivatePanel (VFI.I);
 			}
 			else {
-				controller.PB (VFI.Z);
+				controller.ActivatePanel (VFI.Z);
 			}
 		}
 
-		public override void GB (JIK side) {
-			// The test is written the other way round from FB, but the mapping is the same: JIK.Z
-			// gives VFI.Z and any other side gives VFI.I.
-			if (side == JIK.Z) {
-				controller.QB (VFI.Z);
+		public override void StopConnectDevice (MobileIdentifier side) {
+			// The test is written the other way round from RetryConnectDevice, but the mapping is
+			// the same: the target gives VFI.Z and any other side gives VFI.I.
+			if (side == MobileIdentifier.kMobileIdentifier_Target) {
+				controller.DeactivatePanel (VFI.Z);
 			}
 			else {
-				controller.QB (VFI.I);
+				controller.DeactivatePanel (VFI.I);
 			}
 		}
 
-		public override RIK HB (JIK side) {
-			return controller.PB (side);
+		public override MobileSystemType GetDeviceType (MobileIdentifier side) {
+			return controller.GetDeviceKind (side);
 		}
 
-		public override void IB () {
+		public override void ShowRegisteSheet () {
 			TFI appDelegate = PKI.I (NSApplication.SharedApplication.Delegate);
 			appDelegate.BB ();
 		}
 
-		public override void JB () {
+		public override void TrialRegist () {
 			TFI appDelegate = PKI.I (NSApplication.SharedApplication.Delegate);
 			appDelegate.VB ();
 		}
 
-		public override void KB (VIK mode, WIK option) {
-			// With a mode, the option is applied before the mode is set; VIK_None falls back to
-			// the same call as LB.
-			if (mode != VIK.VIK_None) {
-				controller.pj (option);
-				controller.PB (mode);
+		public override void EnterTransferPage (TransMode mode, RestoreMode option) {
+			// With a mode, the option is applied before the mode is set; Select falls back to the
+			// same call as ExitTranferPage.
+			if (mode != TransMode.kTransMode_Select) {
+				controller.SetTransferMode (option);
+				controller.SetMode (mode);
 			}
 			else {
-				controller.YB ();
+				controller.AssignDevices ();
 			}
 		}
 
-		public override void LB () {
-			controller.YB ();
+		public override void ExitTranferPage () {
+			controller.AssignDevices ();
 		}
 
-		public override void MB (WIK option) {
-			controller.QB (option);
+		public override void ChangeRestoreMode (RestoreMode option) {
+			controller.SelectTransferMode (option);
 		}
 
-		public override NSArray NB () {
-			return controller.pg ();
+		public override NSArray GetDevices () {
+			return controller.GetSelectableDevices ();
 		}
 
-		public override void OB (NSDictionary info, JIK side) {
-			controller.PB (info, side);
+		public override void ChangeConnectDevice (NSDictionary info, MobileIdentifier side) {
+			controller.SelectDevice (info, side);
 		}
 
-		public override void PB (NSDictionary info) {
-			controller.PB (info);
+		public override void ChangeSelectRestore (NSDictionary info) {
+			controller.OpenRecord (info);
 		}
 
-		public override void QB (NSString text) {
-			controller.QB (text);
+		public override void AddBlackBerryBackupSearchPath (NSString text) {
+			controller.SetBackupFile (text);
 		}
 
-		public override void RB (NSDictionary info) {
-			controller.VB (info);
+		public override void DeleteBackupFile (NSDictionary info) {
+			controller.ChooseBackup (info);
 		}
 
-		public override void SB (NSArray items) {
-			controller.PB (items);
+		public override void ChangeiTunesMusicSelects (NSArray items) {
+			controller.SetRecordItems (items);
 		}
 
-		public override void TB (int value) {
-			controller.PB (this, EventArgs.Empty, value);
+		public override void prepareSEWipeData (int value) {
+			controller.OnWipeContinue (this, EventArgs.Empty, value);
 		}
 
-		public override void UB () {
-			controller.XB (this, EventArgs.Empty);
+		public override void startSEWipeData () {
+			controller.OnWipeReauthorize (this, EventArgs.Empty);
 		}
 
-		public override void VB () {
-			controller.YB (this, EventArgs.Empty);
+		public override void stopSEWipeData () {
+			controller.OnWipeCancel (this, EventArgs.Empty);
 		}
 
 		public AIJ YC {
@@ -157,7 +159,7 @@ namespace A {
 		/// Returns 1 or 0 so the value can cross to the base as an int; it is 0 while no provider
 		/// is set.
 		/// </summary>
-		public override int WB () {
+		public override int IsRegistered () {
 			if (statusProvider != null) {
 				return statusProvider.AB () ? 1 : 0;
 			}
@@ -165,117 +167,117 @@ namespace A {
 			return 0;
 		}
 
-		public override int XB () {	
-			return controller.ph ();
+		public override int getIsDeviceLimit () {	
+			return controller.CheckDeviceLimit ();
 		}
 
-		public override void YB (NSString text) {
+		public override void ChangeoneDriveBackup (NSString text) {
 			if (controller != null) {
-				controller.PB (text);
+				controller.SetName (text);
 			}
 		}
 
-		public override void ZB () {	
-			controller.XB ();
+		public override void ClickShowAgainButton () {	
+			controller.ReloadActivePanel ();
 		}
 
-		public override void AC (string first, string second, string third) {	
-			controller.PB (first, second, third);
+		public override void SendBlackBerry10KeyWithAccount (string first, string second, string third) {	
+			controller.SetAccountInfo (first, second, third);
 		}
 
-		public override void CC () {
-			controller.VB ();
+		public override void CancelBB10BackupDecrypt () {
+			controller.CancelRequest ();
 		}
 		
-		public override void EC () {
-			controller.WB ();
+		public override void ForceReloadDevice () {
+			controller.ReloadDevices ();
 		}
 
-		public override void FC () {
-			controller.EC ();
+		public override void EndTransfer () {
+			controller.ReloadSourceContent ();
 		}
 		
-		public override void GC (NSString first, NSString second) {
+		public override void ICloudLogin (NSString first, NSString second) {
 			if (controller != null) {
-				controller.SB (first, second);
-			}
-		}
-		
-		public override void HC () {
-			if (controller != null) {
-				controller.TB ();
-			}
-		}
-
-		public override void IC (NSDictionary info) {
-			if (controller != null) {
-				controller.QB (info);
+				controller.SignIn (first, second);
 			}
 		}
 		
-		public override void JC (NSDictionary info) {
+		public override void iCloudSignOut () {
 			if (controller != null) {
-				controller.RB (info);
+				controller.SignOut ();
+			}
+		}
+
+		public override void selectiCloudBackup (NSDictionary info) {
+			if (controller != null) {
+				controller.SelectRecord (info);
 			}
 		}
 		
-		public override void LC (NSDictionary info) {
+		public override void deleteiCloudBackup (NSDictionary info) {
 			if (controller != null) {
-				controller.TB (info);
+				controller.DeleteRecord (info);
+			}
+		}
+		
+		public override void canceliCloudDownload (NSDictionary info) {
+			if (controller != null) {
+				controller.RenameRecord (info);
 			}
 		}
 
-		public override void MC (NSDictionary info) {
+		public override void iCloudBackupDownload (NSDictionary info) {
 			if (controller != null) {
-				controller.SB (info);
+				controller.DownloadRecord (info);
 			}
 		}
 
-		public override void NC (NSDictionary info) {
+		public override void decryptBackupFile (NSDictionary info) {
 			if (controller != null) {
-				controller.UB (info);
+				controller.LoadRecord (info);
 			}
 		}
 
-		public override NSArray OC () {
+		public override NSArray perDownloadedICloudBackupInfos () {
 			if (controller != null) {
-				return controller.pc ();
+				return controller.GetRecords ();
 			}
 			
 			return null;
 		}
 
-		public override bool PC () {
+		public override bool checkLocaliCloudPackage () {
 			if (controller != null) {
-				return controller.pd ();
+				return controller.IsSignedIn ();
 			}
 			
 			return false;
 		}
 
-		public override void QC () {
+		public override void ParseiCloudBackupInfo () {
 			if (controller != null) {
-				controller.UB ();
+				controller.RefreshRecords ();
 			}
 		}
 
-		public override NSString RC () {
+		public override NSString getBackupDirPath () {
 			if (controller != null) {
-				return controller.pe ();
-			}
-			
-			return null;
-		}
-
-		public override NSArray SC () {
-			if (controller != null) {
-				return controller.pi ();
+				return controller.GetBackupFolder ();
 			}
 			
 			return null;
 		}
 
-		public override NSString TC () {
+		public override NSArray usedDevieInfo () {
+			if (controller != null) {
+				return controller.GetUsedDeviceIds ();
+			}
+			
+			return null;
+		}
+
+		public override NSString usedEmail () {
 			string languageName = GJI.I ();			
 			if (!string.IsNullOrEmpty (languageName)) {
 				return new NSString (languageName);
@@ -284,8 +286,8 @@ namespace A {
 			return null;
 		}
 
-		public override int UC () {
-			string count = SJI.I.Z.AB;			
+		public override int limitCount () {
+			string count = TransPreferences.Instance.Preferences.BusinessLimitDeviceNum;			
 			if (!string.IsNullOrEmpty (count)) {
 				// int.Parse throws on text that is not a number; only null or empty falls back to
 				// 5.
@@ -295,8 +297,8 @@ namespace A {
 			return 5;
 		}
 
-		public override void VC () {
-			SJI.I.Z.I = OKI.I;
+		public override void cleanLimitDevices () {
+			TransPreferences.Instance.Preferences.DeviceInfoData = OKI.I;
 		}
 	}
 }

@@ -1,14 +1,16 @@
+using MobileTrans.UI;
+
 namespace A {
-	public class RFI : FIK {
-		UIK sourceType;
-		UIK targetType;
+	public class RFI : TransfaceDataCollectDelegate {
+		FunctionOrderFrontPlace sourceType;
+		FunctionOrderFrontPlace targetType;
 		
 		public RFI () : base () {
-			sourceType = UIK.UIK_Unknown;
-			targetType = UIK.UIK_Unknown;
+			sourceType = FunctionOrderFrontPlace.kFunctionOrderFrontPlace_GetStarted;
+			targetType = FunctionOrderFrontPlace.kFunctionOrderFrontPlace_GetStarted;
 		}
 		
-		public UIK BB {
+		public FunctionOrderFrontPlace BB {
 			get {
 				return sourceType;
 			}
@@ -21,7 +23,7 @@ namespace A {
 			}
 		}
 		
-		public UIK CB {
+		public FunctionOrderFrontPlace CB {
 			get {
 				return targetType;
 			}
@@ -32,16 +34,16 @@ namespace A {
 			}
 		}
 
-		public override void I (string first, string second, TIK action) {
+		public override void CollectData (string first, string second, DataCollectType action) {
 			// Actions that are not listed are silently ignored.
 			switch (action) {
-				case TIK.TIK_Copy:
+				case DataCollectType.kDataCollectType_Common:
 					CJI.BB (first, second);
 					break;
-				case TIK.TIK_Perm:
+				case DataCollectType.kDataCollectType_AutoCreated:
 					CJI.Z (first, second);
 					break;
-				case TIK.TIK_ForceReboot:
+				case DataCollectType.kDataCollectType_CustomString:
 					CJI.AB (first, second);
 					break;
 				default:
@@ -49,11 +51,11 @@ namespace A {
 			}
 		}
 
-		public override UIK Z () {
+		public override FunctionOrderFrontPlace RegisterOrderFrontPlace () {
 			return sourceType;
 		}
 
-		public override UIK AB () {
+		public override FunctionOrderFrontPlace BuyOrderFrontPlace () {
 			return targetType;
 		}
 	}

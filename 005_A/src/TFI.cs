@@ -11,6 +11,9 @@ using MonoMac.ObjCRuntime;
 using System.Drawing.Imaging;
 using System.Security.Cryptography;
 using System.Text;
+using MobileTrans;
+using MobileTrans.UI;
+using Product.Registration;
 
 namespace A
 {
@@ -21,19 +24,19 @@ namespace A
 
         AIJ myAppState;
         
-		LIJ appWnd;
+		RegisterCtl appWnd;
         OJK myUpdate;
 
         // registration
 		WIE regInfo;
-		GIK myWinController;
+		Transface myWinController;
 		QFI mainWndDelegate;
 		
 		RFI mainWndCollectDelegate;
 		private bool isResigtWndClosed = false;
-        public static SJI o;
+        public static TransPreferences o;
 
-		LHI filemanager;
+		MobileTransController filemanager;
 
         private static TextWriterTraceListener traceListener;
 
@@ -43,7 +46,7 @@ namespace A
 
 		public override void WillFinishLaunching (NSNotification notification)
 		{
-            IIK.I();
+            TransUtils.RunOneInstance();
 		}
 
         // 	Called automatically by the system after the app has launched
@@ -73,14 +76,14 @@ namespace A
                 DeleteFolder(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Dr.Fone iTunes"));
 
             // InitSettings must run before InitTrace, which reads the static settings object o,
-            // and before UpDate, which reads SJI.I.
+            // and before UpDate, which reads TransPreferences.Instance.
             InitSettings();
             // This is reset before any window handler can run, so the first ShowMainWindow call
             // goes through.
             isResigtWndClosed = false;
             
             InitMenus();
-            HIK.I();
+            TunesUtils.CloseiTunesAutoSync();
             ApplyOsDefaults();
             InitTrace();
             GB();
@@ -106,9 +109,9 @@ namespace A
             // method.
             if (!this.oh())
             {
-                Z(UIK.Registration);
+                Z(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_GetStarted);
 
-                this.I(UIK.Registration);
+                this.I(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_GetStarted);
 
                 // Both the registration and launch windows share one close handler. Because
                 // ShowMainWindow sets isResigtWndClosed, the main window opens only once even if
@@ -116,7 +119,7 @@ namespace A
                 appWnd.RegWnd.WillClose += new EventHandler(this.I);
                 appWnd.LaunchWnd.WillClose += new EventHandler(this.I);
                 appWnd.IsForlaunch = true;
-                appWnd.OB(this);
+                appWnd.ShowRegisterSheet(this);
             }
             else
             {
@@ -154,21 +157,21 @@ namespace A
 		public bool oh()
 		{
 			if (myWinController != null)
-                return myWinController.IC();
+                return myWinController.isAuth();
 			return false;
 		}
 
 		public int I(NSString di)
 		{
 			if (myWinController != null)
-				return myWinController.BB(di);
+				return myWinController.authStatus(di);
 			return 0;
 		}
 
 		public int Z(NSString di)
 		{
 			if (myWinController != null)
-                return myWinController.CB(di);
+                return myWinController.authWithDeviceid(di);
 			return 0;
 		}
 
@@ -200,7 +203,7 @@ namespace A
             // Verification is queued through PerformSelector on the thread returned by SC(), not
             // run inline. The window type is boxed as an NSNumber because selectors take only
             // objects.
-            PerformSelector(new Selector(MKI.I(664)), myWinController.SC(), new NSNumber((int)windowType), false);
+            PerformSelector(new Selector(MKI.I(664)), myWinController.RegistVerifyThread(), new NSNumber((int)windowType), false);
 		}
 		/// <summary>
 		/// This export name must match the selector string used by VerifyRegistration.
@@ -247,7 +250,7 @@ namespace A
             // results update just the window title.
             if (regRet == XIE.PID1)
 			{
-                IIK.I(sec_info, false);
+                TransUtils.WarnRegistration(sec_info, false);
 			}
             else if (regRet == XIE.Succeded)
 			{
@@ -259,7 +262,7 @@ namespace A
 				ReloadAppState();
 				
 				regInfo.CB(string.Empty);
-                IIK.I(sec_info, true);
+                TransUtils.WarnRegistration(sec_info, true);
 			}
 			this.Z();
 		}
@@ -280,7 +283,7 @@ namespace A
 		{
 			if (!isResigtWndClosed)
 			{
-                filemanager.PB(myWinController);
+                filemanager.SetMainWindow(myWinController);
 			}
 			isResigtWndClosed = true;
 		}
@@ -293,8 +296,8 @@ namespace A
 		
 		public void BB()
 		{		
-			AppWindow.PB();
-			filemanager.PB(AppWindow.RegWnd);		
+			AppWindow.UpdateState();
+			filemanager.RunModal(AppWindow.RegWnd);		
 		}
         #endregion
 
@@ -309,7 +312,7 @@ namespace A
             myAppState.DB(nsstringAppVer.ToString(), string.Empty);
 
 
-            appWnd = new LIJ();
+            appWnd = new RegisterCtl();
 			appWnd.Delegate = (NSObject)myAppState;
             mainWndDelegate.YC = myAppState;
             // The observer handle is not kept, so this observer is never removed.
@@ -349,13 +352,13 @@ namespace A
 		[Export ("updater:willInstallUpdate:")]
 		private void UpdaterWillInstallUpdate(OJK updater, NSObject item)
 		{
-            bool ret = IIK.I();
+            bool ret = TransUtils.AutoSaveUpdateReserve();
 		}
 		
 		[Export ("updaterWillRelaunchApplication:")]
 		private void UpdaterWillRelaunchApplication(OJK updater)
 		{
-            bool ret = IIK.I();
+            bool ret = TransUtils.AutoSaveUpdateReserve();
 		}
 		
 		private void InitRegistration()
@@ -377,33 +380,33 @@ namespace A
 
 		public void GB()
 		{
-            myWinController = new GIK();
-			filemanager = new LHI();
+            myWinController = new Transface();
+			filemanager = new MobileTransController();
 
             mainWndDelegate = new QFI(filemanager);
             mainWndCollectDelegate = new RFI();
 
-            myWinController.Delegate = (EIK)mainWndDelegate;
+            myWinController.Delegate = (TransfaceDelegate)mainWndDelegate;
             myWinController.CollectDelegate = mainWndCollectDelegate;
 		}
 		
-		public LIJ AppWindow
+		public RegisterCtl AppWindow
         {
             get { return appWnd; }
 		}
 
 
 
-        public void I(UIK window )
+        public void I(FunctionOrderFrontPlace window )
         {
             mainWndCollectDelegate.CB = window;
         }
 
 
 
-        public void Z(UIK resigte)
+        public void Z(FunctionOrderFrontPlace resigte)
         {
-            UIK resign;
+            FunctionOrderFrontPlace resign;
             resign = resigte;
             mainWndCollectDelegate.BB = resign;
         }
@@ -548,8 +551,8 @@ namespace A
 			CJI.Z(key2 , imp_time.ToString("HH:mm:ss"));
 
 			// The number of whole days between the two stored times is reported as "UsedTime".
-			DateTime start_time = SJI.I.Z.Z;
-			DateTime last_time = SJI.I.Z.AB;
+			DateTime start_time = TransPreferences.Instance.Preferences.FirstStartTime;
+			DateTime last_time = TransPreferences.Instance.Preferences.LastStartTime;
 			TimeSpan imp_sub = last_time.Subtract(start_time);
 			int value_m = imp_sub.Days;
 			CJI.Z("UsedTime", value_m.ToString());
@@ -565,7 +568,7 @@ namespace A
 			CJI.Z(key4 , valueitem);
 
 			// Collect User transfer info.
-			if (SJI.I.Z.BB == false)
+			if (TransPreferences.Instance.Preferences.FirstLaunch == false)
 			{
 				string key5 = "TransDate";
 				string value5item = "";
@@ -577,9 +580,9 @@ namespace A
 			// The launch counter is incremented and saved before it is classified. The first
 			// launch (1) sends no TransType. 2 sends Growth, 3–5 Rejoin, 6–10 Interested, 11–20
 			// Active, 21–30 Often and 31 or more Fanatical.
-			int tot_num = SJI.I.Z.AB;
+			int tot_num = TransPreferences.Instance.Preferences.RunTimeCount;
 			tot_num ++;
-			SJI.I.Z.AB = tot_num;
+			TransPreferences.Instance.Preferences.RunTimeCount = tot_num;
 			if (tot_num == 2)
 				CJI.BB("TransType", "Growth");
 			else if (tot_num>2 && tot_num<6)
@@ -594,7 +597,7 @@ namespace A
 				CJI.BB("TransType", "Fanatical");	
 
 			CJI.Z("TransTime", tot_num.ToString());
-			SJI.I.Z.Z = SJI.I.Z.AB;
+			TransPreferences.Instance.Preferences.FirstStartTime = TransPreferences.Instance.Preferences.LastStartTime;
 		}
 		
 		/// <summary>
@@ -627,80 +630,80 @@ namespace A
         public void JB()
         {
             // add main menu buttons
-            myWinController.KB(JIK.Connect, MKI.I(1585));
-            myWinController.KB(JIK.Transfer, MKI.I(1608));
+            myWinController.ChangeMobileName(MobileIdentifier.kMobileIdentifier_Source, MKI.I(1585));
+            myWinController.ChangeMobileName(MobileIdentifier.kMobileIdentifier_Target, MKI.I(1608));
 
-            myWinController.IB(JIK.Connect, NSImage.ImageNamed(MKI.I(1631)));
-            myWinController.LB(JIK.Connect, LIK.CustomView);
-            myWinController.LB(JIK.Transfer, LIK.IconTitle);
-            myWinController.HB(JIK.Transfer, 0.3F);
+            myWinController.ChangeMobileIcon(MobileIdentifier.kMobileIdentifier_Source, NSImage.ImageNamed(MKI.I(1631)));
+            myWinController.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Source, MobileState.kMobileState_Welcome);
+            myWinController.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Target, MobileState.kMobileState_Connecting);
+            myWinController.ChangeMobileConnectProgress(MobileIdentifier.kMobileIdentifier_Target, 0.3F);
 
-            myWinController.LB(JIK.Connect, LIK.Icon);
-            myWinController.LB(JIK.Transfer, LIK.Title);
+            myWinController.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Source, MobileState.kMobileState_ConnectFailed);
+            myWinController.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Target, MobileState.kMobileState_ConnectSucceed);
 
-            myWinController.GB(3);
+            myWinController.ChangeMobieConnectCount(3);
         }
         public void KB()
         {
-            myWinController.XC(KIK.kCategoryAll, MIK.Alphabetical);
-            myWinController.XC(KIK.kCategoryCall, MIK.TimeOrder);
-            myWinController.XC(KIK.kCategoryEKClocal, MIK.GroupOrder);
-            myWinController.XC(KIK.kCategoryMail, MIK.AccountOrder);
-            myWinController.XC(KIK.kCategoryPhone, MIK.NumberOrder);
-            myWinController.WC(KIK.kCategoryPhone, 31);
-            myWinController.XC(KIK.kCategoryExchange, MIK.AccountOrder);
-            myWinController.XC(KIK.kCategoryPhonebook, MIK.AccountOrder);
-            myWinController.WC(KIK.kCategoryExchange, 25);
-            myWinController.WC(KIK.kCategoryPhonebook, 15);
-            myWinController.VC(KIK.kCategoryExchange, false);
-            myWinController.VC(KIK.kCategoryPhonebook, true);
-            myWinController.UC(KIK.kCategoryPhonebook, true);
+            myWinController.SetContentState(TransferContent.kTransferContent_None, TransferContentState.kTransferContentState_Welcome);
+            myWinController.SetContentState(TransferContent.kTransferContent_Contacts, TransferContentState.kTransferContentState_Loading);
+            myWinController.SetContentState(TransferContent.kTransferContent_SMS, TransferContentState.kTransferContentState_LoadFailed);
+            myWinController.SetContentState(TransferContent.kTransferContent_Calllog, TransferContentState.kTransferContentState_LoadSucceed);
+            myWinController.SetContentState(TransferContent.kTransferContent_Application, TransferContentState.kTransferContentState_NotSupport);
+            myWinController.SetContentItemCount(TransferContent.kTransferContent_Application, 31);
+            myWinController.SetContentState(TransferContent.kTransferContent_Picture, TransferContentState.kTransferContentState_LoadSucceed);
+            myWinController.SetContentState(TransferContent.kTransferContent_Music, TransferContentState.kTransferContentState_LoadSucceed);
+            myWinController.SetContentItemCount(TransferContent.kTransferContent_Picture, 25);
+            myWinController.SetContentItemCount(TransferContent.kTransferContent_Music, 15);
+            myWinController.SetContentEnable(TransferContent.kTransferContent_Picture, false);
+            myWinController.SetContentEnable(TransferContent.kTransferContent_Music, true);
+            myWinController.SetContentChecked(TransferContent.kTransferContent_Music, true);
         }
 
         public void LB()
         {
-            myWinController.PD(VIK.Use800x600);
+            myWinController.TransferWillStart(TransMode.kTransMode_Select);
 
             // add file types to transfer window
-            myWinController.Z(1, KIK.kCategoryAll, 1); // start new group for certain data type row
-            myWinController.AB(1000, "WebSite Cookies", 1);
-            myWinController.AB(1001, "Wallpaper", 1);
-            myWinController.AB(1002, "Ringtones", 1);
-            myWinController.AB(1003, "Fonts", 1);
-            myWinController.AB(1004, "Firmware Dictionary", 1);
-            myWinController.AB(1005, "Passwords", 1);
+            myWinController.AddTransferGroup(1, TransferContent.kTransferContent_None, 1); // start new group for certain data type row
+            myWinController.AddTransferTask(1000, "WebSite Cookies", 1);
+            myWinController.AddTransferTask(1001, "Wallpaper", 1);
+            myWinController.AddTransferTask(1002, "Ringtones", 1);
+            myWinController.AddTransferTask(1003, "Fonts", 1);
+            myWinController.AddTransferTask(1004, "Firmware Dictionary", 1);
+            myWinController.AddTransferTask(1005, "Passwords", 1);
 
-            myWinController.Z(16, KIK.kCategoryPhone, 2); // start new group for certain data type row
-            myWinController.AB(2000, "Music", 16);
-            myWinController.AB(2001, "Playlist", 16);
+            myWinController.AddTransferGroup(16, TransferContent.kTransferContent_Application, 2); // start new group for certain data type row
+            myWinController.AddTransferTask(2000, "Music", 16);
+            myWinController.AddTransferTask(2001, "Playlist", 16);
 
-            myWinController.Z(2, KIK.kCategoryCall, 2); // start new group for certain data type row
-            myWinController.AB(3000, "Software", 2);
-            myWinController.AB(3001, "WhatsApp", 2);
-            myWinController.AB(3002, "App Data", 2);
-            myWinController.AB(3003, "Photos ", 2);
-            myWinController.AB(3004, "Video", 2);
-            myWinController.AB(3005, "Audiobooks", 2);
-            myWinController.AB(3006, "Voice Memos", 2);
-            myWinController.AB(3007, "Voicemail", 2);
-            myWinController.AB(3008, "Podcast", 2);
+            myWinController.AddTransferGroup(2, TransferContent.kTransferContent_Contacts, 2); // start new group for certain data type row
+            myWinController.AddTransferTask(3000, "Software", 2);
+            myWinController.AddTransferTask(3001, "WhatsApp", 2);
+            myWinController.AddTransferTask(3002, "App Data", 2);
+            myWinController.AddTransferTask(3003, "Photos ", 2);
+            myWinController.AddTransferTask(3004, "Video", 2);
+            myWinController.AddTransferTask(3005, "Audiobooks", 2);
+            myWinController.AddTransferTask(3006, "Voice Memos", 2);
+            myWinController.AddTransferTask(3007, "Voicemail", 2);
+            myWinController.AddTransferTask(3008, "Podcast", 2);
 
-            myWinController.MD();
+            myWinController.TransferDidStart();
 
             // configure transfer window
             myWinController.TransferWindow.MakeKeyAndOrderFront(this);
 
-            myWinController.JD(0.5F);
+            myWinController.SetTransferProgress(0.5F);
 
-            myWinController.FD(1000, NIK.CheckAll);
-            myWinController.FD(2000, NIK.BackupMenu);
-            myWinController.FD(2001, NIK.ExportMenu);
-            myWinController.FD(3000, NIK.DeleteMenu);
+            myWinController.SetTaskState(1000, TransferTaskState.kTransferTaskState_Unknown);
+            myWinController.SetTaskState(2000, TransferTaskState.kTransferTaskState_Waiting);
+            myWinController.SetTaskState(2001, TransferTaskState.kTransferTaskState_Transfering);
+            myWinController.SetTaskState(3000, TransferTaskState.kTransferTaskState_TransferFailed);
 
-            myWinController.ED(2000, 0.32F);
-            myWinController.FD(2000, NIK.ExportMenu);
+            myWinController.SetTaskProgress(2000, 0.32F);
+            myWinController.SetTaskState(2000, TransferTaskState.kTransferTaskState_Transfering);
 
-            myWinController.ZC(16, PIK.Name);
+            myWinController.SetGroupState(16, TransferGroupState.kTransferGroupState_Unknown);
 
         }
 
@@ -715,8 +718,8 @@ namespace A
         #region Startup Settings
         private void ApplyOsDefaults()
         {
-            int majorVersion = IIK.Z();
-            int minorVersion = IIK.AB();
+            int majorVersion = TransUtils.MacOSXVersionMajor();
+            int minorVersion = TransUtils.MacOSXVersionMinor();
             // The setting is written only on version 10.7 or later by these checks. A major
             // version above 10 with a minor version below 7 skips it.
             if (majorVersion >= 10)
@@ -743,9 +746,10 @@ namespace A
                 File.Copy(sourcePath, settingsPath);
 
             TUD productType = TUD.MobileTrans;
-            // Stored in both o and SJI.I. Other code reads the settings through either one.
-            o = new SJI(settingsPath, productType, 1125, MKI.I(641), MKI.I(641));
-            SJI.I = o;
+            // Stored in both o and TransPreferences.Instance. Other code reads the settings through
+            // either one.
+            o = new TransPreferences(settingsPath, productType, 1125, MKI.I(641), MKI.I(641));
+            TransPreferences.Instance = o;
             HQC.I = productType;
         }
 
@@ -758,9 +762,9 @@ namespace A
             // Existing Debug and Trace listeners are cleared when their settings flags are off.
             // The file listener is added afterwards either way, so the log file always gets Trace
             // output.
-            if (!((GMK)o).AB.AB)
+            if (!((GMK)o).AB.DebugLog)
                 System.Diagnostics.Debug.Listeners.Clear();
-            if (!((GMK)o).AB.Z)
+            if (!((GMK)o).AB.TraceLog)
                 Trace.Listeners.Clear();
             // AutoFlush keeps the log current if the app exits without closing the listener.
             Trace.AutoFlush = true;
@@ -852,7 +856,7 @@ namespace A
 
         public void OB()
         {
-            filemanager.EC();
+            filemanager.ReloadSourceContent();
         }
         #endregion
 
@@ -860,31 +864,31 @@ namespace A
 
         private void CheckSystemSupport()
         {
-            bool bCheck = HIK.I();
+            bool bCheck = TunesUtils.IsiTunesAutoSyncOpened();
 
             Console.WriteLine(string.Format("ret: {0}", bCheck));
 
             if (bCheck)
             {
-                HIK.I();
-                bCheck = HIK.I();
+                TunesUtils.CloseiTunesAutoSync();
+                bCheck = TunesUtils.IsiTunesAutoSyncOpened();
 
                 Console.WriteLine(string.Format(MKI.I(1996), bCheck));
 
-                HIK.Z();
-                bCheck = HIK.I();
+                TunesUtils.OpeniTunesAutoSync();
+                bCheck = TunesUtils.IsiTunesAutoSyncOpened();
 
                 Console.WriteLine(string.Format(MKI.I(2075), bCheck));
             }
             else
             {
-                HIK.Z();
-                bCheck = HIK.I();
+                TunesUtils.OpeniTunesAutoSync();
+                bCheck = TunesUtils.IsiTunesAutoSyncOpened();
 
                 Console.WriteLine(string.Format(MKI.I(2075), bCheck));
 
-                HIK.I();
-                bCheck = HIK.I();
+                TunesUtils.CloseiTunesAutoSync();
+                bCheck = TunesUtils.IsiTunesAutoSyncOpened();
 
                 Console.WriteLine(string.Format(MKI.I(1996), bCheck));
             }
@@ -1041,7 +1045,7 @@ namespace A
         {
             if (myWinController != null)
             {
-                myWinController.KD();
+                myWinController.ShowAboutPanel();
             }
 		}
 
@@ -1056,7 +1060,7 @@ namespace A
 		{
             if (myUpdate != null)
             {
-                IIK.I();
+                TransUtils.AutoSaveUpdateReserve();
                 myUpdate.Z(sender);
             }
 		}
@@ -1066,7 +1070,7 @@ namespace A
 		{
             if (appWnd != null)
             {
-                appWnd.DB(sender);
+                appWnd.ClickSupportURL(sender);
 
             }
 		}
@@ -1107,8 +1111,8 @@ namespace A
 				string strEmail = OKI.I;
 				// The email defaults to OKI.I and is replaced by the controller's value.
 				if (myWinController != null)
-					strEmail = myWinController.LC();
-                myWinController.GC(atts, strEmail);
+					strEmail = myWinController.memberEmail();
+                myWinController.InitializeFeedback(atts, strEmail);
 
                 myWinController.FeedbackWindow.MakeKeyAndOrderFront(sender);
             }
@@ -1126,7 +1130,7 @@ namespace A
 		{
             if (appWnd != null)
             {
-                appWnd.AB(sender);
+                appWnd.ClickHelpOnlineURL(sender);
             }
 		}
 
@@ -1135,13 +1139,13 @@ namespace A
 		{
             if (appWnd != null)
             {
-                // IsCopyBtnClicked selects which UIK value is recorded before the window opens. It
+                // IsCopyBtnClicked selects which order-front place is recorded before the window opens. It
                 // is reset to false on each launch.
                 if (IsCopyBtnClicked)
-                    I(UIK.Reg1);
+                    I(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_MainMenuAfterCopy);
                 else
-                    I(UIK.Reg0);
-                appWnd.I(sender);
+                    I(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_MainMenuBeforeCopy);
+                appWnd.ClickBuyURL(sender);
             }
 		}
 
@@ -1158,21 +1162,21 @@ namespace A
             // opens.
             if (IsCopyBtnClicked)
             {
-                I(UIK.Reg1);
-                Z(UIK.Reg1);
+                I(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_MainMenuAfterCopy);
+                Z(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_MainMenuAfterCopy);
 
             }
             else
             {
-                I(UIK.Reg0);
-                Z(UIK.Reg0);
+                I(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_MainMenuBeforeCopy);
+                Z(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_MainMenuBeforeCopy);
             }
-            appWnd.OB(this);
+            appWnd.ShowRegisterSheet(this);
         }
 
         public void VB()
         {
-            appWnd.OB(this);
+            appWnd.ShowRegisterSheet(this);
         }
 
 		[Action("clickReviewMenuItem:")]

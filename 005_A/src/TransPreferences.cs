@@ -85,25 +85,25 @@ namespace A {
             private DateTime startTime = DateTime.Now;
 
             public string Email {
-                get { return base.I("Email", string.Empty); }
-                set { base.I("Email", value); }
+                get { return base.Read("Email", string.Empty); }
+                set { base.Write("Email", value); }
             }
 
             public string Num {
-                get { return base.I("Num", string.Empty); }
-                set { base.I("Num", value); }
+                get { return base.Read("Num", string.Empty); }
+                set { base.Write("Num", value); }
             }
 
             public string AppCode {
-                get { return base.I("AppCode", string.Empty); }
-                set { base.I("AppCode", value); }
+                get { return base.Read("AppCode", string.Empty); }
+                set { base.Write("AppCode", value); }
             }
 
             public bool IsRegistered {
                 // The stored key is spelled "IsRegisted"; renaming it would lose values already
                 // saved under that key.
                 get { return base.Z("IsRegisted", false); }
-                set { base.I("IsRegisted", value); }
+                set { base.Write("IsRegisted", value); }
             }
 
             public bool InsertDbConsumerId {
@@ -113,7 +113,7 @@ namespace A {
 
             public int TransferMode {
                 get { return base.AB("TransferMode", 1); }
-                set { base.I("TransferMode", value); }
+                set { base.Write("TransferMode", value); }
             }
 
             public bool OpenCopyMusic {
@@ -156,6 +156,45 @@ namespace A {
                 get { return ((MMK) base.I).BB(base.DB, "updatepromocount", 1); }
                 set { ((MMK) base.I).Z(base.DB, "updatepromocount", value); }
             }
+
+            public DateTime FirstStartTime {
+                get { return ((MMK) base.I).EB(base.DB, FirstStartTimeKey, StartTime); }
+                set { ((MMK) base.I).Z(base.DB, FirstStartTimeKey, value); }
+            }
+
+            public DateTime LastStartTime {
+                get { return ((MMK) base.I).EB(base.DB, LastStartTimeKey, StartTime); }
+                set { ((MMK) base.I).Z(base.DB, LastStartTimeKey, value); }
+            }
+
+            public int RunTimeCount {
+                get { return base.AB(RunTimeCountKey, 0); }
+                set { base.Write(RunTimeCountKey, value); }
+            }
+
+            public bool FirstLaunch {
+                get { return base.Z(FirstLaunchKey, true); }
+                set { base.Write(FirstLaunchKey, value); }
+            }
+
+            /// <summary>
+            /// The devices used so far (see GJI), the e-mail and the device count of a business
+            /// licence.
+            /// </summary>
+            public string DeviceInfoData {
+                get { return base.Read(DeviceInfoDataKey, null); }
+                set { base.Write(DeviceInfoDataKey, value); }
+            }
+
+            public string BusinessLimitDeviceEmail {
+                get { return base.Read(BusinessLimitDeviceEmailKey, null); }
+                set { base.Write(BusinessLimitDeviceEmailKey, value); }
+            }
+
+            public string BusinessLimitDeviceNum {
+                get { return base.Read(BusinessLimitDeviceNumKey, null); }
+                set { base.Write(BusinessLimitDeviceNumKey, value); }
+            }
         }
 
         public class ConnectionStatsSettings : GMK.XLK
@@ -169,13 +208,13 @@ namespace A {
             public DateTime LastPingedTime {
                 get { return base.BB(lastPingedTimeKey, DateTime.Now); }
                 // Stored as text with millisecond precision, e.g. "2000-01-02 03:04:05.006".
-                set { base.I(lastPingedTimeKey, value.ToString("yyyy-MM-dd HH:mm:ss.fff")); }
+                set { base.Write(lastPingedTimeKey, value.ToString("yyyy-MM-dd HH:mm:ss.fff")); }
             }
 
             /// <summary>
             /// Records the ping under a key built from both ends; WasPinged checks both orders.
             /// </summary>
-            public void SetPinged(string from, string to) => base.I(ILI.I(from, "pinger", to), true);
+            public void SetPinged(string from, string to) => base.Write(ILI.I(from, "pinger", to), true);
 
             public bool WasPinged(string from, string to)
             {

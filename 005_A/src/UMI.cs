@@ -5,6 +5,6 @@ namespace A
 	/// </summary>
 	internal 	sealed 	class 	UMI 
 	{ 
-		internal static 	FII 	I;
+		internal static 	MobileTrans.DeviceToDeviceMediator 	I;
 	}
 }

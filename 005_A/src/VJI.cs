@@ -1,7 +1,7 @@
 namespace A
 {
 	/// <summary>
-	/// Event handler delegate whose argument type is UJI.
+	/// Event handler delegate whose argument type is InstallErrorEventArgs.
 	/// </summary>
-	public 	delegate 	void 	VJI(object sender, UJI e);
+	public 	delegate 	void 	VJI(object sender, InstallErrorEventArgs e);
 }

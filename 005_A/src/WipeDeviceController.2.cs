@@ -3,6 +3,7 @@ using System.ComponentModel;
 
 using MonoMac.AppKit;
 using MonoMac.Foundation;
+using MobileTrans.UI;
 
 namespace A
 {
@@ -122,7 +123,7 @@ namespace A
             else if (m_WipeDevice.Z.KU == TUD.Android)
             {
                 // Android has no prepare step and goes straight to stage 1 with progress shown.
-                m_Phase = MHI.Stage1;
+                m_Phase = MHI.Z;
                 m_IsRunning = true;
                 VPC runner = m_WipeDevice.BB;
                 if (runner == null)
@@ -153,9 +154,9 @@ namespace A
                         // Only -35 and an SFB state have alerts; for any other nonzero code alert
                         // stays null.
                         if (errorCode == -35)
-                            alert = popupHandler.RB(QIK.DeviceLocked);
+                            alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_SE_iOSUnkeepPasscodeError);
                         else if (state.SFB)
-                            alert = popupHandler.RB(QIK.FindMyDeviceEnabled);
+                            alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_SE_iOSFindMyiPhoneError);
 
                         // RunModal returning 1 means retry; any other answer cancels.
                         retry = alert.RunModal() == 1;
@@ -193,11 +194,11 @@ namespace A
             return errorCode;
         }
 
-        private void ShowingProgressDetail(int phase, XIK status, int progress)
+        private void ShowingProgressDetail(int phase, WipeStatus status, int progress)
         {
             if (popupHandler != null)
             {
-                popupHandler.OD(phase, status, progress, ShowingPos);
+                popupHandler.transferTaskForSE(phase, status, progress, ShowingPos);
             }
         }
 
@@ -226,7 +227,7 @@ namespace A
                         int answer = -1;
                         this.InvokeOnMainThread(delegate
                         {
-                            NSAlert alert = popupHandler.RB(QIK.PrepareFailed);
+                            NSAlert alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_SE_iOSBackupEncryptError);
                             answer = alert.RunModal();
                         });
                         // Answer 0 stops the run; any other answer runs the prepare category again
@@ -242,13 +243,13 @@ namespace A
                     }
                     else if (result == IHK.OK)
                     {
-                        m_Phase = MHI.Stage1;
+                        m_Phase = MHI.Z;
                         VPC runner = m_WipeDevice.BB;
                         if (runner == null)
                             return;
 
-                        popupHandler.PC();
-                        ShowingProgressDetail((int)m_Phase, XIK.Processing, 1);
+                        popupHandler.openWipeWindowforSE();
+                        ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 1);
                         wipeAsyncBatch = runner.I(m_WipeLevel, FirstCategory, new WMM.Device.SyncCompletedHandler(OnWipeStepCompleted), new ZPC(OnStepChanged), null);
                         ((BGK)wipeAsyncBatch).EE += new ProgressChangedEventHandler(OnProgressChanged);
                     }
@@ -276,7 +277,7 @@ namespace A
             m_IsCanceled = true;
         }
 
-        public void Setup(CBI deviceInfo, GIK handler, WMM.Device.WipeLevel wipeLevel)
+        public void Setup(CBI deviceInfo, Transface handler, WMM.Device.WipeLevel wipeLevel)
         {
             m_DeviceInfo = deviceInfo;
             m_WipeLevel = wipeLevel;
@@ -290,9 +291,9 @@ namespace A
             if (m_WipeStep == WaitingReconnectStep)
             {
                 // Closes the restart stage at 100%, then opens stage 5 at 1%.
-                ShowingProgressDetail((int)m_Phase, XIK.Finished, 100);
-                m_Phase = MHI.Stage5;
-                ShowingProgressDetail((int)m_Phase, XIK.Processing, 1);
+                ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Success, 100);
+                m_Phase = MHI.DB;
+                ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 1);
                 // A new wrapper is built because the restarted device reconnects fresh.
                 m_WipeDevice = new FOJ(m_DeviceInfo);
                 wipeAsyncBatch = m_WipeDevice.BB.I(m_WipeLevel, FinalCategory, new WMM.Device.SyncCompletedHandler(OnReconnectWipeCompleted), new ZPC(OnStepChanged), null);
@@ -322,15 +323,15 @@ namespace A
                 return;
             }
 
-            if (m_Phase != MHI.Idle)
+            if (m_Phase != MHI.I)
             {
                 base.InvokeOnMainThread(delegate
                 {
                     // Android cleanup (Stage4) is held at 99% so it shows as finished only after
                     // the cleanup loop ends.
-                    if (m_WipeDevice.Z.KU == TUD.Android && m_Phase == MHI.Stage4 && e.ProgressPercentage == 100)
+                    if (m_WipeDevice.Z.KU == TUD.Android && m_Phase == MHI.CB && e.ProgressPercentage == 100)
                     {
-                        ShowingProgressDetail((int)m_Phase, XIK.Processing, 99);
+                        ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 99);
                         return;
                     }
 
@@ -339,11 +340,11 @@ namespace A
                     // Finished.
                     if (e.ProgressPercentage > 1 && e.ProgressPercentage < 100)
                     {
-                        ShowingProgressDetail((int)m_Phase, XIK.Processing, e.ProgressPercentage);
+                        ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, e.ProgressPercentage);
                     }
                     else if (e.ProgressPercentage >= 100)
                     {
-                        ShowingProgressDetail((int)m_Phase, XIK.Processing, 99);
+                        ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 99);
                     }
                 });
             }
@@ -380,47 +381,47 @@ namespace A
                         // pre-start disconnect.
                         m_IsErasing = true;
                         if (e.Result == IHK.OK)
-                            ShowingProgressDetail((int)m_Phase, XIK.Finished, 100);
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Success, 100);
                         else
-                            ShowingProgressDetail((int)m_Phase, XIK.Cancelled, 100);
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Failed, 100);
 
-                        m_Phase = MHI.Stage2;
-                        ShowingProgressDetail((int)m_Phase, XIK.Processing, 1);
+                        m_Phase = MHI.AB;
+                        ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 1);
                         wipeAsyncBatch = m_WipeDevice.BB.I(m_WipeLevel, SecondCategory, new WMM.Device.SyncCompletedHandler(OnWipeStepCompleted), new ZPC(OnStepChanged), null);
                         break;
                     // The Stage2 batch has no progress handler attached to it at start, so that
                     // stage shows only its opening and finishing states.
                     case SecondWipeStep:
                         if (e.Result == IHK.OK)
-                            ShowingProgressDetail((int)m_Phase, XIK.Finished, 100);
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Success, 100);
                         else
-                            ShowingProgressDetail((int)m_Phase, XIK.Cancelled, 100);
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Failed, 100);
 
                         // Stage 2 is always also marked Finished, even after a Cancelled result.
-                        ShowingProgressDetail((int)m_Phase, XIK.Finished, 100);
-                        m_Phase = MHI.Stage3;
-                        ShowingProgressDetail((int)m_Phase, XIK.Processing, 1);
+                        ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Success, 100);
+                        m_Phase = MHI.BB;
+                        ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 1);
                         wipeAsyncBatch = m_WipeDevice.BB.I(m_WipeLevel, ThirdCategory, new WMM.Device.SyncCompletedHandler(OnWipeStepCompleted), new ZPC(OnStepChanged), null);
                         break;
                     case ThirdWipeStep:
                         if (e.Result == IHK.OK)
-                            ShowingProgressDetail((int)m_Phase, XIK.Finished, 100);
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Success, 100);
                         else
-                            ShowingProgressDetail((int)m_Phase, XIK.Cancelled, 100);
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Failed, 100);
 
                         // The stages split here: iOS restarts (Stage4) and then finishes after
                         // reconnect (Stage5); Android runs its final category (Stage5) and then
                         // cleanup (Stage4).
                         if (m_WipeDevice.Z.KU == TUD.iOS)
                         {
-                            m_Phase = MHI.Stage4;
-                            ShowingProgressDetail((int)m_Phase, XIK.Processing, 1);
+                            m_Phase = MHI.CB;
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 1);
                             wipeAsyncBatch = m_WipeDevice.BB.I(m_WipeLevel, RestartCategory, new WMM.Device.SyncCompletedHandler(OnRestartStepCompleted), new ZPC(OnStepChanged), null);
                         }
                         else if (m_WipeDevice.Z.KU == TUD.Android)
                         {
-                            m_Phase = MHI.Stage5;
-                            ShowingProgressDetail((int)m_Phase, XIK.Processing, 1);
+                            m_Phase = MHI.DB;
+                            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 1);
                             wipeAsyncBatch = m_WipeDevice.BB.I(m_WipeLevel, FinalCategory, new WMM.Device.SyncCompletedHandler(OnAndroidFinalStepCompleted), new ZPC(OnStepChanged), null);
                         }
                         break;
@@ -444,7 +445,7 @@ namespace A
             {
                 if (e.Result != IHK.OK)
                 {
-                    ShowingProgressDetail((int)m_Phase, XIK.Cancelled, 100);
+                    ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Failed, 100);
                     FailWipe();
                 }
                 return;
@@ -464,7 +465,7 @@ namespace A
             }
             else
             {
-                ShowingProgressDetail((int)m_Phase, XIK.Cancelled, 100);
+                ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Failed, 100);
                 FailWipe();
             }
         }
@@ -479,7 +480,7 @@ namespace A
                 m_IsCompleted = true;
             }
 
-            m_Phase = MHI.Idle;
+            m_Phase = MHI.I;
             m_IsErasing = false;
             base.InvokeOnMainThread(new NSAction(ShowWipeFinished));
         }
@@ -493,7 +494,7 @@ namespace A
             }
 
             m_IsErasing = false;
-            m_Phase = MHI.Idle;
+            m_Phase = MHI.I;
             base.InvokeOnMainThread(new NSAction(ShowWipeFailed));
         }
 
@@ -510,14 +511,14 @@ namespace A
 
             if (e.Result == IHK.OK)
             {
-                ShowingProgressDetail((int)m_Phase, XIK.Finished, 100);
-                m_Phase = MHI.Stage4;
+                ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Success, 100);
+                m_Phase = MHI.CB;
                 wipeAsyncBatch = m_WipeDevice.BB.I(m_WipeLevel, CleanupCategory, new WMM.Device.SyncCompletedHandler(OnCleanupCompleted), new ZPC(OnStepChanged), null);
                 ((BGK)wipeAsyncBatch).EE += new ProgressChangedEventHandler(OnProgressChanged);
             }
             else
             {
-                ShowingProgressDetail((int)m_Phase, XIK.Cancelled, 100);
+                ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Failed, 100);
                 FailWipe();
             }
         }
@@ -537,31 +538,31 @@ namespace A
                 m_IsCompleted = true;
             }
 
-            m_Phase = MHI.Idle;
+            m_Phase = MHI.I;
             m_IsErasing = false;
             base.InvokeOnMainThread(new NSAction(ShowWipeFinished));
         }
 
         private void ShowSDCardWarning()
         {
-            NSAlert alert = popupHandler.RB(QIK.SDCardNotSupported);
+            NSAlert alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_SEAndroidinternalStorage);
             alert.RunModal();
         }
 
         private void ShowReadyView()
         {
-            popupHandler.NC();
+            popupHandler.openConfirmWipeWindow();
         }
 
         private void ShowWipeStarted()
         {
-            popupHandler.PC();
-            ShowingProgressDetail((int)m_Phase, XIK.Processing, 1);
+            popupHandler.openWipeWindowforSE();
+            ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Wiping, 1);
         }
 
         private void ShowRestartPrompt()
         {
-            popupHandler.RD();
+            popupHandler.wipeDeviceWillRestartForSE();
         }
 
         private void ShowWipeFinished()
@@ -570,12 +571,12 @@ namespace A
             {
                 // The final view uses fixed indexes, 6 for iOS and 4 for Android, which are the
                 // last stage index on each platform.
-                ShowingProgressDetail(6, XIK.Finished, 100);
+                ShowingProgressDetail(6, WipeStatus.kWipeStatus_Success, 100);
                 CJI.BB(MKI.I(11071), MKI.I(11112));
             }
             else
             {
-                ShowingProgressDetail(4, XIK.Finished, 100);
+                ShowingProgressDetail(4, WipeStatus.kWipeStatus_Success, 100);
                 CJI.BB(MKI.I(11071), MKI.I(11159));
             }
         }
@@ -584,11 +585,11 @@ namespace A
         {
             if (m_WipeDevice.Z.KU == TUD.iOS)
             {
-                ShowingProgressDetail(6, XIK.Cancelled, 100);
+                ShowingProgressDetail(6, WipeStatus.kWipeStatus_Failed, 100);
             }
             else
             {
-                ShowingProgressDetail(4, XIK.Cancelled, 100);
+                ShowingProgressDetail(4, WipeStatus.kWipeStatus_Failed, 100);
             }
         }
 
@@ -599,13 +600,13 @@ namespace A
                 ((UVD)m_DeviceInfo.FC).QD -= new EventHandler(OnConnectionChanged);
                 m_IsWaitingForUser = true;
                 int answer = -1;
-                answer = popupHandler.OC();
+                answer = popupHandler.openRestoreWindow();
                 // Each answer of 0 repeats the cleanup category synchronously while the device
                 // stays connected; any other answer or a disconnect ends the loop.
                 while (m_WipeDevice.AB.CD && answer == 0)
                 {
                     m_WipeDevice.BB.I(m_WipeLevel, CleanupCategory, (WMM.Device.SyncCompletedHandler)null, (ZPC)null, null);
-                    answer = popupHandler.OC();
+                    answer = popupHandler.openRestoreWindow();
                 }
 
                 m_IsWaitingForUser = false;

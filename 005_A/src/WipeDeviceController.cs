@@ -2,6 +2,7 @@ using System;
 
 using MonoMac.AppKit;
 using MonoMac.Foundation;
+using MobileTrans.UI;
 
 namespace A
 {
@@ -48,14 +49,14 @@ namespace A
         private WMM.Device.WipeStep m_WipeStep;
         private AGK wipeAsyncBatch;
         private MHI m_Phase;
-        public GIK popupHandler;
+        public Transface popupHandler;
         public int ShowingPos;
 
         public WipeDeviceController()
         {
             m_WipeLevel = DefaultWipeLevel;
             m_WipeStep = NoWipeStep;
-            m_Phase = MHI.Idle;
+            m_Phase = MHI.I;
         }
 
         ~WipeDeviceController()
@@ -85,7 +86,7 @@ namespace A
         {
             // On Android any removal while a wipe is active is reported, unless the cleanup loop
             // is waiting on the user, where unplugging is part of the flow.
-            if (m_Phase != MHI.Idle && m_DeviceInfo.SC.KU == TUD.Android && !m_IsWaitingForUser)
+            if (m_Phase != MHI.I && m_DeviceInfo.SC.KU == TUD.Android && !m_IsWaitingForUser)
             {
                 base.InvokeOnMainThread(new NSAction(ShowDeviceRemovedAlert));
                 return;
@@ -93,7 +94,7 @@ namespace A
 
             // On iOS removal is reported only outside the restart wait, because the device
             // disconnects itself when it restarts.
-            if (m_WipeStep != WaitingReconnectStep && m_Phase != MHI.Idle)
+            if (m_WipeStep != WaitingReconnectStep && m_Phase != MHI.I)
             {
                 if (m_DeviceInfo.SC.KU == TUD.iOS)
                 {
@@ -114,12 +115,12 @@ namespace A
 
         private void ShowDeviceRemovedAlert()
         {
-            AB();
-            NSAlert alert = popupHandler.RB(QIK.DeviceRemoved);
+            CancelWipe();
+            NSAlert alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_DeviceDisconnect);
             alert.RunModal();
             // Resetting to Idle after the modal closes stops further progress updates for this
             // run.
-            m_Phase = MHI.Idle;
+            m_Phase = MHI.I;
         }
     }
 }

@@ -1,8 +1,8 @@
-using Helper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using MobileTrans.UI;
 using WMM.Device;
 
 namespace A
@@ -15,11 +15,11 @@ namespace A
 		private Dictionary<object, MDI> copiedItems = new Dictionary<object, MDI>();
 		public XII(int I, CBI Z, CBI AB, GII BB) : base(I, Z, AB, BB)
 		{
-		    this.hp = (KIK)16;
+		    this.hp = (TransferContent)16;
 		}
 		protected override void I()
 		{
-			((SII)this).HB = BJN.I(MKI.I(17935), MKI.I(15736));
+			((SII)this).Name = BJN.I(MKI.I(17935), MKI.I(15736));
 			int count = 0;
 			// Task numbers continue after this.hf, so the first task added here is numbered
 			// this.hf + 1 and each later one is one higher.
@@ -39,13 +39,13 @@ namespace A
 			                // The running total in hq accumulates the QB value of every queued
 			                // item and is what the BB property reports.
 			                this.hq += ((IXH)item).QB;
-			                ((SII)this).HB.Add(task);
+			                ((SII)this).Items.Add(task);
 			                count++;
 			            }
 			        }
 			    }
 			}
-			((SII)this).HB = count;
+			((SII)this).Weight = count;
 		}
 		public override bool AB()
 		{
@@ -73,7 +73,7 @@ namespace A
 			    this.ho = syncer.ZB(mode, (WMM.Device.SyncCompletedHandler)null, NLI.I);
 			    if (this.ho != null)
 			    {
-			        ((WMM.Device.IAsyncTaskEvents)this.ho).StepChanged += new WMM.Device.IAsyncTaskStepEventHandler(((SII)this).HB);
+			        ((WMM.Device.IAsyncTaskEvents)this.ho).StepChanged += new WMM.Device.IAsyncTaskStepEventHandler(((SII)this).OnTaskStep);
 			        this.ho.BE();
 			        this.ho = MLI.I;
 			    }
@@ -229,7 +229,7 @@ namespace A
 			        // otherwise it is copied unconverted.
 			        if (((int)this.hm.LB.IC & 8) == 8)
 			        {
-			            this.hs.AB = BJN.I(MKI.I(16214), MKI.I(17990));
+			            this.hs.Message = BJN.I(MKI.I(16214), MKI.I(17990));
 			            ((LII)this.hs).Z = MII.DB;
 			            return null;
 			        }
@@ -240,7 +240,7 @@ namespace A
 			var created = targetFolder.HBB.I(targetName, ((IXH)item).PB, ((HXH)item).RB, ((HXH)item).SB);
 			if (created != null)
 			{
-			    this.HB(item, created, path, targetName, this.hl.LB, this.hm.LB, convert, batchActive);
+			    this.CopyContent(item, created, path, targetName, this.hl.LB, this.hm.LB, convert, batchActive);
 			}
 			else
 			{
@@ -377,8 +377,8 @@ namespace A
 						        // Tasks are matched to items purely by position, so items here
 						        // must be walked in the same order and with the same filtering as
 						        // when the tasks were built.
-						        this.hs = ((SII)this).HB[taskIndex];
-						        ((LII)this.hs).Z = batchActive;
+						        this.hs = (WII)((SII)this).Items[taskIndex];
+						        ((LII)this.hs).IsAsync = batchActive;
 						        ((LII)this.hs).Z = MII.AB;
 						        var mediaType = ((IXH)item).PB;
 						        if (mediaType == (WMM.Device.MediaType)2 && !keepAsFiles)
@@ -411,7 +411,7 @@ namespace A
 						        {
 						            if (((LII)this.hs).Z == MII.FB)
 						            {
-						                ((SII)this).HB(1, true);
+						                ((SII)this).AddCompleted(1, true);
 						            }
 						        }
 						        taskIndex++;
@@ -445,7 +445,7 @@ namespace A
 			    // if the commit succeeds or there is nothing to commit.
 			    if (((int)this.hm.LB.BB & 3) == 1)
 			    {
-			        var commit = this.hm.LB.AB(new WMM.Device.SyncCompletedHandler(((SII)this).HB), (WMM.Device.SyncItemCompletedHandler)null, NLI.I);
+			        var commit = this.hm.LB.AB(new WMM.Device.SyncCompletedHandler(((SII)this).OnSyncCompleted), (WMM.Device.SyncItemCompletedHandler)null, NLI.I);
 			        if (commit != null)
 			        {
 			            this.ho = commit;
@@ -511,7 +511,7 @@ namespace A
 				// Items whose QB is zero are refused before anything is created on the target.
 				if (item.QB == 0L)
 				{
-				    this.hs.AB = BJN.I(MKI.I(16167), MKI.I(17686));
+				    this.hs.Message = BJN.I(MKI.I(16167), MKI.I(17686));
 				    ((LII)this.hs).Z = MII.DB;
 				    return null;
 				}
@@ -548,13 +548,59 @@ namespace A
 			var created = targetFolder.HBB.I(targetName, item.RM);
 			if (created != null)
 			{
-				this.HB(item, created, path, targetName, this.hl.NB, this.hm.NB, convert, batchActive);
+				this.CopyContent(item, created, path, targetName, this.hl.NB, this.hm.NB, convert, batchActive);
 			}
 			else
 			{
 				((LII)this.hs).Z = MII.DB;
 			}
 			return created;
+		}
+		/// <summary>
+		/// An item that the target keeps in its second library goes to that library's photo folder,
+		/// or to its default folder when it has none.
+		/// </summary>
+		private void HB(LXH item)
+		{
+			var folder = FindFolderByCategory(this.hm.NB.MW, EYH.Photo);
+			if (folder == null)
+			{
+				folder = this.hm.NB.MW.IBB;
+			}
+			this.CopyToSecondaryLibrary(item, folder, false);
+		}
+		/// <summary>
+		/// Recreates the source albums on the target, each with the copied items that belong to it.
+		/// An album matching one on the target by kind and title is filled, not made again.
+		/// </summary>
+		private void HB(bool batchActive)
+		{
+			var sourceAlbums = this.hl.LB.TN;
+			var targetAlbums = this.hm.LB.TN;
+			if (sourceAlbums == null || targetAlbums == null)
+			{
+				return;
+			}
+			foreach (FCI album in sourceAlbums)
+			{
+				if (this.hn.EB)
+				{
+					return;
+				}
+				var match = FindEntry(targetAlbums, album);
+				if (match == null)
+				{
+					match = targetAlbums.I(((GXH)album).Title, album.QU);
+				}
+				foreach (OCI member in album.HBB)
+				{
+					MDI copied;
+					if (member.KL != null && this.copiedItems.TryGetValue(member.KL, out copied))
+					{
+						match.HBB.I(copied.TB);
+					}
+				}
+			}
 		}
 		public override long BB
 		{

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
+using MobileTrans.UI;
 using WMM.Device;
 
 namespace A
@@ -10,13 +11,13 @@ namespace A
 	{
 		public YHI(int index, CBI source, CBI target, GII events) : base(index, source, target, events)
 		{
-			hp = KIK.Contacts;
+			hp = TransferContent.kTransfercontent_Calendar;
 		}
 
 		protected override void I()
 		{
-			HB = BJN.I(MKI.I(13139), MKI.I(13178));
-			HB = hl.PB == null ? 0 : hl.PB.LD.Count;
+			Name = BJN.I(MKI.I(13139), MKI.I(13178));
+			Weight = hl.PB == null ? 0 : hl.PB.LD.Count;
 		}
 
 		public override void Z()
@@ -33,7 +34,7 @@ namespace A
 				ho = dataSource.ZB(mode, null, NLI.I);
 				if (ho != null)
 				{
-					ho.StepChanged += HB;
+					ho.StepChanged += OnTaskStep;
 					ho.BE();
 					ho = MLI.I;
 				}
@@ -299,9 +300,9 @@ namespace A
 			{
 				// The bulk save adds only the remaining count up to the total, so per-item
 				// callbacks that already ran are not counted twice.
-				if (IB < HB)
+				if (IB < Weight)
 				{
-					HB(HB - IB, true);
+					AddCompleted(Weight - IB, true);
 				}
 			}
 		}
@@ -310,7 +311,7 @@ namespace A
 		{
 			if (e.Result == IHK.Synchronized)
 			{
-				HB(1, true);
+				AddCompleted(1, true);
 			}
 			GB(this, new ProgressChangedEventArgs(IB, this));
 		}

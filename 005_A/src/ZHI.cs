@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using MobileTrans.UI;
 using WMM.Device;
 
 namespace A
@@ -9,13 +10,13 @@ namespace A
 	{
 		public ZHI(int index, CBI source, CBI target, GII events) : base(index, source, target, events)
 		{
-			hp = KIK.Media;
+			hp = TransferContent.kTransferContent_Calllog;
 		}
 
 		protected override void I()
 		{
-			HB = BJN.I(MKI.I(13362), MKI.I(13399));
-			HB = hl.QB == null ? 0 : hl.QB.GE.Count;
+			Name = BJN.I(MKI.I(13362), MKI.I(13399));
+			Weight = hl.QB == null ? 0 : hl.QB.GE.Count;
 		}
 
 		public override void Z()
@@ -32,7 +33,7 @@ namespace A
 				ho = dataSource.ZB(mode, null, NLI.I);
 				if (ho != null)
 				{
-					ho.StepChanged += HB;
+					ho.StepChanged += OnTaskStep;
 					ho.BE();
 					ho = MLI.I;
 				}
@@ -92,7 +93,7 @@ namespace A
 					ho = MLI.I;
 					if (saved)
 					{
-						HB(1, true);
+						AddCompleted(1, true);
 					}
 				}
 				// The progress event is raised with 0 for each item whether or not it saved.
@@ -102,11 +103,11 @@ namespace A
 			// are never saved twice; success then adds the full source count to progress.
 			if ((hm.QB.GE.BB & (DHK.SaveAll | DHK.SaveItem)) == DHK.SaveAll)
 			{
-				AGK operation = hm.QB.GE.AB(new SyncCompletedHandler(HB), NLI.I);
+				AGK operation = hm.QB.GE.AB(new SyncCompletedHandler(OnSyncCompleted), NLI.I);
 				ho = operation;
 				if (operation != null && operation.BE())
 				{
-					HB(hl.QB.GE.Count, true);
+					AddCompleted(hl.QB.GE.Count, true);
 					HB = TII.DB;
 				}
 				ho = MLI.I;

@@ -5,8 +5,8 @@ using System.ComponentModel;
 using System.IO;
 using MonoMac.Foundation;
 using MonoMac.ObjCRuntime;
+using MobileTrans.UI;
 using WMM.Device;
-using WUL.Localization;
 
 namespace A
 {
@@ -22,13 +22,13 @@ namespace A
 
 		public ZII(int I, CBI Z, CBI AB, GII BB) : base(I, Z, AB, BB)
 		{
-			this.hp = KIK.Copy;
+			this.hp = TransferContent.kTransferContent_SMS;
 		}
 
 		protected override void I()
 		{
-			base.HB = BJN.I("global.dataListCount", "global.dataListCount");
-			base.HB = ((this.hl.KB != null) ? this.hl.KB.PO : 0);
+			base.Name = BJN.I("global.dataListCount", "global.dataListCount");
+			base.Weight = ((this.hl.KB != null) ? this.hl.KB.PO : 0);
 		}
 
 		public override void EB()
@@ -39,7 +39,7 @@ namespace A
 				this.currentTask = helper.ZB(OBI.Cleanup, null, NLI.I);
 				if (this.currentTask != null)
 				{
-					((IAsyncTaskEvents)this.currentTask).StepChanged += new IAsyncTaskStepEventHandler(base.HB);
+					((IAsyncTaskEvents)this.currentTask).StepChanged += new IAsyncTaskStepEventHandler(base.OnTaskStep);
 					this.currentTask.BE();
 					this.currentTask = MLI.I;
 				}
@@ -78,7 +78,7 @@ namespace A
 				this.currentTask = helper.ZB(mode, null, NLI.I);
 				if (this.currentTask != null)
 				{
-					((IAsyncTaskEvents)this.currentTask).StepChanged += new IAsyncTaskStepEventHandler(base.HB);
+					((IAsyncTaskEvents)this.currentTask).StepChanged += new IAsyncTaskStepEventHandler(base.OnTaskStep);
 					this.currentTask.BE();
 					this.currentTask = MLI.I;
 				}
@@ -105,7 +105,7 @@ namespace A
 							this.currentTask = storage.XO(null, NLI.I);
 							if (this.currentTask != null)
 							{
-								this.currentTask.EE += new ProgressChangedEventHandler(base.HB);
+								this.currentTask.EE += new ProgressChangedEventHandler(base.OnTaskProgress);
 								this.currentTask.BE();
 							}
 							this.currentTask = MLI.I;
@@ -115,7 +115,7 @@ namespace A
 					{
 						BJI.I("mk.info.model.read");
 						this.currentTask = this.hl.KB.DBB.Z(null, NLI.I);
-						this.currentTask.EE += new ProgressChangedEventHandler(base.HB);
+						this.currentTask.EE += new ProgressChangedEventHandler(base.OnTaskProgress);
 						this.currentTask.BE();
 						this.currentTask = MLI.I;
 					}
@@ -138,8 +138,8 @@ namespace A
 							this.currentTask = targetStorage.XO(null, NLI.I);
 							if (this.currentTask != null)
 							{
-								this.currentTask.EE += new ProgressChangedEventHandler(base.HB);
-								((IAsyncTaskEvents)this.currentTask).StepChanged += new IAsyncTaskStepEventHandler(base.HB);
+								this.currentTask.EE += new ProgressChangedEventHandler(base.OnTaskProgress);
+								((IAsyncTaskEvents)this.currentTask).StepChanged += new IAsyncTaskStepEventHandler(base.OnTaskStep);
 								this.currentTask.BE();
 							}
 							this.currentTask = MLI.I;
@@ -228,7 +228,7 @@ namespace A
 					base.HB = TII.Z;
 					BJI.I("mk.info.model.read");
 					this.currentTask = this.hl.KB.DBB.Z(null, NLI.I);
-					this.currentTask.EE += new ProgressChangedEventHandler(base.HB);
+					this.currentTask.EE += new ProgressChangedEventHandler(base.OnTaskProgress);
 					this.currentTask.BE();
 					this.currentTask = MLI.I;
 					base.HB = TII.AB;
@@ -249,8 +249,8 @@ namespace A
 				this.ho = helper.YB(mode, null, NLI.I);
 				if (this.ho != null)
 				{
-					this.ho.EE += new ProgressChangedEventHandler(base.HB);
-					((IAsyncTaskEvents)this.ho).StepChanged += new IAsyncTaskStepEventHandler(base.HB);
+					this.ho.EE += new ProgressChangedEventHandler(base.OnTaskProgress);
+					((IAsyncTaskEvents)this.ho).StepChanged += new IAsyncTaskStepEventHandler(base.OnTaskStep);
 					this.ho.BE();
 				}
 				this.ho = MLI.I;
@@ -400,7 +400,7 @@ namespace A
 							}
 							if (!this.deferredCommit)
 							{
-								this.HB(1, true);
+								this.AddCompleted(1, true);
 								this.GB(this, new ProgressChangedEventArgs(this.IB, this));
 							}
 							this.ho = MLI.I;
@@ -505,7 +505,7 @@ namespace A
 		{
 			if (this.deferredCommit && !this.commitReportsProgress)
 			{
-				this.HB(1, true);
+				this.AddCompleted(1, true);
 				this.GB(this, new ProgressChangedEventArgs(this.IB, this));
 			}
 		}
@@ -540,11 +540,11 @@ namespace A
 		{
 			if (this.commitReportsProgress)
 			{
-				// The percentage is scaled to the total step count HB, and only the difference
-				// from the last reported value is added. For example, with HB = 200 at 30% then
+				// The percentage is scaled to the total step count Weight, and only the difference
+				// from the last reported value is added. For example, with Weight = 200 at 30% then
 				// 45%, the steps added are 60 and then 30.
-				int num = this.HB * e.ProgressPercentage / 100;
-				this.HB(num - this.lastProgress, true);
+				int num = this.Weight * e.ProgressPercentage / 100;
+				this.AddCompleted(num - this.lastProgress, true);
 				this.lastProgress = num;
 				this.GB(this, new ProgressChangedEventArgs(this.lastProgress, this));
 			}
@@ -579,7 +579,7 @@ namespace A
 			this.HB = TII.EB;
 			if (MPI.I(e.Error) != null)
 			{
-				base.HB(QIK.WriteFailed, this.hm.FC.DE.XC);
+				base.ShowAlert(TransferAlertID.kTransferAlertID_iOSUnkeepPasscodeSMSTransfer, this.hm.FC.DE.XC);
 			}
 		}
 
@@ -617,8 +617,8 @@ namespace A
 		{
 			if (!this.deferredCommit)
 			{
-				int num = this.HB * e.ProgressPercentage / 100;
-				this.HB(num - this.lastProgress, true);
+				int num = this.Weight * e.ProgressPercentage / 100;
+				this.AddCompleted(num - this.lastProgress, true);
 				this.lastProgress = num;
 				this.GB(this, new ProgressChangedEventArgs(this.IB, this));
 			}

@@ -6,12 +6,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using MobileTrans;
-using MobileTrans.DataEngine;
-using MobileTrans.ErrMsgHelper;
 using MonoMac.Foundation;
+using MobileTrans.UI;
 using WMM.Device;
-using WUL.Localization;
-using WUL.Utilities.Helper;
 #endregion
 
 namespace A {
@@ -27,7 +24,7 @@ public partial class WHI : UII
   public WHI(Int32 I, CBI Z, CBI AB, GII BB)
     : base(I, Z, AB, BB)
   {
-    hp = KIK.AppData;
+    hp = TransferContent.kTransferContent_Application;
   }
   #endregion
     public static Dictionary<string, string> ev = new Dictionary<string, string>();
@@ -35,11 +32,11 @@ public partial class WHI : UII
 
     protected override void I()
     {
-      ((SII) this).HB = BJN.I(MKI.I(11214), MKI.I(11243));
+      ((SII) this).Name = BJN.I(MKI.I(11214), MKI.I(11243));
       var count = 0;
       var index = hf + 1;
       
-      if((this.hl.DB & ConvertOptions.XACopySkippedApps)
+      if(((ConvertOptions)(int)this.hl.DB & ConvertOptions.XACopySkippedApps)
       == ConvertOptions.XACopySkippedApps)
       {
         if(this.hl.ZB != null)
@@ -65,7 +62,7 @@ public partial class WHI : UII
           {
             var item = new WII(this, index, app.XC, hf, app);
             hq += app.QB;
-            ((ICollection<LII>) ((SII) this).HB).Add(item);
+            ((ICollection<LII>) ((SII) this).Items).Add(item);
             ++count;
             ++index;
           }
@@ -73,7 +70,7 @@ public partial class WHI : UII
       }
       // update item count
 
-      ((SII) this).HB = count;
+      ((SII) this).Weight = count;
     }
     #endregion
 
@@ -92,7 +89,7 @@ public partial class WHI : UII
         ho = source.ZB(mode, null, NLI.I);
         if (ho != null)
         {
-          ((IAsyncTaskEvents) ho).StepChanged += ((SII) this).HB;
+          ((IAsyncTaskEvents) ho).StepChanged += ((SII) this).OnTaskStep;
           ho.BE();
           ho = MLI.I;
         }
@@ -163,7 +160,7 @@ public partial class WHI : UII
 
       ((SII) this).HB = TII.BB;
       
-      foreach (WII item in (IEnumerable<LII>) ((SII) this).HB)
+      foreach (WII item in (IEnumerable<LII>) ((SII) this).Items)
       {
         if (hn.EB)
           return false;
@@ -175,7 +172,7 @@ public partial class WHI : UII
           ((LII) item).Z = MII.AB;
           item.ht = 1;
           item.hu = 0;
-          var _app = JNI.I(((LII) item).Z);
+          var _app = JNI.I(((LII) item).Tag);
           NTB uploadProgressCallback = new NTB(_app, false);
           ho = MLI.I;
           // The install repeats only while ey is set and each attempt fails; AAB runs between
@@ -197,7 +194,7 @@ public partial class WHI : UII
             if(copier != null)
               copier.ND(_app);
             
-            ((BGK) ho).EE += ((UII) this).HB;
+            ((BGK) ho).EE += ((UII) this).OnItemProgress;
             
             if(ho.BE())
             {
@@ -223,14 +220,14 @@ public partial class WHI : UII
 
         // Progress is advanced only for items that reach state FB.
         if (((LII) item).Z == MII.FB)
-          ((SII) this).HB(1, true);
+          ((SII) this).AddCompleted(1, true);
       }
       
       // Only a target whose flags have B set and C clear needs a final save before the done state;
       // any other target is marked done at once.
       if ((hm.IB.MS.BB & (HGK.B | HGK.C)) == HGK.B)
       {
-        var cbx = ((BHK) hm.IB.MS).AB(new SyncCompletedHandler(((SII) this).HB), NLI.I);
+        var cbx = ((BHK) hm.IB.MS).AB(new SyncCompletedHandler(((SII) this).OnSyncCompleted), NLI.I);
         ho = cbx;
         if(cbx!=null)
         {
@@ -259,6 +256,20 @@ public partial class WHI : UII
       };
       
       base.InvokeOnMainThread(action);
+    }
+
+    /// <summary>
+    /// Sets the installed item's state; a failed install gets the message of its error code.
+    /// </summary>
+    private new void IB(object sender, SyncCompletedEventArgs e)
+    {
+      if (e.Result == IHK.I)
+      {
+        ((LII) hs).Z = MII.FB;
+        return;
+      }
+      hs.Message = HB(e.ErrorCode, e.Error != null ? e.Error.Message : string.Empty);
+      ((LII) hs).Z = MII.DB;
     }
     
     /// <summary>
@@ -361,7 +372,7 @@ public class XHI : UII
   public XHI(Int32 I, CBI Z, CBI AB, GII BB)
     : base(I, Z, AB, BB)
   {
-    hp = KIK.DataDict;
+    hp = TransferContent.kTransferContent_Music;
   }
 
   #endregion
@@ -370,8 +381,8 @@ public class XHI : UII
 
   protected override void I()
   {
-    ((SII) this).HB = BJN.I(MKI.I(12945), MKI.I(12978));
-    ((SII) this).HB = hl.MB != null ? hl.MB.JN.Count : 0;
+    ((SII) this).Name = BJN.I(MKI.I(12945), MKI.I(12978));
+    ((SII) this).Weight = hl.MB != null ? hl.MB.JN.Count : 0;
 
     var index = hf + 1;
     foreach (IDI file in hl.MB.JN)
@@ -379,7 +390,7 @@ public class XHI : UII
       WII item = new WII(this, index, QKI.I(file.Title, '.', file.MB), hf, file);
       hq += file.QB;
 
-      ((ICollection<LII>) ((SII) this).HB).Add(item);
+      ((ICollection<LII>) ((SII) this).Items).Add(item);
       ++index;
     }
   }
@@ -413,7 +424,7 @@ public class XHI : UII
       ho = source.ZB(mode, null, NLI.I);
       if (ho != null)
       {
-        ((IAsyncTaskEvents) ho).StepChanged += ((SII) this).HB;
+        ((IAsyncTaskEvents) ho).StepChanged += ((SII) this).OnTaskStep;
         ho.BE();
         ho = MLI.I;
       }
@@ -496,7 +507,7 @@ public class XHI : UII
     int pending = 0;
     try
     {
-      foreach (WII item in (IEnumerable<LII>) ((SII) this).HB)
+      foreach (WII item in (IEnumerable<LII>) ((SII) this).Items)
       {
         if (hn.EB)
         {
@@ -505,10 +516,10 @@ public class XHI : UII
 
         hs = item;
 
-        ((LII) item).Z = inBatch;
+        ((LII) item).IsAsync = inBatch;
 
         ((LII) item).Z = MII.AB;
-        var source = RNI.I(((LII) item).Z);
+        var source = RNI.I(((LII) item).Tag);
         
         var copied = CopyFile(source, inBatch);
         if (copied !=null)
@@ -521,7 +532,7 @@ public class XHI : UII
         // each copy is written on its own.
         if (!inBatch && copied !=null)
         {
-          ((SII) this).HB(1, true);
+          ((SII) this).AddCompleted(1, true);
         }
 
         if (hn.EB)
@@ -557,7 +568,7 @@ public class XHI : UII
       // still open.
       if ((hm.MB.BB & (HGK.B | HGK.C)) == HGK.B)
       {
-        y = ((EHK)hm.MB).AB(new SyncCompletedHandler(((SII) this).HB), null, NLI.I);
+        y = ((EHK)hm.MB).AB(new SyncCompletedHandler(((SII) this).OnSyncCompleted), null, NLI.I);
         if (y != null)
         {
           ho = y;
@@ -738,8 +749,8 @@ public class XHI : UII
     string sourceName = source.KB;
     string targetName = sourceName;
     string extension = System.IO.Path.GetExtension(source.LB);  
-    bool targetKeepsNames = (hm.NB.IC & WCI.CI) == WCI.CI;
-    bool sourceKeepsNames = (hl.NB.IC & WCI.CI) == WCI.CI;
+    bool targetKeepsNames = (hm.NB.IC & EXH.SELECTION_1) == EXH.SELECTION_1;
+    bool sourceKeepsNames = (hl.NB.IC & EXH.SELECTION_1) == EXH.SELECTION_1;
     bool keepName = (sourceKeepsNames && targetKeepsNames);
     if(!keepName)
     {
@@ -763,7 +774,7 @@ public class XHI : UII
     {
         // A copy whose content transfer fails yields null, so its categories are not copied and it
         // is not counted as pending.
-        if (!HB(source, copied, sourceName, targetName, sourceStore, targetStore, convert, inBatch))
+        if (!CopyContent(source, copied, sourceName, targetName, sourceStore, targetStore, convert, inBatch))
         {
             return null;
         }

@@ -73,7 +73,8 @@ namespace MonoMac.AppKit
 			Environment.Exit (0);
 		}
 
-		void LoadMainMenu (string file)
+		/// <summary>Loads a main menu resource and creates its application delegate (what Main does before its loop).</summary>
+		public void LoadMainMenu (string file)
 		{
 			if (!File.Exists (file))
 				return;
@@ -93,6 +94,12 @@ namespace MonoMac.AppKit
 				var action = (string) child.Attribute ("action");
 				if (action != null)
 					item.Action = new Selector (action);
+				// target="application" or "delegate"; without one the item goes to the first responder.
+				var target = (string) child.Attribute ("target");
+				if (target == "application")
+					item.Target = SharedApplication;
+				else if (target == "delegate")
+					item.Target = SharedApplication.Delegate;
 				if (child.Name.LocalName == "menu")
 					item.Submenu = BuildMenu (child);
 				menu.AddItem (item);
@@ -121,7 +128,7 @@ namespace MonoMac.AppKit
 			modal.Push (theWindow);
 			stopModal = false;
 			theWindow.Show ("runs modal");
-			MainLoop.RunNested (null, () => stopModal);
+			MainLoop.RunNested (line => { Screen.Dispatch (line); return false; }, () => stopModal);
 			stopModal = false;
 			modal.Pop ();
 			return modalCode;
@@ -231,7 +238,7 @@ namespace MonoMac.AppKit
 
 		public void Close ()
 		{
-			WillClose?.Invoke (this, EventArgs.Empty);
+			WillClose?.Invoke (new NSNotification ("NSWindowWillCloseNotification", this), EventArgs.Empty);
 			IsVisible = false;
 			lock (all)
 				all.Remove (this);
@@ -246,6 +253,7 @@ namespace MonoMac.AppKit
 	public class NSAlert : NSObject
 	{
 		readonly List<string> buttons = new List<string> ();
+		readonly Dictionary<int, int> tags = new Dictionary<int, int> ();
 		NSWindow window;
 
 		public string MessageText { get; set; } = "";
@@ -256,6 +264,15 @@ namespace MonoMac.AppKit
 
 		public void AddButton (string title) => buttons.Add (title);
 
+		/// <summary>A button whose answer is the given tag (the native interface's alerts answer 1 or 0).</summary>
+		public void AddButton (string title, int tag)
+		{
+			tags [buttons.Count] = tag;
+			buttons.Add (title);
+		}
+
+		int Answer (int index) => tags.TryGetValue (index, out var tag) ? tag : 1000 + index;
+
 		public int RunModal ()
 		{
 			var names = buttons.Count > 0 ? buttons : new List<string> { "OK" };
@@ -264,13 +281,13 @@ namespace MonoMac.AppKit
 			while (true) {
 				var answer = MainLoop.ReadLine ();
 				if (answer == null)
-					return 1000;
+					return Answer (0);
 				answer = answer.Trim ();
 				if (int.TryParse (answer, out var n) && n >= 1 && n <= names.Count)
-					return 999 + n;
+					return Answer (n - 1);
 				var i = names.FindIndex (b => string.Equals (b, answer, StringComparison.OrdinalIgnoreCase));
 				if (i >= 0)
-					return 1000 + i;
+					return Answer (i);
 				Screen.Print ("alert: answer with a button's number (1-" + names.Count + ")");
 			}
 		}

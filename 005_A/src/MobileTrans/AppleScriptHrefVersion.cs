@@ -1,6 +1,8 @@
 using System;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
+using A;
+using MobileTrans.UI;
 using System.Collections.Generic; // List<>
 using System.Linq;
 using System.Threading;
@@ -11,23 +13,23 @@ namespace MobileTrans
 {
 	public partial class AppleScriptHrefVersion : NSObject
 	{
-		private ConnectedDevice device;
+		private CBI device;
 
-		private ContactsOption contactsOption;
+		private MusicInstaller contactsOption;
 
-		private MessagesOption messagesOption;
+		private PhotoInstaller messagesOption;
 
-		private CallLogsOption callLogsOption;
+		private BookmarkInstaller callLogsOption;
 
-		private CalendarOption calendarOption;
+		private VideoInstaller calendarOption;
 
-		private PhotosOption photosOption;
+		private ContactsInstaller photosOption;
 
-		private MusicOption musicOption;
+		private CalendarInstaller musicOption;
 
-		private VideosOption videosOption;
+		private VoicemailInstaller videosOption;
 
-		private AppsOption appsOption;
+		private MessageInstaller appsOption;
 
 		private bool loading;
 
@@ -35,7 +37,7 @@ namespace MobileTrans
 
 		private NSAlert alert;
 
-		public TransferViewController UI;
+		public Transface UI;
 
 		private delegate int DialogResultHandler ();
 
@@ -43,7 +45,7 @@ namespace MobileTrans
 		/// Holds the eight content options of one device and reports their changes through
 		/// ControlSelected.
 		/// </summary>
-		public AppleScriptHrefVersion (ConnectedDevice device, TransferViewController ui)
+		public AppleScriptHrefVersion (CBI device, Transface ui)
 		{
 			loading = false;
 			this.device = device;
@@ -61,9 +63,9 @@ namespace MobileTrans
 		{
 			Console.WriteLine ("Thread: {0}", Thread.CurrentThread.ManagedThreadId.ToString ());
 			using (new NSAutoreleasePool ()) {
-				ConnectedDevice current = device;
+				CBI current = device;
 				if (current != null) {
-					if (current.Connection.IsConnected) {
+					if (current.FC.CD) {
 						TaskFactory factory = new TaskFactory ();
 						factory.StartNew (() => {
 							Console.WriteLine ("Thread2: {0}", Thread.CurrentThread.ManagedThreadId.ToString ());
@@ -78,29 +80,29 @@ namespace MobileTrans
 		/// Loads the options one after another on the same thread; each load finishing raises its
 		/// own change event.
 		/// </summary>
-		private void modifyBugState (ConnectedDevice currentDevice, bool enabled)
+		private void modifyBugState (CBI currentDevice, bool enabled)
 		{
 			Console.WriteLine ("modifyBugState");
-			contactsOption.Load (currentDevice, enabled);
-			messagesOption.Load (currentDevice, enabled);
-			appsOption.Load (currentDevice, enabled);
-			callLogsOption.Load (currentDevice, enabled);
-			calendarOption.Load (currentDevice, enabled);
-			photosOption.Load (currentDevice, enabled);
-			musicOption.Load (currentDevice, enabled);
-			videosOption.Load (currentDevice, enabled);
+			contactsOption.StartWatchInstallStatus (currentDevice, enabled);
+			messagesOption.StartWatchInstallStatus (currentDevice, enabled);
+			appsOption.StartWatchInstallStatus (currentDevice, enabled);
+			callLogsOption.StartWatchInstallStatus (currentDevice, enabled);
+			calendarOption.StartWatchInstallStatus (currentDevice, enabled);
+			photosOption.StartWatchInstallStatus (currentDevice, enabled);
+			musicOption.StartWatchInstallStatus (currentDevice, enabled);
+			videosOption.StartWatchInstallStatus (currentDevice, enabled);
 			Console.WriteLine ("modifyBugState end");
 		}
 
 		public void ReloadMusic (bool enabled)
 		{
 			using (new NSAutoreleasePool ()) {
-				ConnectedDevice current = device;
+				CBI current = device;
 				if (current != null) {
-					if (current.Connection.IsConnected) {
+					if (current.FC.CD) {
 						TaskFactory factory = new TaskFactory ();
 						factory.StartNew (() => {
-							musicOption.Load (current, enabled);
+							musicOption.StartWatchInstallStatus (current, enabled);
 						});
 					}
 				}
@@ -111,14 +113,14 @@ namespace MobileTrans
 		/// A checked or unchecked label is shown only once the option has loaded with items;
 		/// otherwise a third label is used.
 		/// </summary>
-		private string FormatItemTitle (string name, ContentOption option)
+		private string FormatItemTitle (string name, DataInstaller option)
 		{
-			string format = StringTable.Get (7755);
+			string format = MKI.I (7755);
 			string label;
-			if (option.IsLoaded && option.Count > 0) {
-				label = !option.SaveChecked ? StringTable.Get (6654) : StringTable.Get (7768);
+			if (option.IsReady && option.Count > 0) {
+				label = !option.SaveChecked ? MKI.I (6654) : MKI.I (7768);
 			} else {
-				label = StringTable.Get (945);
+				label = MKI.I (945);
 			}
 			return string.Format (format, label, name);
 		}
@@ -138,28 +140,28 @@ namespace MobileTrans
 		/// <summary>
 		/// Control types not listed here are ignored.
 		/// </summary>
-		public void SelectControl (UIControlType index, bool val)
+		public void SelectControl (TransferContent index, bool val)
 		{
-			if (index == UIControlType.Contacts) {
+			if (index == TransferContent.kTransferContent_Contacts) {
 				contactsOption.SaveChecked = val;
-			} else if (index == UIControlType.Apps) {
+			} else if (index == TransferContent.kTransferContent_Application) {
 				appsOption.SaveChecked = val;
-			} else if (index == UIControlType.Messages) {
+			} else if (index == TransferContent.kTransferContent_SMS) {
 				messagesOption.SaveChecked = val;
-			} else if (index == UIControlType.CallLogs) {
+			} else if (index == TransferContent.kTransferContent_Calllog) {
 				callLogsOption.SaveChecked = val;
-			} else if (index == UIControlType.Calendar) {
+			} else if (index == TransferContent.kTransfercontent_Calendar) {
 				calendarOption.SaveChecked = val;
-			} else if (index == UIControlType.Photos) {
+			} else if (index == TransferContent.kTransferContent_Picture) {
 				photosOption.SaveChecked = val;
-			} else if (index == UIControlType.Music) {
+			} else if (index == TransferContent.kTransferContent_Music) {
 				musicOption.SaveChecked = val;
-			} else if (index == UIControlType.Videos) {
+			} else if (index == TransferContent.kTransferContent_Video) {
 				videosOption.SaveChecked = val;
 			}
 		}
 
-		public ConnectedDevice UIStateMessages {
+		public CBI UIStateMessages {
 			get {
 				return device;
 			}
@@ -171,8 +173,8 @@ namespace MobileTrans
 		public bool AllLoaded {
 			get {
 				bool loaded;
-				if (contactsOption.IsLoaded && (appsOption.IsLoaded && messagesOption.IsLoaded) && (callLogsOption.IsLoaded && calendarOption.IsLoaded) && photosOption.IsLoaded && musicOption.IsLoaded) {
-					loaded = videosOption.IsLoaded;
+				if (contactsOption.IsReady && (appsOption.IsReady && messagesOption.IsReady) && (callLogsOption.IsReady && calendarOption.IsReady) && photosOption.IsReady && musicOption.IsReady) {
+					loaded = videosOption.IsReady;
 				} else {
 					loaded = false;
 				}
@@ -180,49 +182,49 @@ namespace MobileTrans
 			}
 		}
 
-		public ContactsOption ContactsOption {
+		public MusicInstaller ContactsOption {
 			get {
 				return contactsOption;
 			}
 		}
 
-		public AppsOption AppsOption {
+		public MessageInstaller AppsOption {
 			get {
 				return appsOption;
 			}
 		}
 
-		public MessagesOption MessagesOption {
+		public PhotoInstaller MessagesOption {
 			get {
 				return messagesOption;
 			}
 		}
 
-		public CallLogsOption CallLogsOption {
+		public BookmarkInstaller CallLogsOption {
 			get {
 				return callLogsOption;
 			}
 		}
 
-		public CalendarOption CalendarOption {
+		public VideoInstaller CalendarOption {
 			get {
 				return calendarOption;
 			}
 		}
 
-		public PhotosOption PhotosOption {
+		public ContactsInstaller PhotosOption {
 			get {
 				return photosOption;
 			}
 		}
 
-		public MusicOption MusicOption {
+		public CalendarInstaller MusicOption {
 			get {
 				return musicOption;
 			}
 		}
 
-		public VideosOption VideosOption {
+		public VoicemailInstaller VideosOption {
 			get {
 				return videosOption;
 			}
@@ -235,7 +237,7 @@ namespace MobileTrans
 		public bool CurrentSaveDataBlock {
 			get {
 				bool selected;
-				if (contactsOption.IsLoaded && contactsOption.SaveChecked) {
+				if (contactsOption.IsReady && contactsOption.SaveChecked) {
 					selected = contactsOption.Count > 0;
 				} else {
 					selected = false;
@@ -255,7 +257,7 @@ namespace MobileTrans
 		private void debug_app_bug_listener (object sender, DeviceStateEventArgs e)
 		{
 			int result = 0;
-			string deviceName = e.Device.Info.DisplayName;
+			string deviceName = e.Device.SC.DisplayName;
 			int value = e.State;
 			bool enabled = e.Enabled;
 			alert = null;
@@ -263,18 +265,18 @@ namespace MobileTrans
 			// alert. A disabled state shows nothing.
 			if ((value & 65537) == 65537) {
 				if (enabled) {
-					alert = UI.CreateAlert (AlertKind.PermissionRequired, deviceName);
+					alert = UI.CommonAlertWithString (TransferAlertID.kTransferAlertID_CloseiTunesTip, deviceName);
 					result = alert.RunSheetModal (UI.ConnectWindow);
 				}
 			} else if ((value & 65538) == 65538) {
 				if (enabled) {
-					alert = UI.CreateAlert (AlertKind.SettingsRequired, deviceName);
+					alert = UI.CommonAlertWithString (TransferAlertID.kTransferAlertID_CloseiCloud, deviceName);
 					result = alert.RunSheetModal (UI.ConnectWindow);
 				}
 			}
 			// The application is opened only when the sheet returns 1.
 			if (result == 1) {
-				NSWorkspace.SharedWorkspace.LaunchApplication (StringTable.Get (2936));
+				NSWorkspace.SharedWorkspace.LaunchApplication (MKI.I (2936));
 			}
 			alert = null;
 		}
@@ -285,7 +287,7 @@ namespace MobileTrans
 		/// </summary>
 		private void OnVideosChanged (object sender, EventArgs e)
 		{
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.Videos, videosOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransferContent_Video, videosOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
@@ -295,7 +297,7 @@ namespace MobileTrans
 		private void OnContactsChanged (object sender, EventArgs e)
 		{
 			System.Console.WriteLine("port002");
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.Contacts, contactsOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransferContent_Contacts, contactsOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
@@ -304,7 +306,7 @@ namespace MobileTrans
 
 		private void OnAppsChanged (object sender, EventArgs e)
 		{
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.Apps, appsOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransferContent_Application, appsOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
@@ -313,7 +315,7 @@ namespace MobileTrans
 
 		private void OnMessagesChanged (object sender, EventArgs e)
 		{
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.Messages, messagesOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransferContent_SMS, messagesOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
@@ -322,7 +324,7 @@ namespace MobileTrans
 
 		private void OnCallLogsChanged (object sender, EventArgs e)
 		{
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.CallLogs, callLogsOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransferContent_Calllog, callLogsOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
@@ -331,7 +333,7 @@ namespace MobileTrans
 
 		private void OnCalendarChanged (object sender, EventArgs e)
 		{
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.Calendar, calendarOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransfercontent_Calendar, calendarOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
@@ -340,7 +342,7 @@ namespace MobileTrans
 
 		private void OnPhotosChanged (object sender, EventArgs e)
 		{
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.Photos, photosOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransferContent_Picture, photosOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
@@ -349,11 +351,26 @@ namespace MobileTrans
 
 		private void OnMusicChanged (object sender, EventArgs e)
 		{
-			EventArgs eventArgs = new DgarationEventArgs (this, device, UIControlType.Music, musicOption.Count);
+			EventArgs eventArgs = new DgarationEventArgs (this, device, TransferContent.kTransferContent_Music, musicOption.Count);
 			EventHandler eventHandler = ControlSelected;
 			if (eventHandler != null) {
 				eventHandler (this, eventArgs);
 			}
+		}
+
+		/// <summary>
+		/// One loader per kind, each reporting its count through the matching change handler.
+		/// </summary>
+		private void InitializeOptions ()
+		{
+			(contactsOption = new MusicInstaller (UI)).CountReady += OnContactsChanged;
+			(messagesOption = new PhotoInstaller (UI)).CountReady += OnMessagesChanged;
+			(callLogsOption = new BookmarkInstaller (UI)).CountReady += OnCallLogsChanged;
+			(calendarOption = new VideoInstaller (UI)).CountReady += OnCalendarChanged;
+			(photosOption = new ContactsInstaller (UI)).CountReady += OnPhotosChanged;
+			(musicOption = new CalendarInstaller (UI)).CountReady += OnMusicChanged;
+			(videosOption = new VoicemailInstaller (UI)).CountReady += OnVideosChanged;
+			(appsOption = new MessageInstaller (UI)).CountReady += OnAppsChanged;
 		}
 	}
 }

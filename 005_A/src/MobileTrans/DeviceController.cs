@@ -5,6 +5,8 @@ using System.Threading;
 using MonoMac.Foundation;
 using MonoMac.AppKit;
 using WMM.Device;
+using A;
+using MobileTrans.UI;
 
 namespace MobileTrans
 {
@@ -12,7 +14,7 @@ namespace MobileTrans
 	/// <summary>
 	/// A controller for a connected mobile device.
 	/// </summary>
-	public partial class DeviceController : NSObject, IDeviceController
+	public partial class DeviceController : NSObject, HGI
 	{
 		#region Fields
 
@@ -20,11 +22,11 @@ namespace MobileTrans
 
 		private string m_title;
 
-		private ConnectedDevice m_device;
+		private CBI m_device;
 
-		private DeviceTask m_connectTask;
+		private AGK m_connectTask;
 
-		private ConnectionStatus m_status;
+		private IGI m_status;
 
 		/// <summary>
 		/// The image name.
@@ -48,9 +50,9 @@ namespace MobileTrans
 		/// <summary>
 		/// Window controller.
 		/// </summary>
-		public WindowController m_windowController;
+		public Transface m_windowController;
 
-		public DeviceRole m_role;
+		public VFI m_role;
 
 		private NSWindow m_sheetWindow;
 
@@ -60,7 +62,7 @@ namespace MobileTrans
 
 		public bool IsAndroidAuthorizing;
 
-		private ConnectViewState m_viewState;
+		private MobileState m_viewState;
 
 		#endregion
 
@@ -71,10 +73,10 @@ namespace MobileTrans
 		/// </summary>
 		public DeviceController()
 		{
-			m_role = DeviceRole.Destination;
-			m_iosImages = string.Concat(NSBundle.MainBundle.ResourcePath, ResourceStrings.Get(5541));
-			m_andriodImages = string.Concat(NSBundle.MainBundle.ResourcePath, ResourceStrings.Get(5558));
-			m_sonyandriodImages = string.Concat(NSBundle.MainBundle.ResourcePath, ResourceStrings.Get(5583));
+			m_role = VFI.Z;
+			m_iosImages = string.Concat(NSBundle.MainBundle.ResourcePath, MKI.I(5541));
+			m_andriodImages = string.Concat(NSBundle.MainBundle.ResourcePath, MKI.I(5558));
+			m_sonyandriodImages = string.Concat(NSBundle.MainBundle.ResourcePath, MKI.I(5583));
 		}
 
 		#endregion
@@ -91,7 +93,7 @@ namespace MobileTrans
 
 		#region Properties
 
-		public DeviceRole Role
+		public VFI Role
 		{
 			get
 			{
@@ -121,7 +123,7 @@ namespace MobileTrans
 
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[Browsable(false)]
-		public ConnectionStatus Status
+		public IGI Status
 		{
 			get
 			{
@@ -135,7 +137,7 @@ namespace MobileTrans
 
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[Browsable(false)]
-		public ConnectedDevice Device
+		public CBI Device
 		{
 			get
 			{
@@ -150,28 +152,28 @@ namespace MobileTrans
 				{
 					if (m_device != null)
 					{
-						m_device.Connection.Connected -= OnConnectionReady;
-						m_device.Connection.Disconnected -= OnDisconnected;
-						m_device.Connection.Connecting -= OnConnecting;
-						m_device.Connection.StepChanged -= OnConnectionStepChanged;
-						m_device.Connection.ConnectionStopped -= OnConnectionStopped;
-						m_device.Connection.Properties.NameChanged -= OnDeviceNameChanged;
+						m_device.FC.HasInitialized -= OnConnectionReady;
+						m_device.FC.QD -= OnDisconnected;
+						m_device.FC.Connecting -= OnConnecting;
+						m_device.FC.StepChanged -= OnConnectionStepChanged;
+						m_device.FC.InitializeFail -= OnConnectionStopped;
+						m_device.FC.DE.NameChanged -= OnDeviceNameChanged;
 						// Status is reset and the panel cleared before the field is replaced. The
 						// view reset is queued on the main thread, so it can run after the new
 						// device has already been set up.
-						SetStatus(ConnectionStatus.Disconnected);
+						SetStatus(IGI.I);
 						BeginInvokeOnMainThread(ResetDeviceView);
 					}
 					m_device = value;
 					if (m_device != null)
 					{
 						UpdateDeviceImage();
-						m_device.Connection.Connected += OnConnectionReady;
-						m_device.Connection.Disconnected += OnDisconnected;
-						m_device.Connection.Connecting += OnConnecting;
-						m_device.Connection.StepChanged += OnConnectionStepChanged;
-						m_device.Connection.ConnectionStopped += OnConnectionStopped;
-						m_device.Connection.Properties.NameChanged += OnDeviceNameChanged;
+						m_device.FC.HasInitialized += OnConnectionReady;
+						m_device.FC.QD += OnDisconnected;
+						m_device.FC.Connecting += OnConnecting;
+						m_device.FC.StepChanged += OnConnectionStepChanged;
+						m_device.FC.InitializeFail += OnConnectionStopped;
+						m_device.FC.DE.NameChanged += OnDeviceNameChanged;
 					}
 					// UpdateForDevice runs inside OnDeviceChanged, so a non-null device starts
 					// connecting on the main thread before DeviceChanged listeners are called.
@@ -182,7 +184,7 @@ namespace MobileTrans
 
 		#endregion
 
-		private void OnApplicationConflict(object sender, ApplicationConflictEventArgs e)
+		private void OnApplicationConflict(object sender, DeviceStateEventArgs e)
 		{
 			InvokeOnMainThread(delegate
 			{
@@ -190,12 +192,12 @@ namespace MobileTrans
 			});
 		}
 
-		private void ShowApplicationConflict(object sender, ApplicationConflictEventArgs e)
+		private void ShowApplicationConflict(object sender, DeviceStateEventArgs e)
 		{
 			int response = 0;
-			string deviceName = e.Device.Info.DisplayName;
-			int flags = e.Flags;
-			bool showPrompt = e.ShowPrompt;
+			string deviceName = e.Device.SC.DisplayName;
+			int flags = e.State;
+			bool showPrompt = e.Enabled;
 			m_alertForDevice = null;
 			// Each test needs both bits of its mask to be set. The application check comes first,
 			// so when both masks match only the application alert is shown. Response 1 launches an
@@ -204,7 +206,7 @@ namespace MobileTrans
 			{
 				if (showPrompt)
 				{
-					m_alertForDevice = m_windowController.CreateAlert(AlertKind.ConflictingApplication, deviceName);
+					m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_CloseiTunesTip, deviceName);
 					response = m_alertForDevice.RunSheetModal(m_windowController.ConnectWindow);
 				}
 			}
@@ -212,13 +214,13 @@ namespace MobileTrans
 			{
 				if (showPrompt)
 				{
-					m_alertForDevice = m_windowController.CreateAlert(AlertKind.ConflictingService, deviceName);
+					m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_CloseiCloud, deviceName);
 					response = m_alertForDevice.RunSheetModal(m_windowController.ConnectWindow);
 				}
 			}
 			if (response == 1)
 			{
-				NSWorkspace.SharedWorkspace.LaunchApplication(ResourceStrings.Get(2936));
+				NSWorkspace.SharedWorkspace.LaunchApplication(MKI.I(2936));
 			}
 			m_alertForDevice = null;
 		}
@@ -228,31 +230,31 @@ namespace MobileTrans
 		/// later on the main thread by ApplyViewState, which reads m_viewState as it is when it
 		/// runs, so quick calls in a row show only the latest state.
 		/// </summary>
-		private void SetStatus(ConnectionStatus status)
+		private void SetStatus(IGI status)
 		{
 			m_status = status;
-			ConnectViewState viewState = ConnectViewState.Waiting;
+			MobileState viewState = MobileState.kMobileState_Welcome;
 			switch (status)
 			{
-				case ConnectionStatus.Disconnected:
-					Console.WriteLine(ResourceStrings.Get(2949));
-					viewState = ConnectViewState.Waiting;
+				case IGI.I:
+					Console.WriteLine(MKI.I(2949));
+					viewState = MobileState.kMobileState_Welcome;
 					break;
-				case ConnectionStatus.Connecting:
-					Console.WriteLine(ResourceStrings.Get(3020));
-					viewState = ConnectViewState.Connecting;
+				case IGI.Z:
+					Console.WriteLine(MKI.I(3020));
+					viewState = MobileState.kMobileState_Connecting;
 					break;
-				case ConnectionStatus.Connected:
-					Console.WriteLine(ResourceStrings.Get(3097));
-					viewState = ConnectViewState.Connected;
+				case IGI.AB:
+					Console.WriteLine(MKI.I(3097));
+					viewState = MobileState.kMobileState_ConnectSucceed;
 					break;
-				case ConnectionStatus.Failed:
-					Console.WriteLine(ResourceStrings.Get(3162));
-					viewState = ConnectViewState.Failed;
+				case IGI.BB:
+					Console.WriteLine(MKI.I(3162));
+					viewState = MobileState.kMobileState_ConnectFailed;
 					break;
-				case ConnectionStatus.ConnectedAlternate:
-					Console.WriteLine(ResourceStrings.Get(3229));
-					viewState = ConnectViewState.ConnectedAlternate;
+				case IGI.CB:
+					Console.WriteLine(MKI.I(3229));
+					viewState = MobileState.kMobileState_WinPhone;
 					break;
 			}
 			m_viewState = viewState;
@@ -264,7 +266,7 @@ namespace MobileTrans
 		{
 			if (m_windowController != null)
 			{
-				m_windowController.Refresh();
+				Refresh();
 			}
 		}
 
@@ -286,12 +288,29 @@ namespace MobileTrans
 			UpdateDeviceName();
 			if (m_device != null)
 			{
-				SetStatus(ConnectionStatus.Connecting);
+				SetStatus(IGI.Z);
 				BeginInvokeOnMainThread(Connect);
 			}
 			else
 			{
-				SetStatus(ConnectionStatus.Disconnected);
+				SetStatus(IGI.I);
+			}
+		}
+
+		/// <summary>
+		/// Shows the capacity of the device on its panel.
+		/// </summary>
+		private void RefreshDeviceInfo()
+		{
+			CBI device = m_device;
+			if (device != null && m_windowController != null)
+			{
+				long capacity = device.CC.UQ.I;
+				MobileIdentifier panel = m_role == VFI.Z ? MobileIdentifier.kMobileIdentifier_Target : MobileIdentifier.kMobileIdentifier_Source;
+				BeginInvokeOnMainThread(delegate
+				{
+					m_windowController.ChangeMobileTotalCapacity(panel, capacity);
+				});
 			}
 		}
 
@@ -300,21 +319,21 @@ namespace MobileTrans
 			string deviceName = string.Empty;
 			if (m_device != null)
 			{
-				DeviceInfo info = m_device.Info;
-				deviceName = string.Format(ResourceStrings.Get(3302), info.DisplayName);
-				Console.WriteLine(ResourceStrings.Get(3309), deviceName);
+				DeviceInfo info = m_device.SC;
+				deviceName = string.Format(MKI.I(3302), info.DisplayName);
+				Console.WriteLine(MKI.I(3309), deviceName);
 			}
 			if (m_windowController != null)
 			{
 				BeginInvokeOnMainThread(delegate
 				{
-					if (m_role == DeviceRole.Destination)
+					if (m_role == VFI.Z)
 					{
-						m_windowController.SetDeviceName(DevicePanel.Destination, deviceName);
+						m_windowController.ChangeMobileName(MobileIdentifier.kMobileIdentifier_Target, deviceName);
 					}
 					else
 					{
-						m_windowController.SetDeviceName(DevicePanel.Source, deviceName);
+						m_windowController.ChangeMobileName(MobileIdentifier.kMobileIdentifier_Source, deviceName);
 					}
 				});
 			}
@@ -328,11 +347,11 @@ namespace MobileTrans
 			}
 			// BlackBerry uses its own image set. Any platform that is neither Android nor
 			// BlackBerry falls back to the iOS images.
-			if (m_device.Info.Platform == DevicePlatform.Android)
+			if (m_device.SC.KU == TUD.Android)
 			{
 				m_lastImageName = m_andriodImages;
 			}
-			else if (m_device.Info.Platform == DevicePlatform.BlackBerry)
+			else if (m_device.SC.KU == TUD.BlackBerry)
 			{
 				m_lastImageName = m_sonyandriodImages;
 			}
@@ -354,18 +373,18 @@ namespace MobileTrans
 					try
 					{
 						NSImage image = new NSImage(imagePath);
-						if (m_role == DeviceRole.Destination)
+						if (m_role == VFI.Z)
 						{
-							m_windowController.SetDeviceImage(DevicePanel.Destination, image);
+							m_windowController.ChangeMobileIcon(MobileIdentifier.kMobileIdentifier_Target, image);
 						}
 						else
 						{
-							m_windowController.SetDeviceImage(DevicePanel.Source, image);
+							m_windowController.ChangeMobileIcon(MobileIdentifier.kMobileIdentifier_Source, image);
 						}
 					}
 					catch (Exception)
 					{
-						Console.WriteLine(ResourceStrings.Get(22206));
+						Console.WriteLine(MKI.I(22206));
 					}
 				});
 			}
@@ -376,13 +395,18 @@ namespace MobileTrans
 			ThreadPool.QueueUserWorkItem(LoadDeviceImageWorker, imagePath);
 		}
 
+		private void LoadDeviceImageWorker(object state)
+		{
+			LoadDeviceImage((string)state);
+		}
+
 		public void Disconnect()
 		{
 			if (m_device == null)
 			{
 				return;
 			}
-			m_device.Connection.Disconnect(null, null);
+			m_device.FC.Disconnect(null, null);
 		}
 
 		public void Connect()
@@ -391,25 +415,25 @@ namespace MobileTrans
 			{
 				return;
 			}
-			if (m_device.Connection.State == ConnectionState.Connected)
+			if (m_device.FC.State == ConnectionState.Connected)
 			{
-				if (m_device.Info.Platform == DevicePlatform.BlackBerry)
+				if (m_device.SC.KU == TUD.BlackBerry)
 				{
-					SetStatus(ConnectionStatus.ConnectedAlternate);
+					SetStatus(IGI.CB);
 				}
 				else
 				{
-					SetStatus(ConnectionStatus.Connected);
+					SetStatus(IGI.AB);
 				}
 				RaiseConnected(EventArgs.Empty);
 			}
-			else if (m_device.Connection.State == ConnectionState.Connecting)
+			else if (m_device.FC.State == ConnectionState.Connecting)
 			{
-				SetStatus(ConnectionStatus.Connecting);
+				SetStatus(IGI.Z);
 			}
 			else
 			{
-				SetStatus(ConnectionStatus.Connecting);
+				SetStatus(IGI.Z);
 				BeginConnecting();
 			}
 		}
@@ -420,14 +444,14 @@ namespace MobileTrans
 		/// </summary>
 		private void BeginConnecting()
 		{
-			Console.WriteLine(ResourceStrings.Get(3477), m_device.Info.DisplayName);
+			Console.WriteLine(MKI.I(3477), m_device.SC.DisplayName);
 			if (m_device != null)
 			{
-				DeviceTask task = m_device.Connection.BeginConnect(ConnectPurpose.Transfer, IntPtr.Zero, ConnectFlags.None, null, null);
+				AGK task = m_device.FC.BeginConnect(ConnectPurpose.Transfer, IntPtr.Zero, ConnectFlags.None, null, null);
 				m_connectTask = task;
 				if (task != null)
 				{
-					task.ProgressChanged += OnConnectProgress;
+					task.EE += OnConnectProgress;
 				}
 			}
 		}
@@ -436,18 +460,18 @@ namespace MobileTrans
 		{
 			BeginInvokeOnMainThread(delegate
 			{
-				Console.WriteLine(ResourceStrings.Get(22219), e.ProgressPercentage);
+				Console.WriteLine(MKI.I(22219), e.ProgressPercentage);
 				if (m_windowController != null)
 				{
-					if (m_role == DeviceRole.Destination)
+					if (m_role == VFI.Z)
 					{
 						// Progress arrives as a percentage and is scaled to 0..1. For example, 45
 						// becomes 0.45.
-						m_windowController.SetProgress(DevicePanel.Destination, e.ProgressPercentage / 100f);
+						m_windowController.ChangeMobileConnectProgress(MobileIdentifier.kMobileIdentifier_Target, e.ProgressPercentage / 100f);
 					}
 					else
 					{
-						m_windowController.SetProgress(DevicePanel.Source, e.ProgressPercentage / 100f);
+						m_windowController.ChangeMobileConnectProgress(MobileIdentifier.kMobileIdentifier_Source, e.ProgressPercentage / 100f);
 					}
 				}
 			});
@@ -461,13 +485,13 @@ namespace MobileTrans
 		{
 			using (new NSAutoreleasePool())
 			{
-				ConnectedDevice device = m_device;
-				if (device != null && device.Connection.State != ConnectionState.Connected)
+				CBI device = m_device;
+				if (device != null && device.FC.State != ConnectionState.Connected)
 				{
-					StatisticsEvent.Send(ResourceStrings.Get(3540));
-					Statistics.SetValue(ResourceStrings.Get(3581), string.Concat(device.Info.Manufacturer, ResourceStrings.Get(3616), device.Info.Model));
-					Statistics.SetFlag(ResourceStrings.Get(3619), ResourceStrings.Get(3650));
-					SetStatus(ConnectionStatus.Failed);
+					CJI.BB(MKI.I(3540), string.Empty);
+					CJI.Z(MKI.I(3581), string.Concat(device.SC.Manufacturer, MKI.I(3616), device.SC.Model));
+					CJI.AB(MKI.I(3619), MKI.I(3650));
+					SetStatus(IGI.BB);
 				}
 			}
 		}
@@ -478,16 +502,16 @@ namespace MobileTrans
 		/// </summary>
 		private void OnConnectionReady(object sender, EventArgs e)
 		{
-			Console.WriteLine(ResourceStrings.Get(3677));
-			if (m_device.Info.SyncState != SyncStatus.Completed)
+			Console.WriteLine(MKI.I(3677));
+			if (m_device.SC.SyncState != ZGK.Synced)
 			{
-				DeviceTask task = m_device.Info.BeginSync(null, null);
+				AGK task = m_device.SC.Z(null, null);
 				if (task != null)
 				{
-					task.Wait();
+					task.BE();
 				}
 			}
-			if (m_device != null && m_device.Connection.IsConnected)
+			if (m_device != null && m_device.FC.CD)
 			{
 				ReportVendorStatistics();
 				ReportDeviceStatistics();
@@ -509,26 +533,26 @@ namespace MobileTrans
 		{
 			UpdateDeviceName();
 			RefreshDeviceInfo();
-			Console.WriteLine(ResourceStrings.Get(3754), m_device.Info.DisplayName);
-			if (m_device.Info.Platform == DevicePlatform.BlackBerry)
+			Console.WriteLine(MKI.I(3754), m_device.SC.DisplayName);
+			if (m_device.SC.KU == TUD.BlackBerry)
 			{
-				SetStatus(ConnectionStatus.ConnectedAlternate);
+				SetStatus(IGI.CB);
 			}
 			else
 			{
-				SetStatus(ConnectionStatus.Connected);
+				SetStatus(IGI.AB);
 			}
 			RaiseConnected(e);
 		}
 
 		private void OnDisconnected(object sender, EventArgs e)
 		{
-			Console.WriteLine(ResourceStrings.Get(3827));
+			Console.WriteLine(MKI.I(3827));
 			// Only disconnects from the current device's connection count. Any disconnect is shown
 			// as Failed, not as Disconnected.
-			if (m_device != null && sender == m_device.Connection)
+			if (m_device != null && sender == m_device.FC)
 			{
-				SetStatus(ConnectionStatus.Failed);
+				SetStatus(IGI.BB);
 				EventHandler handler = Disconnected;
 				if (handler != null)
 				{
@@ -539,8 +563,8 @@ namespace MobileTrans
 
 		private void OnConnecting(object sender, EventArgs e)
 		{
-			Console.WriteLine(ResourceStrings.Get(3862));
-			SetStatus(ConnectionStatus.Connecting);
+			Console.WriteLine(MKI.I(3862));
+			SetStatus(IGI.Z);
 		}
 
 		private void OnConnectionStepChanged(object sender, ConnectionStepEventArgs e)
@@ -553,15 +577,15 @@ namespace MobileTrans
 
 		private void HandleConnectionStep(object sender, ConnectionStepEventArgs e)
 		{
-			Console.WriteLine(ResourceStrings.Get(3897));
-			ConnectedDevice device = m_device;
+			Console.WriteLine(MKI.I(3897));
+			CBI device = m_device;
 			// Prompts are only relevant while a connection is still pending. Once connected, late
 			// step events are ignored.
-			if (device == null || device.Connection.IsConnected)
+			if (device == null || device.FC.CD)
 			{
 				return;
 			}
-			SheetResult result = SheetResult.None;
+			EGI result = EGI.BB;
 			switch (e.Step)
 			{
 				// Each prompt case first records its PromptState, so a repeated event for the same
@@ -569,95 +593,95 @@ namespace MobileTrans
 				// back to None once the sheet returns, so the same prompt can be shown again
 				// later.
 				case ConnectionStep.WaitingForUsbDebugging:
-					if (device.Connection.PromptState != PromptKind.UsbDebugging)
+					if (device.FC.PromptState != PromptKind.UsbDebugging)
 					{
-						device.Connection.PromptState = PromptKind.UsbDebugging;
+						device.FC.PromptState = PromptKind.UsbDebugging;
 						CloseSheets();
 						result = RunSheet(m_windowController.USBDebugTipWindow, GetSheetParent());
 						// The local copy cannot become null, so these null tests always pass.
 						// StopConnecting runs only when the user cancels.
-						if (result == SheetResult.Cancel && device != null)
+						if (result == EGI.CB && device != null)
 						{
-							device.Connection.StopConnecting();
+							device.FC.StopConnecting();
 						}
 						if (device != null)
 						{
-							device.Connection.PromptState = PromptKind.None;
+							device.FC.PromptState = PromptKind.None;
 						}
 					}
 					break;
 				case ConnectionStep.PairingRejected:
-					if (device.Info.Platform == DevicePlatform.IOS)
+					if (device.SC.KU == TUD.IOS)
 					{
 						CloseSheets();
-						device.Connection.StopConnecting();
+						device.FC.StopConnecting();
 						if (device != null)
 						{
-							device.Connection.PromptState = PromptKind.None;
+							device.FC.PromptState = PromptKind.None;
 						}
 					}
 					break;
 				case ConnectionStep.WaitingForAuthorization:
-					if (device.Connection.PromptState != PromptKind.Authorization)
+					if (device.FC.PromptState != PromptKind.Authorization)
 					{
-						device.Connection.PromptState = PromptKind.Authorization;
+						device.FC.PromptState = PromptKind.Authorization;
 						CloseSheets();
-						if (device.Info.Platform == DevicePlatform.IOS)
+						if (device.SC.KU == TUD.IOS)
 						{
-							Console.WriteLine(ResourceStrings.Get(4061), device.Connection.Properties.ProductVersion.Major);
-							result = PromptTrust(device.Connection.Properties.ProductVersion.Major);
-							if (result == SheetResult.Cancel && device != null)
+							Console.WriteLine(MKI.I(4061), device.SC.IU.Major);
+							result = PromptTrust(device.SC.IU.Major);
+							if (result == EGI.CB && device != null)
 							{
-								device.Connection.StopConnecting();
+								device.FC.StopConnecting();
 							}
 						}
 						else
 						{
-							Console.WriteLine(ResourceStrings.Get(3948));
+							Console.WriteLine(MKI.I(3948));
 							result = ShowAndroidAuthorization();
 							// The Android authorization sheet stops the connection on Closed
 							// rather than on Cancel. ShowAndroidAuthorization replaces the result
 							// with Authorized when the device already reports that state.
-							if (result == SheetResult.Closed && device != null)
+							if (result == EGI.AB && device != null)
 							{
-								device.Connection.StopConnecting();
+								device.FC.StopConnecting();
 							}
 						}
 						if (device != null)
 						{
-							device.Connection.PromptState = PromptKind.None;
+							device.FC.PromptState = PromptKind.None;
 						}
 					}
 					break;
 				case ConnectionStep.WaitingForUnlock:
-					if (device.Connection.PromptState != PromptKind.Unlock)
+					if (device.FC.PromptState != PromptKind.Unlock)
 					{
-						device.Connection.PromptState = PromptKind.Unlock;
+						device.FC.PromptState = PromptKind.Unlock;
 						CloseSheets();
-						Console.WriteLine(ResourceStrings.Get(4182));
-						if (PromptUnlock() == SheetResult.Cancel && device != null)
+						Console.WriteLine(MKI.I(4182));
+						if (PromptUnlock() == EGI.CB && device != null)
 						{
-							device.Connection.StopConnecting();
+							device.FC.StopConnecting();
 						}
 						if (device != null)
 						{
-							device.Connection.PromptState = PromptKind.None;
+							device.FC.PromptState = PromptKind.None;
 						}
 					}
 					break;
 				case ConnectionStep.WaitingForReconnect:
-					if (device.Connection.PromptState != PromptKind.Reconnect)
+					if (device.FC.PromptState != PromptKind.Reconnect)
 					{
-						device.Connection.PromptState = PromptKind.Reconnect;
+						device.FC.PromptState = PromptKind.Reconnect;
 						CloseSheets();
-						Console.WriteLine(ResourceStrings.Get(4283));
+						Console.WriteLine(MKI.I(4283));
 						result = RunSheet(m_windowController.AndroidReconnectTipWindow, GetSheetParent());
 						// PromptState is reset before the cancel check here, which is the reverse
 						// of the order used in the other cases.
-						device.Connection.PromptState = PromptKind.None;
-						if (result == SheetResult.Cancel && device != null)
+						device.FC.PromptState = PromptKind.None;
+						if (result == EGI.CB && device != null)
 						{
-							device.Connection.StopConnecting();
+							device.FC.StopConnecting();
 						}
 					}
 					break;
@@ -665,51 +689,51 @@ namespace MobileTrans
 					CloseSheets();
 					break;
 				case ConnectionStep.ConnectorBlocked:
-					if (device.Connection.PromptState != PromptKind.ConnectorBlocked)
+					if (device.FC.PromptState != PromptKind.ConnectorBlocked)
 					{
-						device.Connection.PromptState = PromptKind.ConnectorBlocked;
+						device.FC.PromptState = PromptKind.ConnectorBlocked;
 						CloseSheets();
-						result = SheetResult.None;
+						result = EGI.BB;
 						NSWindow attachedSheet = m_windowController.ConnectWindow.AttachedSheet;
 						if (attachedSheet == null || attachedSheet == m_windowController.TransferWindow)
 						{
-							m_alertForDevice = m_windowController.CreateAlert(AlertKind.ConnectorBlocked, device.Info.DisplayName);
-							result = (SheetResult)m_alertForDevice.RunSheetModal(GetSheetParent());
-							if (result == SheetResult.Cancel && device != null)
+							m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_AllowUnmarketInstall, device.SC.DisplayName);
+							result = (EGI)m_alertForDevice.RunSheetModal(GetSheetParent());
+							if (result == EGI.CB && device != null)
 							{
-								device.Connection.StopConnecting();
+								device.FC.StopConnecting();
 							}
 						}
 						if (device != null)
 						{
-							device.Connection.PromptState = PromptKind.None;
+							device.FC.PromptState = PromptKind.None;
 						}
 					}
 					break;
 				case ConnectionStep.InstallingConnector:
 				case ConnectionStep.UpdatingConnector:
 					// The Source panel is chosen for any role other than Destination.
-					m_windowController.SetWaiting(m_role != DeviceRole.Destination ? DevicePanel.Source : DevicePanel.Destination, true);
+					m_windowController.ChangeMobileInstallDeamon(m_role != VFI.Z ? MobileIdentifier.kMobileIdentifier_Source : MobileIdentifier.kMobileIdentifier_Target, true);
 					break;
 				case ConnectionStep.ConnectorRejected:
-					if (device.Connection.PromptState != PromptKind.ConnectorRejected)
+					if (device.FC.PromptState != PromptKind.ConnectorRejected)
 					{
-						device.Connection.PromptState = PromptKind.ConnectorRejected;
+						device.FC.PromptState = PromptKind.ConnectorRejected;
 						CloseSheets();
-						result = SheetResult.None;
+						result = EGI.BB;
 						NSWindow attachedSheet = m_windowController.ConnectWindow.AttachedSheet;
 						if (attachedSheet == null || attachedSheet == m_windowController.TransferWindow)
 						{
-							m_alertForDevice = m_windowController.CreateAlert(AlertKind.ConnectorRejected, device.Info.DisplayName);
-							result = (SheetResult)m_alertForDevice.RunSheetModal(GetSheetParent());
-							if (result == SheetResult.Cancel && device != null)
+							m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_AllowReinstallApplication, device.SC.DisplayName);
+							result = (EGI)m_alertForDevice.RunSheetModal(GetSheetParent());
+							if (result == EGI.CB && device != null)
 							{
-								device.Connection.StopConnecting();
+								device.FC.StopConnecting();
 							}
 						}
 						if (device != null)
 						{
-							device.Connection.PromptState = PromptKind.None;
+							device.FC.PromptState = PromptKind.None;
 						}
 					}
 					break;
@@ -735,29 +759,29 @@ namespace MobileTrans
 		private void HandleConnectionStopped(object sender, EventArgs e)
 		{
 			m_connectTask = null;
-			Console.WriteLine(ResourceStrings.Get(4378));
-			ConnectedDevice device = m_device;
-			if (device != null && !DeviceHub.IsShuttingDown && device.Connection.State != ConnectionState.Connected)
+			Console.WriteLine(MKI.I(4378));
+			CBI device = m_device;
+			if (device != null && !XHE.IsShuttingDown && device.FC.State != ConnectionState.Connected)
 			{
-				if (device.Connection.State == ConnectionState.DriverMissing)
+				if (device.FC.State == ConnectionState.DriverMissing)
 				{
 					if (m_windowController.ConnectWindow.AttachedSheet == null)
 					{
 						NSWindow driverWindow;
-						if (device.Connection.Properties.ConnectionType == ConnectionType.Network)
+						if (device.FC.DE.ConnectionType == ConnectionType.Network)
 						{
 							// Argument 1 selects the network-connection driver window and 0 the
 							// wired one.
-							driverWindow = m_windowController.CreateDriverWindow(1);
+							driverWindow = m_windowController.displayiOSRecoveryModeView(1);
 						}
 						else
 						{
-							driverWindow = m_windowController.CreateDriverWindow(0);
+							driverWindow = m_windowController.displayiOSRecoveryModeView(0);
 						}
-						device.Connection.PromptState = PromptKind.Driver;
-						SheetResult result = RunSheet(driverWindow, m_windowController.ConnectWindow);
-						device.Connection.PromptState = PromptKind.None;
-						if (result == SheetResult.Closed)
+						device.FC.PromptState = PromptKind.Driver;
+						EGI result = RunSheet(driverWindow, m_windowController.ConnectWindow);
+						device.FC.PromptState = PromptKind.None;
+						if (result == EGI.AB)
 						{
 							ReportConnectFailure();
 						}
@@ -773,7 +797,7 @@ namespace MobileTrans
 
 		private void OnRetryRequested(object sender, CancelEventArgs e)
 		{
-			Console.WriteLine(ResourceStrings.Get(4413));
+			Console.WriteLine(MKI.I(4413));
 			if (!e.Cancel)
 			{
 				BeginInvokeOnMainThread(Connect);
@@ -790,7 +814,7 @@ namespace MobileTrans
 		/// </summary>
 		private void GrabLoadDataCompleted(object sender, SyncCompletedEventArgs e)
 		{
-			if (e.Result == ResultCode.Succesful)
+			if (e.Result == IHK.I)
 			{
 				BeginInvokeOnMainThread(delegate
 				{
@@ -803,7 +827,7 @@ namespace MobileTrans
 
 		private void GrabSyncCompleted(object sender, SyncCompletedEventArgs e)
 		{
-			if (e.Result == ResultCode.Succesful)
+			if (e.Result == IHK.I)
 			{
 				BeginInvokeOnMainThread(delegate
 				{
@@ -812,7 +836,7 @@ namespace MobileTrans
 					Connect();
 				});
 			}
-			else if (e.Result == ResultCode.Fail)
+			else if (e.Result == IHK.Z)
 			{
 				BeginInvokeOnMainThread(CloseSheets);
 				ReportConnectFailure();
@@ -821,7 +845,7 @@ namespace MobileTrans
 
 		private void OnDeviceNameChanged(object sender, EventArgs e)
 		{
-			Console.WriteLine(ResourceStrings.Get(4448));
+			Console.WriteLine(MKI.I(4448));
 			UpdateDeviceName();
 		}
 
@@ -837,7 +861,7 @@ namespace MobileTrans
 
 		private void RaiseConnected(EventArgs e)
 		{
-			Console.WriteLine(ResourceStrings.Get(4501));
+			Console.WriteLine(MKI.I(4501));
 			EventHandler handler = Connected;
 			if (handler != null)
 			{
@@ -853,12 +877,12 @@ namespace MobileTrans
 		{
 			if (m_device != null)
 			{
-				m_device.Connection.StopConnecting();
+				m_device.FC.StopConnecting();
 			}
-			DeviceTask task = m_connectTask;
+			AGK task = m_connectTask;
 			if (task != null)
 			{
-				task.Cancel();
+				task.AB();
 			}
 		}
 
@@ -867,58 +891,58 @@ namespace MobileTrans
 		/// transfer window is what is attached. Otherwise None is returned at once. m_sheetWindow
 		/// is set while the sheet runs so CloseSheets can end it.
 		/// </summary>
-		private SheetResult RunSheet(NSWindow window, NSWindow parentWindow)
+		private EGI RunSheet(NSWindow window, NSWindow parentWindow)
 		{
-			SheetResult result = SheetResult.None;
+			EGI result = EGI.BB;
 			NSWindow attachedSheet = m_windowController.ConnectWindow.AttachedSheet;
 			if (attachedSheet == null || attachedSheet == m_windowController.TransferWindow)
 			{
-				SheetRunner.GetInstance().DocWindow = parentWindow;
+				IJI.I().DocWindow = parentWindow;
 				m_sheetWindow = window;
-				result = (SheetResult)SheetRunner.GetInstance().RunModal(window);
+				result = (EGI)IJI.I().I(window);
 				m_sheetWindow = null;
 			}
 			return result;
 		}
 
-		private SheetResult ShowAndroidAuthorization()
+		private EGI ShowAndroidAuthorization()
 		{
-			SheetResult result = SheetResult.None;
+			EGI result = EGI.BB;
 			m_syncCompleted = false;
 			IsAndroidAuthorizing = true;
 			result = RunSheet(m_windowController.AndroidAuthorizeTipWindow, GetSheetParent());
 			IsAndroidAuthorizing = false;
-			if (m_device != null && m_device.Connection.State == ConnectionState.Authorized)
+			if (m_device != null && m_device.FC.State == ConnectionState.Authorized)
 			{
-				result = SheetResult.Authorized;
+				result = EGI.EB;
 			}
 			return result;
 		}
 
-		private SheetResult ShowTrustAlert(int majorVersion)
+		private EGI ShowTrustAlert(int majorVersion)
 		{
-			m_device.Connection.PromptState = PromptKind.Authorization;
+			m_device.FC.PromptState = PromptKind.Authorization;
 			// System major version 11 and later uses a different trust alert.
 			if (majorVersion >= 11)
 			{
-				m_alertForDevice = m_windowController.CreateAlert(AlertKind.TrustComputerNewSystem, m_device.Info.DisplayName);
+				m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_iOS11Authorization, m_device.SC.DisplayName);
 			}
 			else
 			{
-				m_alertForDevice = m_windowController.CreateAlert(AlertKind.TrustComputer, m_device.Info.DisplayName);
+				m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_iOS7Authorization, m_device.SC.DisplayName);
 			}
-			SheetResult result = (SheetResult)m_alertForDevice.RunSheetModal(GetSheetParent());
+			EGI result = (EGI)m_alertForDevice.RunSheetModal(GetSheetParent());
 			if (m_device != null)
 			{
-				m_device.Connection.PromptState = PromptKind.None;
+				m_device.FC.PromptState = PromptKind.None;
 			}
 			m_alertForDevice = null;
 			return result;
 		}
 
-		private SheetResult PromptTrust(int majorVersion)
+		private EGI PromptTrust(int majorVersion)
 		{
-			SheetResult result = SheetResult.None;
+			EGI result = EGI.BB;
 			NSWindow attachedSheet = m_windowController.ConnectWindow.AttachedSheet;
 			if (attachedSheet == null || attachedSheet == m_windowController.TransferWindow)
 			{
@@ -927,22 +951,22 @@ namespace MobileTrans
 			return result;
 		}
 
-		private SheetResult ShowUnlockAlert()
+		private EGI ShowUnlockAlert()
 		{
-			m_device.Connection.PromptState = PromptKind.Unlock;
-			m_alertForDevice = m_windowController.CreateAlert(AlertKind.UnlockDevice, m_device.Info.DisplayName);
-			SheetResult result = (SheetResult)m_alertForDevice.RunSheetModal(GetSheetParent());
+			m_device.FC.PromptState = PromptKind.Unlock;
+			m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_iOSUnkeepPasscode, m_device.SC.DisplayName);
+			EGI result = (EGI)m_alertForDevice.RunSheetModal(GetSheetParent());
 			if (m_device != null)
 			{
-				m_device.Connection.PromptState = PromptKind.None;
+				m_device.FC.PromptState = PromptKind.None;
 			}
 			m_alertForDevice = null;
 			return result;
 		}
 
-		private SheetResult PromptUnlock()
+		private EGI PromptUnlock()
 		{
-			SheetResult result = SheetResult.None;
+			EGI result = EGI.BB;
 			NSWindow attachedSheet = m_windowController.ConnectWindow.AttachedSheet;
 			if (attachedSheet == null || attachedSheet == m_windowController.TransferWindow)
 			{
@@ -992,16 +1016,16 @@ namespace MobileTrans
 		/// controllers do not take the same phone. If every attached device is excluded, Device is
 		/// left unchanged.
 		/// </summary>
-		public void SelectDevice(ConnectedDevice firstExcluded, ConnectedDevice secondExcluded)
+		public void SelectDevice(CBI firstExcluded, CBI secondExcluded)
 		{
 			if (m_lockedModelList == null)
 			{
 				m_lockedModelList = new List<string>();
 			}
-			ConnectedDevice[] devices = DeviceHub.Instance.GetDevices();
-			foreach (ConnectedDevice device in devices)
+			CBI[] devices = XHE.I.BB();
+			foreach (CBI device in devices)
 			{
-				string deviceId = device.Connection.Properties.UniqueId;
+				string deviceId = device.FC.DE.XX;
 				if (device != firstExcluded && device != secondExcluded)
 				{
 					// A device not yet in the list is picked first and recorded; once every
@@ -1019,7 +1043,7 @@ namespace MobileTrans
 			// whose device is no longer attached are dropped.
 			foreach (string deviceId in m_lockedModelList.ToArray())
 			{
-				ConnectedDevice device = FindDevice(deviceId, devices);
+				CBI device = FindDevice(deviceId, devices);
 				if (device != null)
 				{
 					if (device != firstExcluded && device != secondExcluded)
@@ -1037,11 +1061,11 @@ namespace MobileTrans
 			}
 		}
 
-		private static ConnectedDevice FindDevice(string deviceId, ConnectedDevice[] devices)
+		private static CBI FindDevice(string deviceId, CBI[] devices)
 		{
-			foreach (ConnectedDevice device in devices)
+			foreach (CBI device in devices)
 			{
-				string uniqueId = device.Connection.Properties.UniqueId;
+				string uniqueId = device.FC.DE.XX;
 				if (string.Equals(uniqueId, deviceId))
 				{
 					return device;
@@ -1054,18 +1078,18 @@ namespace MobileTrans
 		{
 			using (new NSAutoreleasePool())
 			{
-				DevicePlatform platform = m_device.Info.Platform;
-				if (platform == DevicePlatform.Android)
+				TUD platform = m_device.SC.KU;
+				if (platform == TUD.Android)
 				{
-					Statistics.AddValue(ResourceStrings.Get(4536), ResourceStrings.Get(4569));
+					CJI.BB(MKI.I(4536), MKI.I(4569));
 				}
-				else if (platform == DevicePlatform.IOS)
+				else if (platform == TUD.IOS)
 				{
-					Statistics.AddValue(ResourceStrings.Get(4536), ResourceStrings.Get(4612));
+					CJI.BB(MKI.I(4536), MKI.I(4612));
 				}
-				else if (platform == DevicePlatform.WindowsPhone)
+				else if (platform == TUD.WindowsPhone)
 				{
-					Statistics.AddValue(ResourceStrings.Get(4536), ResourceStrings.Get(4653));
+					CJI.BB(MKI.I(4536), MKI.I(4653));
 				}
 			}
 		}
@@ -1074,25 +1098,25 @@ namespace MobileTrans
 		{
 			using (new NSAutoreleasePool())
 			{
-				DevicePlatform platform = m_device.Info.Platform;
-				if (platform == DevicePlatform.IOS)
+				TUD platform = m_device.SC.KU;
+				if (platform == TUD.IOS)
 				{
-					IosDeviceInfo iosInfo = m_device.Info as IosDeviceInfo;
+					IosDeviceInfo iosInfo = m_device.SC as IosDeviceInfo;
 					if (iosInfo != null)
 					{
-						Statistics.AddValue(ResourceStrings.Get(4696), string.Concat(ResourceStrings.Get(4723), iosInfo.WebName));
-						Console.WriteLine(ResourceStrings.Get(4730));
+						CJI.BB(MKI.I(4696), string.Concat(MKI.I(4723), iosInfo.WebName));
+						Console.WriteLine(MKI.I(4730));
 					}
 				}
-				else if (platform == DevicePlatform.WindowsPhone)
+				else if (platform == TUD.WindowsPhone)
 				{
-					string manufacturer = m_device.Info.Manufacturer;
+					string manufacturer = m_device.SC.Manufacturer;
 					if (!string.IsNullOrEmpty(manufacturer))
 					{
-						if (manufacturer.IndexOf(ResourceStrings.Get(4787), StringComparison.CurrentCultureIgnoreCase) >= 0)
+						if (manufacturer.IndexOf(MKI.I(4787), StringComparison.CurrentCultureIgnoreCase) >= 0)
 						{
-							Statistics.AddValue(ResourceStrings.Get(4696), ResourceStrings.Get(4798));
-							Console.WriteLine(ResourceStrings.Get(4815));
+							CJI.BB(MKI.I(4696), MKI.I(4798));
+							Console.WriteLine(MKI.I(4815));
 						}
 					}
 				}
@@ -1103,58 +1127,58 @@ namespace MobileTrans
 		{
 			using (new NSAutoreleasePool())
 			{
-				DevicePlatform platform = m_device.Info.Platform;
+				TUD platform = m_device.SC.KU;
 				switch (platform)
 				{
-					case DevicePlatform.Android:
-						string androidKey = ResourceStrings.Get(4880);
-						DevicePlatform androidPlatform = m_device.Info.Platform;
-						Statistics.SetValue(androidKey, TextUtil.Normalize(string.Concat(androidPlatform.ToString(), ResourceStrings.Get(3616), m_device.Info.OSVersion)));
-						if (m_device.Info.HasRoot)
+					case TUD.Android:
+						string androidKey = MKI.I(4880);
+						TUD androidPlatform = m_device.SC.KU;
+						CJI.Z(androidKey, OJI.ql(string.Concat(androidPlatform.ToString(), MKI.I(3616), m_device.SC.OSVersion)));
+						if (m_device.SC.HasRoot)
 						{
-							Statistics.AddValue(ResourceStrings.Get(4925), ResourceStrings.Get(4946));
+							CJI.BB(MKI.I(4925), MKI.I(4946));
 						}
 						else
 						{
-							Statistics.AddValue(ResourceStrings.Get(4925), ResourceStrings.Get(4955));
+							CJI.BB(MKI.I(4925), MKI.I(4955));
 						}
 						break;
-					case DevicePlatform.IOS:
-						string iosKey = ResourceStrings.Get(4968);
-						DevicePlatform iosPlatform = m_device.Info.Platform;
-						Statistics.SetValue(iosKey, TextUtil.Normalize(string.Concat(iosPlatform.ToString(), ResourceStrings.Get(3616), m_device.Info.OSVersion)));
+					case TUD.IOS:
+						string iosKey = MKI.I(4968);
+						TUD iosPlatform = m_device.SC.KU;
+						CJI.Z(iosKey, OJI.ql(string.Concat(iosPlatform.ToString(), MKI.I(3616), m_device.SC.OSVersion)));
 						break;
-					case DevicePlatform.WindowsPhone:
-						Statistics.SetValue(ResourceStrings.Get(5005), TextUtil.Normalize(string.Concat(m_device.Info.Platform.ToString(), ResourceStrings.Get(3616), m_device.Info.OSVersion)));
+					case TUD.WindowsPhone:
+						CJI.Z(MKI.I(5005), OJI.ql(string.Concat(m_device.SC.KU.ToString(), MKI.I(3616), m_device.SC.OSVersion)));
 						break;
 				}
-				string model = TextUtil.Normalize(string.Concat(m_device.Info.Manufacturer, ResourceStrings.Get(3409), m_device.Info.Model));
-				Statistics.SetValue(ResourceStrings.Get(5050), model.ToUpper());
-				Statistics.SetValue(ResourceStrings.Get(5083), m_device.Info.Manufacturer.ToUpper());
-				if (!string.IsNullOrEmpty(m_device.Info.Carrier))
+				string model = OJI.ql(string.Concat(m_device.SC.Manufacturer, MKI.I(3409), m_device.SC.Model));
+				CJI.Z(MKI.I(5050), model.ToUpper());
+				CJI.Z(MKI.I(5083), m_device.SC.Manufacturer.ToUpper());
+				if (!string.IsNullOrEmpty(m_device.SC.Carrier))
 				{
-					Statistics.SetValue(ResourceStrings.Get(5106), m_device.Info.Carrier.ToUpper());
+					CJI.Z(MKI.I(5106), m_device.SC.Carrier.ToUpper());
 				}
-				Statistics.SetValue(ResourceStrings.Get(5133), string.Format(ResourceStrings.Get(5166), m_device.Info.ScreenSize.Width, m_device.Info.ScreenSize.Height));
+				CJI.Z(MKI.I(5133), string.Format(MKI.I(5166), m_device.SC.ScreenSize.Width, m_device.SC.ScreenSize.Height));
 				// The total is the sum of internal, system and external bytes. Internal space
 				// alone is also reported in GiB, using integer division before formatting, so 3.5
 				// GiB is reported as 3.
-				Statistics.SetValue(ResourceStrings.Get(5181), FormatSize(m_device.Storage.InternalSpace.TotalBytes + m_device.Storage.SystemSpace.TotalBytes + m_device.Storage.ExternalSpace.TotalBytes));
-				if (m_device.Storage.InternalSpace.TotalBytes > 0L)
+				CJI.Z(MKI.I(5181), FormatSize(m_device.CC.UQ.I + m_device.CC.SystemSpace.I + m_device.CC.VQ.I));
+				if (m_device.CC.UQ.I > 0L)
 				{
-					Statistics.AddValue(ResourceStrings.Get(5208), ResourceStrings.Get(5221));
+					CJI.BB(MKI.I(5208), MKI.I(5221));
 				}
-				if (m_device.Storage.ExternalSpace.TotalBytes > 0L)
+				if (m_device.CC.VQ.I > 0L)
 				{
-					Statistics.AddValue(ResourceStrings.Get(5208), ResourceStrings.Get(5236));
+					CJI.BB(MKI.I(5208), MKI.I(5236));
 				}
 				// Both the internal and the external flag can be added. The third value is added
 				// only when neither storage has any bytes.
-				if (m_device.Storage.ExternalSpace.TotalBytes <= 0L && m_device.Storage.InternalSpace.TotalBytes <= 0L)
+				if (m_device.CC.VQ.I <= 0L && m_device.CC.UQ.I <= 0L)
 				{
-					Statistics.AddValue(ResourceStrings.Get(5208), ResourceStrings.Get(5255));
+					CJI.BB(MKI.I(5208), MKI.I(5255));
 				}
-				Statistics.SetValue(ResourceStrings.Get(5264), TextUtil.FormatNumber(m_device.Storage.InternalSpace.TotalBytes / 1024L / 1024L / 1024L, 2L));
+				CJI.Z(MKI.I(5264), OJI.I(m_device.CC.UQ.I / 1024L / 1024L / 1024L, 2L));
 			}
 		}
 
@@ -1167,35 +1191,35 @@ namespace MobileTrans
 			string text = string.Empty;
 			if (size > 0L && size < 1024L)
 			{
-				text = string.Format(ResourceStrings.Get(5289), size);
+				text = string.Format(MKI.I(5289), size);
 			}
 			else if (size >= 1024L && size < 1048576L)
 			{
-				text = string.Format(ResourceStrings.Get(5298), size / 1024L);
+				text = string.Format(MKI.I(5298), size / 1024L);
 			}
 			else if (size >= 1048576L && size < 1073741824L)
 			{
-				text = string.Format(ResourceStrings.Get(5309), size / 1048576L);
+				text = string.Format(MKI.I(5309), size / 1048576L);
 			}
 			else if (size >= 1073741824L && size < 1099511627776L)
 			{
-				text = string.Format(ResourceStrings.Get(5320), size / 1073741824L);
+				text = string.Format(MKI.I(5320), size / 1073741824L);
 			}
 			return text;
 		}
 
 		private void ApplyViewState()
 		{
-			if (m_role == DeviceRole.Destination)
+			if (m_role == VFI.Z)
 			{
 				if (m_windowController != null)
 				{
-					m_windowController.SetConnectState(DevicePanel.Destination, m_viewState);
+					m_windowController.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Target, m_viewState);
 				}
 			}
 			else if (m_windowController != null)
 			{
-				m_windowController.SetConnectState(DevicePanel.Source, m_viewState);
+				m_windowController.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Source, m_viewState);
 			}
 		}
 
@@ -1204,29 +1228,29 @@ namespace MobileTrans
 			// The busy alert appears only for the Destination role. It is shown on the connect
 			// window when that window has no sheet, and on the transfer window otherwise.
 			// RunSheetModal blocks until HideDeviceBusy ends it.
-			if (m_role == DeviceRole.Destination && m_windowController != null)
+			if (m_role == VFI.Z && m_windowController != null)
 			{
-				Console.WriteLine(ResourceStrings.Get(5331));
-				m_windowController.SetInteractionState(InteractionState.Blocked);
-				if (m_device.Connection.State == ConnectionState.Occupied)
+				Console.WriteLine(MKI.I(5331));
+				m_windowController.ChangeStartCopyEnabled(false);
+				if (m_device.FC.State == ConnectionState.Occupied)
 				{
-					Console.WriteLine(ResourceStrings.Get(5382));
+					Console.WriteLine(MKI.I(5382));
 					if (m_windowController.ConnectWindow.AttachedSheet == null)
 					{
-						m_alertForDevice = m_windowController.CreateAlert(AlertKind.DeviceOccupied, m_device.Info.DisplayName);
+						m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_DeviceDisconnect, m_device.SC.DisplayName);
 						m_alertForDevice.RunSheetModal(m_windowController.ConnectWindow);
 						m_alertForDevice = null;
 					}
 					else
 					{
-						m_alertForDevice = m_windowController.CreateAlert(AlertKind.DeviceOccupied, m_device.Info.DisplayName);
+						m_alertForDevice = m_windowController.CommonAlertWithString(TransferAlertID.kTransferAlertID_DeviceDisconnect, m_device.SC.DisplayName);
 						m_alertForDevice.RunSheetModal(m_windowController.TransferWindow);
 						m_alertForDevice = null;
 					}
 				}
 				else
 				{
-					Console.WriteLine(ResourceStrings.Get(5421));
+					Console.WriteLine(MKI.I(5421));
 				}
 			}
 		}
@@ -1237,8 +1261,8 @@ namespace MobileTrans
 		/// </summary>
 		private void HideDeviceBusy()
 		{
-			Console.WriteLine(ResourceStrings.Get(5482));
-			m_windowController.SetInteractionState(InteractionState.Normal);
+			Console.WriteLine(MKI.I(5482));
+			m_windowController.ChangeStartCopyEnabled(true);
 			if (m_alertForDevice != null)
 			{
 				NSApplication.SharedApplication.EndSheet((NSWindow)m_alertForDevice.Window);
@@ -1250,13 +1274,13 @@ namespace MobileTrans
 		private void ResetDeviceView()
 		{
 			CloseSheets();
-			if (m_role == DeviceRole.Destination)
+			if (m_role == VFI.Z)
 			{
-				m_windowController.SetProgress(DevicePanel.Destination, 0f);
+				m_windowController.ChangeMobileConnectProgress(MobileIdentifier.kMobileIdentifier_Target, 0f);
 			}
 			else
 			{
-				m_windowController.SetProgress(DevicePanel.Source, 0f);
+				m_windowController.ChangeMobileConnectProgress(MobileIdentifier.kMobileIdentifier_Source, 0f);
 			}
 		}
 	}

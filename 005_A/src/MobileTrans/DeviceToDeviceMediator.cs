@@ -6,24 +6,26 @@ using System.Threading;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
 using WMM.Device;
+using A;
+using MobileTrans.UI;
 
 namespace MobileTrans
 {
 	/// <summary>
 	/// Runs the transfer tasks between a source and a target device.
 	/// </summary>
-	public class DeviceToDeviceMediator : NSObject, ITransferSession
+	public class DeviceToDeviceMediator : NSObject, GII
 	{
 		// Target device.
-		private TransferDevice _targetDevice;
+		private CBI _targetDevice;
 		// Source device.
-		private TransferDevice _sourceDevice;
+		private CBI _sourceDevice;
 		private bool _isClearData;
-		private TransferOptions _options;
+		private FGI _options;
 		private int _transferLimit;
 		private int _startTick;
-		private AsyncOperation _currentOperation;
-		private TransferState _state;
+		private AGK _currentOperation;
+		private HII _state;
 		private bool _isFinished;
 		private bool _isRunning;
 		private bool _taskSucceeded;
@@ -31,10 +33,10 @@ namespace MobileTrans
 		private long _availableSpace;
 		private bool _lowSpaceNotified;
 		private bool _deferDeviceActions = true;
-		private IList<TransferTask> _tasks;
+		private IList<SII> _tasks;
 		private int _progressTotal = 100;
 		private string _progressTag;
-		private ITransferView _view;
+		private Transface _view;
 		private int _totalSteps;
 		private int _completedSteps;
 		private int _exitCode;
@@ -42,30 +44,30 @@ namespace MobileTrans
 		private bool _showingBusy;
 		private bool _hasDeferredAction;
 
-		public TransferViewOptions ViewOptions;
+		public TransMode ViewOptions;
 
-		private static readonly Dictionary<string, TransferErrorCode> ErrorCodes = new Dictionary<string, TransferErrorCode>(17)
+		private static readonly Dictionary<string, KnowedTaskErrorCode> ErrorCodes = new Dictionary<string, KnowedTaskErrorCode>(17)
 		{
-			{ ResourceStrings.Get(16167), TransferErrorCode.Unknown },
-			{ ResourceStrings.Get(16214), TransferErrorCode.NotSupported },
-			{ ResourceStrings.Get(11363), TransferErrorCode.ReadFailed },
-			{ ResourceStrings.Get(11445), TransferErrorCode.WriteFailed },
-			{ ResourceStrings.Get(11541), TransferErrorCode.NoSpace },
-			{ ResourceStrings.Get(11627), TransferErrorCode.DeviceLocked },
-			{ ResourceStrings.Get(11731), TransferErrorCode.Disconnected },
-			{ ResourceStrings.Get(11855), TransferErrorCode.Timeout },
-			{ ResourceStrings.Get(11943), TransferErrorCode.AccessDenied },
-			{ ResourceStrings.Get(12021), TransferErrorCode.AccountRequired },
-			{ ResourceStrings.Get(12127), TransferErrorCode.FormatNotSupported },
-			{ ResourceStrings.Get(12255), TransferErrorCode.ServiceUnavailable },
-			{ ResourceStrings.Get(12379), TransferErrorCode.DataCorrupted },
-			{ ResourceStrings.Get(12493), TransferErrorCode.SyncFailed },
-			{ ResourceStrings.Get(12601), TransferErrorCode.InstallFailed },
-			{ ResourceStrings.Get(12707), TransferErrorCode.AppNotInstalled },
-			{ ResourceStrings.Get(12831), TransferErrorCode.AppVersionNotSupported }
+			{ MKI.I(16167), KnowedTaskErrorCode.kKnowedTaskErrorCode_FileError },
+			{ MKI.I(16214), KnowedTaskErrorCode.kKnowedTaskErrorCode_NoSpace },
+			{ MKI.I(11363), KnowedTaskErrorCode.kKnowedTaskErrorCode_MissComponent },
+			{ MKI.I(11445), KnowedTaskErrorCode.kKnowedTaskErrorCode_ContainerError },
+			{ MKI.I(11541), KnowedTaskErrorCode.kKnowedTaskErrorCode_OlderSDK },
+			{ MKI.I(11627), KnowedTaskErrorCode.kKnowedTaskErrorCode_SharedUserIncompatible },
+			{ MKI.I(11731), KnowedTaskErrorCode.kKnowedTaskErrorCode_Dexpot },
+			{ MKI.I(11855), KnowedTaskErrorCode.kKnowedTaskErrorCode_AlreadyExists },
+			{ MKI.I(11943), KnowedTaskErrorCode.kKnowedTaskErrorCode_ConflictingProvider },
+			{ MKI.I(12021), KnowedTaskErrorCode.kKnowedTaskErrorCode_InconsistentCertificates },
+			{ MKI.I(12127), KnowedTaskErrorCode.kKnowedTaskErrorCode_MainfestMalformed },
+			{ MKI.I(12255), KnowedTaskErrorCode.kKnowedTaskErrorCode_UnexpectedException },
+			{ MKI.I(12379), KnowedTaskErrorCode.kKnowedTaskErrorCode_NoCertificates },
+			{ MKI.I(12493), KnowedTaskErrorCode.kKnowedTaskErrorCode_UpdateIncompatible },
+			{ MKI.I(12601), KnowedTaskErrorCode.kKnowedTaskErrorCode_InstallFailed_InvalidAPK },
+			{ MKI.I(12707), KnowedTaskErrorCode.kKnowedTaskErrorCode_InstallFailed_MediaUnavilable },
+			{ MKI.I(12831), KnowedTaskErrorCode.kKnowedTaskErrorCode_NotSupportCopy }
 		};
 
-		public DeviceToDeviceMediator(TransferDevice target, TransferDevice source, TransferOptions options, int transferLimit, ITransferView view)
+		public DeviceToDeviceMediator(CBI target, CBI source, FGI options, int transferLimit, Transface view)
 		{
 			// The pool releases autoreleased native objects created while logging device
 			// properties. The constructor can run off the main loop's pool.
@@ -73,30 +75,30 @@ namespace MobileTrans
 			{
 				_targetDevice = target;
 				_sourceDevice = source;
-				_isClearData = options.ClearData;
+				_isClearData = options.GB;
 				_options = options;
-				_tasks = new List<TransferTask>();
+				_tasks = new List<SII>();
 				_transferLimit = transferLimit;
 				_view = view;
 				if (target != null && source != null)
 				{
 					// Device descriptions are recorded only when both devices exist. The same
 					// condition guards the event subscriptions that Cleanup removes.
-					Statistics.SetProperty(ResourceStrings.Get(16910), string.Concat(source.Info.Manufacturer.ToLower(), ResourceStrings.Get(3616), source.Info.Model.ToLower()));
-					Statistics.SetProperty(ResourceStrings.Get(16933), string.Concat(target.Info.Manufacturer.ToLower(), ResourceStrings.Get(3616), target.Info.Model.ToLower()));
-					Statistics.SetProperty(ResourceStrings.Get(16966), string.Concat(new string[]
+					CJI.Z(MKI.I(16910), string.Concat(source.SC.Manufacturer.ToLower(), MKI.I(3616), source.SC.Model.ToLower()));
+					CJI.Z(MKI.I(16933), string.Concat(target.SC.Manufacturer.ToLower(), MKI.I(3616), target.SC.Model.ToLower()));
+					CJI.Z(MKI.I(16966), string.Concat(new string[]
 					{
-						source.Info.Manufacturer.ToLower(),
-						ResourceStrings.Get(3616),
-						source.Info.Model.ToLower(),
-						ResourceStrings.Get(17003),
-						target.Info.Manufacturer,
-						ResourceStrings.Get(3616),
-						target.Info.Model.ToLower()
+						source.SC.Manufacturer.ToLower(),
+						MKI.I(3616),
+						source.SC.Model.ToLower(),
+						MKI.I(17003),
+						target.SC.Manufacturer,
+						MKI.I(3616),
+						target.SC.Model.ToLower()
 					}));
-					target.Device.ActionRequested += OnDeviceActionRequested;
-					target.Device.Disconnected += OnTargetDisconnected;
-					source.Device.Disconnected += OnSourceDisconnected;
+					target.FC.RD += OnDeviceActionRequested;
+					target.FC.QD += OnTargetDisconnected;
+					source.FC.QD += OnSourceDisconnected;
 				}
 				RecordLastUse();
 			}
@@ -104,15 +106,15 @@ namespace MobileTrans
 
 		private void RecordLastUse()
 		{
-			DateTime lastUseTime = AppSettings.Instance.Usage.LastUseTime;
+			DateTime lastUseTime = TransPreferences.Instance.ConnectionStats.LastPingedTime;
 			TimeSpan elapsed = DateTime.Now - lastUseTime;
 			// A negative day count means the stored last-use time lies in the future, for example
 			// after a clock change, and it is not recorded.
 			if (elapsed.Days >= 0)
 			{
-				Statistics.SetProperty(ResourceStrings.Get(13754), elapsed.Days.ToString());
+				CJI.Z(MKI.I(13754), elapsed.Days.ToString());
 			}
-			AppSettings.Instance.Usage.LastUseTime = DateTime.Now;
+			TransPreferences.Instance.ConnectionStats.LastPingedTime = DateTime.Now;
 		}
 
 		private void Cleanup()
@@ -121,25 +123,25 @@ namespace MobileTrans
 			{
 				if (_targetDevice != null)
 				{
-					_targetDevice.Device.ActionRequested -= OnDeviceActionRequested;
-					_targetDevice.Device.Disconnected -= OnTargetDisconnected;
+					_targetDevice.FC.RD -= OnDeviceActionRequested;
+					_targetDevice.FC.QD -= OnTargetDisconnected;
 				}
 				if (_sourceDevice != null)
 				{
-					_sourceDevice.Device.Disconnected -= OnSourceDisconnected;
+					_sourceDevice.FC.QD -= OnSourceDisconnected;
 				}
 				int tick = Environment.TickCount;
 				// Environment.TickCount is a signed millisecond count that wraps around.
 				// Subtracting the start value still gives the elapsed time across a single wrap.
 				// For example, 150000 ms gives 2 minutes.
 				int minutes = (tick - _startTick) / 1000 / 60;
-				Statistics.SetProperty(ResourceStrings.Get(13771), Statistics.GetRange((long)minutes, 10L));
+				CJI.Z(MKI.I(13771), OJI.I((long)minutes, 10L));
 			}
 			// A restart that was held back and never replayed still gets a reconnect attempt on
 			// the target when the session closes.
 			if (_hasDeferredAction)
 			{
-				DeviceService.BeginReconnect(_targetDevice.Device, null, null);
+				_targetDevice.FC.BeginConnect(ConnectPurpose.Transfer, IntPtr.Zero, ConnectFlags.None, null, null);
 			}
 		}
 
@@ -149,7 +151,7 @@ namespace MobileTrans
 			{
 				if (_sourceDevice != null)
 				{
-					Statistics.SetProperty(ResourceStrings.Get(13790), string.Concat(_sourceDevice.Info.Manufacturer, ResourceStrings.Get(3616), _sourceDevice.Info.Model));
+					CJI.Z(MKI.I(13790), string.Concat(_sourceDevice.SC.Manufacturer, MKI.I(3616), _sourceDevice.SC.Model));
 				}
 			}
 		}
@@ -160,16 +162,16 @@ namespace MobileTrans
 			{
 				if (_targetDevice != null)
 				{
-					Statistics.SetProperty(ResourceStrings.Get(13790), string.Concat(_targetDevice.Info.Manufacturer, ResourceStrings.Get(3616), _targetDevice.Info.Model));
+					CJI.Z(MKI.I(13790), string.Concat(_targetDevice.SC.Manufacturer, MKI.I(3616), _targetDevice.SC.Model));
 				}
 			}
 		}
 
-		private void OnDeviceActionRequested(object sender, DeviceActionEventArgs e)
+		private void OnDeviceActionRequested(object sender, EWD e)
 		{
 			// Only restarts are held back, and only until the tasks finish. The cancelled request
 			// is replayed after the run, or a reconnect is started in Cleanup.
-			if (_deferDeviceActions && e.Action == DeviceAction.Restart)
+			if (_deferDeviceActions && e.I == (FWD)2)
 			{
 				_hasDeferredAction = true;
 				e.Cancel = true;
@@ -183,35 +185,35 @@ namespace MobileTrans
 
 		public void Cancel()
 		{
-			TransferState state = _state;
+			HII state = _state;
 			// The state moves to Canceled only from None or Running. Completed, Failed and Aborted
 			// sessions keep their state.
-			if (state == TransferState.None || state == TransferState.Running)
+			if (state == HII.I || state == HII.Z)
 			{
-				_state = TransferState.Canceled;
+				_state = HII.CB;
 			}
 			Cleanup();
 		}
 
 		public void Stop()
 		{
-			TransferState state = _state;
-			if (state == TransferState.None || state == TransferState.Running)
+			HII state = _state;
+			if (state == HII.I || state == HII.Z)
 			{
-				_state = TransferState.Canceled;
+				_state = HII.CB;
 			}
-			Statistics.AddEvent(ResourceStrings.Get(13821), ResourceStrings.Get(13844));
+			CJI.BB(MKI.I(13821), MKI.I(13844));
 			// Stop blocks until the current device operation has cancelled, then cancels every
 			// task. It is called from the UI, so a long wait would hold the main thread.
-			AsyncOperation operation = _currentOperation;
+			AGK operation = _currentOperation;
 			if (operation != null)
 			{
-				operation.Cancel();
-				operation.Wait();
+				operation.AB();
+				operation.BE();
 			}
-			foreach (TransferTask task in _tasks)
+			foreach (SII task in _tasks)
 			{
-				task.Cancel();
+				task.FB();
 			}
 			_isStopped = true;
 			_exitCode = 0;
@@ -219,11 +221,11 @@ namespace MobileTrans
 
 		public int Start()
 		{
-			SystemHelper.AllowSleep(false);
+			FJI.I(false);
 			_startTick = Environment.TickCount;
 			BuildTasks();
 			SetupView();
-			if (_state == TransferState.None)
+			if (_state == HII.I)
 			{
 				// The worker is queued only when BuildTasks did not cancel, so an empty task list
 				// never reaches TransferWorker.
@@ -235,12 +237,12 @@ namespace MobileTrans
 			// returns only after the transfer window is closed.
 			NSApplication.SharedApplication.BeginSheet(_view.TransferWindow, _view.ConnectWindow, () => NSApplication.SharedApplication.StopModal());
 			NSApplication.SharedApplication.RunModalForWindow(_view.ConnectWindow);
-			Console.WriteLine(ResourceStrings.Get(13875));
+			Console.WriteLine(MKI.I(13875));
 			_view.TransferWindow.WillClose -= TransferWindowWillClose;
 			return _exitCode;
 		}
 
-		private void AddTask(TransferTask task)
+		private void AddTask(SII task)
 		{
 			_totalSteps += task.Weight;
 			// Each task takes a block of Weight + 1 ids, so the next task's id lies past the ids
@@ -260,69 +262,69 @@ namespace MobileTrans
 			_nextTaskId++;
 			try
 			{
-				TransferItem.StateChanged += OnItemStateChanged;
-				TransferOptions options = _options;
-				if (options.TransferContacts)
+				LII.StateChanged += OnItemStateChanged;
+				FGI options = _options;
+				if (options.I)
 				{
-					AddTask(new ContactTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this, _transferLimit, IsLimited()));
+					AddTask(new AII(_nextTaskId, _sourceDevice, _targetDevice, this, _transferLimit, IsLimited()));
 				}
 				// A limited transfer carries contacts only. The early return still passes through
 				// finally, so _progressTotal is set.
 				if (IsLimited())
 				{
-					Console.WriteLine(ResourceStrings.Get(13918));
+					Console.WriteLine(MKI.I(13918));
 					return;
 				}
-				TransferTask appTask = null;
-				if (options.TransferApps)
+				SII appTask = null;
+				if (options.AB)
 				{
-					appTask = new AppTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this);
+					appTask = new ZII(_nextTaskId, _sourceDevice, _targetDevice, this);
 					AddTask(appTask);
 				}
-				if (options.TransferMessages)
+				if (options.Z)
 				{
-					AddTask(new MessageTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+					AddTask(new YHI(_nextTaskId, _sourceDevice, _targetDevice, this));
 				}
-				if (options.TransferCallLogs)
+				if (options.BB)
 				{
-					AddTask(new CallLogTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+					AddTask(new ZHI(_nextTaskId, _sourceDevice, _targetDevice, this));
 				}
-				if (options.TransferCalendar)
+				if (options.CB)
 				{
-					AddTask(new CalendarTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+					AddTask(new WHI(_nextTaskId, _sourceDevice, _targetDevice, this));
 				}
-				if (options.TransferMusic && options.TransferVideos && _targetDevice.Info != null && _targetDevice.Info.Platform == DevicePlatform.Ios)
+				if (options.DB && options.FB && _targetDevice.SC != null && _targetDevice.SC.KU == TUD.Ios)
 				{
-					if (options.TransferPhotos)
+					if (options.EB)
 					{
-						AddTask(new PhotoTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+						AddTask(new XHI(_nextTaskId, _sourceDevice, _targetDevice, this));
 					}
-					if (options.TransferVideos)
+					if (options.FB)
 					{
-						AddTask(new VideoTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+						AddTask(new AJI(_nextTaskId, _sourceDevice, _targetDevice, this));
 					}
-					if (options.TransferMusic)
+					if (options.DB)
 					{
-						AddTask(new MusicTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+						AddTask(new XII(_nextTaskId, _sourceDevice, _targetDevice, this));
 					}
 				}
 				else
 				{
-					if (options.TransferMusic)
+					if (options.DB)
 					{
-						AddTask(new MusicTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+						AddTask(new XII(_nextTaskId, _sourceDevice, _targetDevice, this));
 					}
-					if (options.TransferPhotos)
+					if (options.EB)
 					{
-						AddTask(new PhotoTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+						AddTask(new XHI(_nextTaskId, _sourceDevice, _targetDevice, this));
 					}
-					if (options.TransferVideos)
+					if (options.FB)
 					{
-						AddTask(new VideoTransferTask(_nextTaskId, _sourceDevice, _targetDevice, this));
+						AddTask(new AJI(_nextTaskId, _sourceDevice, _targetDevice, this));
 					}
 				}
-				// Apps go last on an Android target.
-				if (appTask != null && _targetDevice.Info.Platform == DevicePlatform.Android)
+				// Messages go last on an Android target.
+				if (appTask != null && _targetDevice.SC.KU == TUD.Android)
 				{
 					_tasks.Remove(appTask);
 					_tasks.Add(appTask);
@@ -348,23 +350,23 @@ namespace MobileTrans
 
 		private void SetupView()
 		{
-			_view.Initialize(ViewOptions);
-			foreach (TransferTask task in _tasks)
+			_view.TransferWillStart(ViewOptions);
+			foreach (SII task in _tasks)
 			{
-				_view.AddCategory(task.Id, task.Name, task.Weight);
-				foreach (TransferItem item in task.Items)
+				_view.AddTransferGroup(task.hf, task.hp, task.Weight);
+				foreach (LII item in task.Items)
 				{
-					_view.AddItem(item.Id, item.Title, task.Id);
+					_view.AddTransferTask(item.Id, item.Title, task.hf);
 				}
-				_view.SetCategoryState(task.Id, CategoryState.Waiting);
+				_view.SetGroupState(task.hf, TransferGroupState.kTransferGroupState_Waiting);
 			}
-			_view.EndUpdate();
-			_view.SetState(ViewState.Normal);
+			_view.TransferDidStart();
+			_view.SetTranferState(TransferState.kTransferState_Normal);
 		}
 
 		private void RecordMediaStatistics()
 		{
-			string key = ResourceStrings.Get(13947);
+			string key = MKI.I(13947);
 			int normalCount = 0;
 			int smartCount = 0;
 			int folderCount = 0;
@@ -422,7 +424,7 @@ namespace MobileTrans
 					}
 				}
 			}
-			if (_sourceDevice.Info.Platform == DevicePlatform.Android)
+			if (_sourceDevice.SC.KU == TUD.Android)
 			{
 				int playlistCount = 0;
 				// On Android sources, the folder count is used as the playlist count when it is
@@ -435,57 +437,57 @@ namespace MobileTrans
 				{
 					playlistCount = smartCount;
 				}
-				Statistics.SetProperty(key, string.Format(ResourceStrings.Get(13962), playlistCount, normalCount));
+				CJI.Z(key, string.Format(MKI.I(13962), playlistCount, normalCount));
 			}
 			else
 			{
-				Statistics.SetProperty(key, string.Format(ResourceStrings.Get(13999), smartCount, normalCount));
+				CJI.Z(key, string.Format(MKI.I(13999), smartCount, normalCount));
 			}
-			Statistics.SetProperty(ResourceStrings.Get(14026), string.Format(ResourceStrings.Get(14053), audiobookCount, podcastCount, videoCount, tvShowCount, musicCount, otherCount));
+			CJI.Z(MKI.I(14026), string.Format(MKI.I(14053), audiobookCount, podcastCount, videoCount, tvShowCount, musicCount, otherCount));
 		}
 
-		private void RecordTaskResult(TransferTask task, bool succeeded)
+		private void RecordTaskResult(SII task, bool succeeded)
 		{
 			string category = string.Empty;
 			string result = string.Empty;
-			if (task is ContactTransferTask)
+			if (task is AII)
 			{
-				category = ResourceStrings.Get(14162);
-				result = succeeded ? ResourceStrings.Get(14201) : ResourceStrings.Get(14242);
+				category = MKI.I(14162);
+				result = succeeded ? MKI.I(14201) : MKI.I(14242);
 			}
-			if (task is MusicTransferTask)
+			if (task is XII)
 			{
-				category = ResourceStrings.Get(14281);
-				result = succeeded ? ResourceStrings.Get(14310) : ResourceStrings.Get(14341);
+				category = MKI.I(14281);
+				result = succeeded ? MKI.I(14310) : MKI.I(14341);
 			}
-			if (task is MessageTransferTask)
+			if (task is YHI)
 			{
-				category = ResourceStrings.Get(14370);
-				result = succeeded ? ResourceStrings.Get(14403) : ResourceStrings.Get(14438);
+				category = MKI.I(14370);
+				result = succeeded ? MKI.I(14403) : MKI.I(14438);
 			}
-			if (task is CallLogTransferTask)
+			if (task is ZHI)
 			{
-				category = ResourceStrings.Get(14471);
-				result = succeeded ? ResourceStrings.Get(14504) : ResourceStrings.Get(14539);
+				category = MKI.I(14471);
+				result = succeeded ? MKI.I(14504) : MKI.I(14539);
 			}
-			if (task is NoteTransferTask)
+			if (task is ZII)
 			{
-				category = ResourceStrings.Get(14572);
-				result = succeeded ? ResourceStrings.Get(14605) : ResourceStrings.Get(14640);
+				category = MKI.I(14572);
+				result = succeeded ? MKI.I(14605) : MKI.I(14640);
 			}
-			if (task is PhotoTransferTask)
+			if (task is XHI)
 			{
-				category = ResourceStrings.Get(14673);
-				result = succeeded ? ResourceStrings.Get(14710) : ResourceStrings.Get(14749);
+				category = MKI.I(14673);
+				result = succeeded ? MKI.I(14710) : MKI.I(14749);
 			}
-			if (task is VideoTransferTask)
+			if (task is AJI)
 			{
-				category = ResourceStrings.Get(14786);
-				result = succeeded ? ResourceStrings.Get(14817) : ResourceStrings.Get(14850);
+				category = MKI.I(14786);
+				result = succeeded ? MKI.I(14817) : MKI.I(14850);
 			}
 			if (!string.IsNullOrEmpty(category) && !string.IsNullOrEmpty(result))
 			{
-				Statistics.AddEvent(category, result);
+				CJI.BB(category, result);
 			}
 		}
 
@@ -494,13 +496,13 @@ namespace MobileTrans
 			using (new NSAutoreleasePool())
 			{
 				_isRunning = true;
-				if (_state == TransferState.None)
+				if (_state == HII.I)
 				{
-					_state = TransferState.Running;
+					_state = HII.Z;
 				}
 				if (PrepareTransfer() != 0)
 				{
-					_state = TransferState.Aborted;
+					_state = HII.I;
 					return;
 				}
 				RunTasks();
@@ -509,11 +511,11 @@ namespace MobileTrans
 
 		private void PrepareTarget()
 		{
-			ITransferPeer peer = _targetDevice.Info as ITransferPeer;
+			ITransferPeer peer = _targetDevice.SC as ITransferPeer;
 			if (peer != null)
 			{
-				peer.SetPeer(_sourceDevice.Info);
-				IPreparable preparable = _targetDevice.Info as IPreparable;
+				peer.SetPeer(_sourceDevice.SC);
+				IPreparable preparable = _targetDevice.SC as IPreparable;
 				if (preparable != null)
 				{
 					// The operation is awaited on the worker thread and kept in _currentOperation,
@@ -521,7 +523,7 @@ namespace MobileTrans
 					_currentOperation = preparable.BeginPrepare(null, null);
 					if (_currentOperation != null)
 					{
-						_currentOperation.Wait();
+						_currentOperation.BE();
 					}
 					_currentOperation = null;
 				}
@@ -530,20 +532,20 @@ namespace MobileTrans
 
 		private void MarkCanceled()
 		{
-			foreach (TransferTask task in _tasks)
+			foreach (SII task in _tasks)
 			{
 				if (!IsTransferCanceled && !IsFailed)
 				{
 					continue;
 				}
-				task.State = TaskState.Canceled;
-				Console.WriteLine(string.Format(ResourceStrings.Get(14881), IsTransferCanceled, IsFailed, _isStopped));
-				DebugLog.Write(string.Format(ResourceStrings.Get(14998), IsTransferCanceled, IsFailed));
-				foreach (TransferItem item in task.Items)
+				task.HB = TII.I;
+				Console.WriteLine(string.Format(MKI.I(14881), IsTransferCanceled, IsFailed, _isStopped));
+				BJI.I(string.Format(MKI.I(14998), IsTransferCanceled, IsFailed));
+				foreach (LII item in task.Items)
 				{
-					if (item.State != ItemState.Completed)
+					if (item.Z != MII.FB)
 					{
-						item.State = ItemState.Failed;
+						item.Z = MII.DB;
 					}
 				}
 			}
@@ -554,11 +556,11 @@ namespace MobileTrans
 			if (IsTransferCanceled)
 			{
 				MarkCanceled();
-				_state = TransferState.Canceled;
-				TransferItem.StateChanged -= OnItemStateChanged;
-				foreach (TransferTask task in _tasks)
+				_state = HII.CB;
+				LII.StateChanged -= OnItemStateChanged;
+				foreach (SII task in _tasks)
 				{
-					task.State = TaskState.Failed;
+					task.HB = TII.EB;
 				}
 				FinishOnMainThread(true);
 				return;
@@ -566,13 +568,13 @@ namespace MobileTrans
 			bool allSucceeded = true;
 			bool partlySucceeded = false;
 			string result;
-			string sourcePlatform = _sourceDevice.Info.Platform.ToString();
-			string targetPlatform = _targetDevice.Info.Platform.ToString();
-			Analytics.Instance.SendEvent(ResourceStrings.Get(15073), ResourceStrings.Get(15100), string.Concat(sourcePlatform, ResourceStrings.Get(15129), targetPlatform), null);
+			string sourcePlatform = _sourceDevice.SC.KU.ToString();
+			string targetPlatform = _targetDevice.SC.KU.ToString();
+			GKI.ka.I(MKI.I(15073), MKI.I(15100), string.Concat(sourcePlatform, MKI.I(15129), targetPlatform), null);
 			IosTransferDevice pausedTarget = null;
 			// Bit 0x1000000 in Capabilities marks a target whose sync services must be paused
 			// during the transfer. They are resumed in finally.
-			if ((_targetDevice.Capabilities & 16777216) == 16777216)
+			if (((int)_targetDevice.DB & 16777216) == 16777216)
 			{
 				pausedTarget = _targetDevice as IosTransferDevice;
 				if (pausedTarget != null)
@@ -583,7 +585,7 @@ namespace MobileTrans
 			try
 			{
 				PrepareTarget();
-				foreach (TransferTask task in _tasks)
+				foreach (SII task in _tasks)
 				{
 					result = string.Empty;
 					// Connections are checked before each task. A lost connection fails the
@@ -593,10 +595,10 @@ namespace MobileTrans
 						bool connected = EnsureConnected(_sourceDevice) && EnsureConnected(_targetDevice);
 						if (!connected && !IsTransferCanceled)
 						{
-							_state = TransferState.Failed;
+							_state = HII.BB;
 						}
 					}
-					SetCategoryState(task.Id, CategoryState.Running);
+					SetCategoryState(task.hf, TransferGroupState.kTransferGroupState_Transfering);
 					if (!IsTransferCanceled && !IsFailed)
 					{
 						// This is set to true before Execute. OnItemStateChanged clears it from
@@ -604,23 +606,23 @@ namespace MobileTrans
 						_taskSucceeded = true;
 						try
 						{
-							AppLog.Write(string.Format(ResourceStrings.Get(15138), task.Name), LogLevel.Info);
+							VPK.I(string.Format(MKI.I(15138), task.Name), UPK.Info);
 							Stopwatch watch = Stopwatch.StartNew();
-							_taskSucceeded = task.Execute();
+							_taskSucceeded = task.AB();
 							watch.Stop();
-							AppLog.Write(string.Format(ResourceStrings.Get(15175), task.Name, watch.Elapsed.ToString(ResourceStrings.Get(15266)), task.TransferredCount, SystemHelper.FormatSize(task.Size, 1024L)), LogLevel.Info);
+							VPK.I(string.Format(MKI.I(15175), task.Name, watch.Elapsed.ToString(MKI.I(15266)), task.IB, FJI.BB(task.hq, 1024L)), UPK.Info);
 							if (_taskSucceeded)
 							{
-								task.State = TaskState.Succeeded;
+								task.HB = TII.DB;
 							}
 							else
 							{
-								task.State = TaskState.Failed;
+								task.HB = TII.EB;
 							}
 							RecordTaskResult(task, _taskSucceeded);
-							if (task is MusicTransferTask)
+							if (task is XII)
 							{
-								if (_sourceDevice.Info.Platform == DevicePlatform.Ios || _sourceDevice.Info.Platform == DevicePlatform.Android)
+								if (_sourceDevice.SC.KU == TUD.Ios || _sourceDevice.SC.KU == TUD.Android)
 								{
 									RecordMediaStatistics();
 								}
@@ -628,12 +630,12 @@ namespace MobileTrans
 						}
 						catch (Exception ex)
 						{
-							task.State = TaskState.Succeeded;
-							Statistics.AddError(ResourceStrings.Get(15287), task.Name + ex.Message);
-							if (_sourceDevice != null && _targetDevice.Info != null && _sourceDevice.Info != null)
+							task.HB = TII.DB;
+							CJI.AB(MKI.I(15287), task.Name + ex.Message);
+							if (_sourceDevice != null && _targetDevice.SC != null && _sourceDevice.SC != null)
 							{
-								string systemInfo = string.Format(ResourceStrings.Get(15322), SystemInfo.GetOSName(), SystemInfo.GetOSVersion(), SystemInfo.GetLanguage());
-								Statistics.SetProperty(ResourceStrings.Get(15357), string.Format(ResourceStrings.Get(15378), _sourceDevice.Info.DisplayName, _targetDevice.Info.DisplayName, systemInfo));
+								string systemInfo = string.Format(MKI.I(15322), TransUtils.MacOSXVersionMajor(), TransUtils.MacOSXVersionMinor(), TransUtils.MacOSXVersionBugFix());
+								CJI.Z(MKI.I(15357), string.Format(MKI.I(15378), _sourceDevice.SC.DisplayName, _targetDevice.SC.DisplayName, systemInfo));
 							}
 						}
 					}
@@ -644,29 +646,29 @@ namespace MobileTrans
 					{
 						if (IsFailed)
 						{
-							task.State = TaskState.Failed;
+							task.HB = TII.EB;
 						}
-						else if (task.State != TaskState.Succeeded)
+						else if (task.HB != TII.DB)
 						{
-							task.State = TaskState.Failed;
+							task.HB = TII.EB;
 						}
 						else
 						{
-							task.State = TaskState.Canceled;
+							task.HB = TII.I;
 						}
-						Console.WriteLine(string.Format(ResourceStrings.Get(14881), IsTransferCanceled, IsFailed, _isStopped));
-						DebugLog.Write(string.Format(ResourceStrings.Get(14998), IsTransferCanceled, IsFailed));
+						Console.WriteLine(string.Format(MKI.I(14881), IsTransferCanceled, IsFailed, _isStopped));
+						BJI.I(string.Format(MKI.I(14998), IsTransferCanceled, IsFailed));
 						bool hasCompletedItem = false;
-						foreach (TransferItem item in task.Items)
+						foreach (LII item in task.Items)
 						{
-							if (item.State != ItemState.Completed)
+							if (item.Z != MII.FB)
 							{
-								if (item.State != ItemState.Failed)
+								if (item.Z != MII.DB)
 								{
-									item.State = ItemState.Failed;
+									item.Z = MII.DB;
 									if (string.IsNullOrEmpty(item.Message))
 									{
-										item.Message = ResourceStrings.Get(15405);
+										item.Message = MKI.I(15405);
 									}
 								}
 							}
@@ -681,85 +683,85 @@ namespace MobileTrans
 						allSucceeded = false;
 						if (IsTransferCanceled)
 						{
-							result = ResourceStrings.Get(15442);
+							result = MKI.I(15442);
 						}
 						else if (hasCompletedItem)
 						{
 							partlySucceeded = true;
-							result = ResourceStrings.Get(15455);
+							result = MKI.I(15455);
 						}
 						else
 						{
-							result = ResourceStrings.Get(15464);
+							result = MKI.I(15464);
 						}
 					}
 					else
 					{
-						task.State = TaskState.Succeeded;
-						result = ResourceStrings.Get(15477);
+						task.HB = TII.DB;
+						result = MKI.I(15477);
 					}
 					SendTaskEvent(task, result);
 					// When the user did not stop the run, items left in a pending state are marked
 					// failed so the view does not show them as still waiting.
 					if (!_isStopped)
 					{
-						foreach (TransferItem item in task.Items)
+						foreach (LII item in task.Items)
 						{
-							if (item.State != ItemState.Completed && item.State != ItemState.Failed)
+							if (item.Z != MII.FB && item.Z != MII.DB)
 							{
-								item.State = ItemState.Failed;
+								item.Z = MII.DB;
 							}
 						}
 					}
-					if (task.State != TaskState.Failed)
+					if (task.HB != TII.EB)
 					{
-						SetCategoryState(task.Id, CategoryState.Done);
+						SetCategoryState(task.hf, TransferGroupState.kTransferGroupState_Finished);
 					}
 				}
 				if (IsTransferCanceled)
 				{
-					result = ResourceStrings.Get(15442);
+					result = MKI.I(15442);
 				}
 				else if (allSucceeded)
 				{
-					result = ResourceStrings.Get(15477);
+					result = MKI.I(15477);
 				}
 				else if (partlySucceeded)
 				{
-					result = ResourceStrings.Get(15455);
+					result = MKI.I(15455);
 				}
 				else
 				{
-					result = ResourceStrings.Get(15464);
+					result = MKI.I(15464);
 				}
 				SendTaskEvent(null, result);
-				DebugLog.Write(ResourceStrings.Get(15492));
+				BJI.I(MKI.I(15492));
 				// Every task is given a chance to complete. One task's exception must not stop the
 				// others from finishing.
-				foreach (TransferTask task in _tasks)
+				foreach (SII task in _tasks)
 				{
 					try
 					{
-						task.Complete();
+						task.EB();
 					}
 					catch (Exception)
 					{
 					}
 				}
-				DebugLog.Write(ResourceStrings.Get(15531));
+				BJI.I(MKI.I(15531));
 			}
 			catch (Exception)
 			{
-				if (_state == TransferState.Running)
+				if (_state == HII.Z)
 				{
-					_state = TransferState.Failed;
+					_state = HII.BB;
 				}
 			}
 			finally
 			{
 				// A driver install that was suspended during the transfer is set back to normal on
 				// every exit path.
-				DriverStatus driver = _targetDevice.Device.DriverInfo as DriverStatus;
+				DriverStatus driver = _targetDevice.FC.DriverInfo as DriverStatus;
 				if (driver != null)
 				{
 					if (driver.InstallState == DeviceDriverInstallState.Suspended)
@@ -772,7 +774,7 @@ namespace MobileTrans
 					_currentOperation = SyncServices.Resume(pausedTarget, true, null, null);
 					if (_currentOperation != null)
 					{
-						_currentOperation.Wait();
+						_currentOperation.BE();
 						_currentOperation = null;
 					}
 				}
@@ -787,99 +789,99 @@ namespace MobileTrans
 				{
 					// The exclusive lock keeps other device work out while the target restarts and
 					// reconnects. EndExclusive in finally releases it even if the wait throws.
-					_targetDevice.Device.BeginExclusive(LockFlags.All);
+					_targetDevice.FC.BeginExclusive(LockFlags.All);
 					try
 					{
 						BeginInvokeOnMainThread(() =>
 						{
-							Console.WriteLine(ResourceStrings.Get(5331));
-							_view.SetState(ViewState.Busy);
+							Console.WriteLine(MKI.I(5331));
+							_view.SetTranferState(TransferState.kTransferState_iOSRebooting);
 						});
-						_currentOperation = _targetDevice.Device.PerformAction(DeviceAction.Restart, null, null);
+						_currentOperation = _targetDevice.FC.AC((FWD)2, null, null);
 						// A reconnect is awaited only when the restart operation reports success.
-						if (_currentOperation.Wait())
+						if (_currentOperation.BE())
 						{
-							AsyncOperation reconnectOperation = _targetDevice.Device.WaitForReconnect(ReconnectMode.Auto, ReconnectOption.None, null, null);
+							AGK reconnectOperation = _targetDevice.FC.WaitForReconnect(ReconnectMode.Auto, ReconnectOption.None, null, null);
 							_currentOperation = reconnectOperation;
 							if (reconnectOperation != null)
 							{
-								reconnectOperation.Wait();
+								reconnectOperation.BE();
 								_currentOperation = null;
 							}
 						}
 					}
 					finally
 					{
-						_targetDevice.Device.EndExclusive(false);
+						_targetDevice.FC.EndExclusive(false);
 						BeginInvokeOnMainThread(() =>
 						{
-							Console.WriteLine(ResourceStrings.Get(16865));
-							_view.SetState(ViewState.Normal);
+							Console.WriteLine(MKI.I(16865));
+							_view.SetTranferState(TransferState.kTransferState_Normal);
 						});
 					}
 				}
 			}
 			using (new NSAutoreleasePool())
 			{
-				Statistics.AddEvent(ResourceStrings.Get(15568), ResourceStrings.Get(15593));
-				Statistics.AddEvent(ResourceStrings.Get(13821), ResourceStrings.Get(15636));
+				CJI.BB(MKI.I(15568), MKI.I(15593));
+				CJI.BB(MKI.I(13821), MKI.I(15636));
 			}
 			// The Completed state is set only from Running. Canceled, Failed and Aborted states
 			// are kept as they are.
-			if (_state == TransferState.Running)
+			if (_state == HII.Z)
 			{
-				_state = TransferState.Completed;
+				_state = HII.AB;
 			}
 			_isFinished = true;
 			_isRunning = false;
 			// The static handler is removed here so that a later session does not receive item
 			// events for this one.
-			TransferItem.StateChanged -= OnItemStateChanged;
+			LII.StateChanged -= OnItemStateChanged;
 			FinishOnMainThread(true);
 		}
 
-		private void SendTaskEvent(TransferTask task, string result)
+		private void SendTaskEvent(SII task, string result)
 		{
 			string action = null;
 			if (task == null)
 			{
-				action = ResourceStrings.Get(15688);
+				action = MKI.I(15688);
 			}
-			else if (task is ContactTransferTask)
+			else if (task is AII)
 			{
-				action = ResourceStrings.Get(13544);
+				action = MKI.I(13544);
 			}
-			else if (task is MusicTransferTask)
+			else if (task is ZII)
 			{
-				action = ResourceStrings.Get(15721);
+				action = MKI.I(15721);
 			}
-			else if (task is MessageTransferTask)
+			else if (task is XII)
 			{
-				action = ResourceStrings.Get(15736);
+				action = MKI.I(15736);
 			}
-			else if (task is CallLogTransferTask)
+			else if (task is AJI)
 			{
-				action = ResourceStrings.Get(15749);
+				action = MKI.I(15749);
 			}
-			else if (task is CalendarTransferTask)
+			else if (task is WHI)
 			{
-				action = ResourceStrings.Get(15762);
+				action = MKI.I(15762);
 			}
-			else if (task is AppTransferTask)
+			else if (task is YHI)
 			{
-				action = ResourceStrings.Get(13178);
+				action = MKI.I(13178);
 			}
-			else if (task is PhotoTransferTask)
+			else if (task is XHI)
 			{
-				action = ResourceStrings.Get(15773);
+				action = MKI.I(15773);
 			}
-			else if (task is VideoTransferTask)
+			else if (task is ZHI)
 			{
-				action = ResourceStrings.Get(15790);
+				action = MKI.I(15790);
 			}
 			if (action != null)
 			{
-				Analytics.Instance.SendEvent(ResourceStrings.Get(15661), action, result, null);
+				GKI.ka.I(MKI.I(15661), action, result, null);
 			}
 		}
 
@@ -895,10 +897,10 @@ namespace MobileTrans
 				}
 				else
 				{
-					_view.SetState(ViewState.Stopped);
+					_view.SetTranferState(TransferState.kTransferState_DidCancel);
 				}
-				_view.SetOverallProgress(1f);
-				_view.SetState(ViewState.Finished);
+				_view.SetTransferProgress(1f);
+				_view.SetTranferState(TransferState.kTransferState_Succeed);
 			});
 		}
 
@@ -908,30 +910,30 @@ namespace MobileTrans
 			NSWindow window = (NSWindow)notification.Object;
 			if (window == _view.TransferWindow)
 			{
-				Console.WriteLine(ResourceStrings.Get(15797));
+				Console.WriteLine(MKI.I(15797));
 				NSApplication.SharedApplication.EndSheet(_view.TransferWindow);
 				Cleanup();
 			}
 		}
 
-		private bool EnsureConnected(TransferDevice device)
+		private bool EnsureConnected(CBI device)
 		{
 			if (device != null)
 			{
 				if (!IsTransferCanceled)
 				{
-					if (!device.Device.IsConnected)
+					if (!device.FC.CD)
 					{
-						AsyncOperation operation = DeviceService.BeginReconnect(device.Device, null, null);
+						AGK operation = device.FC.BeginConnect(ConnectPurpose.Transfer, IntPtr.Zero, ConnectFlags.None, null, null);
 						if (operation != null)
 						{
 							_currentOperation = operation;
-							operation.Wait();
+							operation.BE();
 							_currentOperation = null;
 						}
 					}
 				}
-				return device.Device.IsConnected;
+				return device.FC.CD;
 			}
 			return false;
 		}
@@ -940,26 +942,26 @@ namespace MobileTrans
 		{
 			// A failed sync is retried once. If it is still not complete, free space is treated as
 			// unlimited rather than blocking the transfer.
-			if (_targetDevice.Storage.SyncState != SyncState.Completed)
+			if (_targetDevice.CC.SyncState != ZGK.Synced)
 			{
-				_currentOperation = _targetDevice.Storage.BeginSync(null, null);
-				_currentOperation.Wait();
+				_currentOperation = _targetDevice.CC.Z(null, null);
+				_currentOperation.BE();
 				_currentOperation = null;
-				if (_targetDevice.Storage.SyncState == SyncState.Failed)
+				if (_targetDevice.CC.SyncState == ZGK.None)
 				{
-					DebugLog.Write(ResourceStrings.Get(15850));
-					_currentOperation = _targetDevice.Storage.BeginSync(null, null);
-					_currentOperation.Wait();
+					BJI.I(MKI.I(15850));
+					_currentOperation = _targetDevice.CC.Z(null, null);
+					_currentOperation.BE();
 					_currentOperation = null;
 				}
 			}
-			if (_targetDevice.Storage.SyncState == SyncState.Completed)
+			if (_targetDevice.CC.SyncState == ZGK.Synced)
 			{
-				_availableSpace = _targetDevice.Storage.FreeSpace.Bytes;
+				_availableSpace = _targetDevice.CC.FreeSpace;
 			}
 			else
 			{
-				DebugLog.Write(ResourceStrings.Get(15971));
+				BJI.I(MKI.I(15971));
 				_availableSpace = long.MaxValue;
 			}
 		}
@@ -1001,42 +1003,42 @@ namespace MobileTrans
 			// runs the lambda, so it shows the latest total. _totalSteps is 0 only when there are
 			// no tasks, and then no worker runs.
 			_completedSteps += steps;
-			BeginInvokeOnMainThread(() => _view.SetOverallProgress((float)_completedSteps / (float)_totalSteps));
+			BeginInvokeOnMainThread(() => _view.SetTransferProgress((float)_completedSteps / (float)_totalSteps));
 		}
 
-		private void OnItemStateChanged(object sender, ItemStateChangedEventArgs e)
+		private void OnItemStateChanged(object sender, KII e)
 		{
 			BeginInvokeOnMainThread(() =>
 			{
 				switch (e.State)
 				{
-					case ItemState.None:
-					case ItemState.Waiting:
-						_view.SetItemStatus(e.ItemId, ItemStatus.Waiting);
+					case MII.I:
+					case MII.Z:
+						_view.SetTaskState(e.ItemId, TransferTaskState.kTransferTaskState_Waiting);
 						break;
-					case ItemState.Preparing:
-						_view.SetItemStatus(e.ItemId, ItemStatus.Running);
+					case MII.AB:
+						_view.SetTaskState(e.ItemId, TransferTaskState.kTransferTaskState_Transfering);
 						break;
-					case ItemState.Transferring:
-					case ItemState.Processing:
-						_view.SetItemStatus(e.ItemId, ItemStatus.Running);
+					case MII.BB:
+					case MII.CB:
+						_view.SetTaskState(e.ItemId, TransferTaskState.kTransferTaskState_Transfering);
 						break;
-					case ItemState.Completed:
-						_view.SetItemStatus(e.ItemId, ItemStatus.Done);
-						TransferItem completedItem = sender as TransferItem;
+					case MII.FB:
+						_view.SetTaskState(e.ItemId, TransferTaskState.kTransferTaskState_TransferSucceed);
+						LII completedItem = sender as LII;
 						// ProgressFinished makes sure each completed item's message is shown once,
 						// even if Completed is raised more than once.
 						if (!completedItem.ProgressFinished)
 						{
 							completedItem.ProgressFinished = true;
-							_view.ShowMessage(completedItem.Message);
+							_view.AddGroupFinishItemCount(completedItem.Category);
 						}
 						break;
-					case ItemState.Failed:
-					case ItemState.Error:
+					case MII.DB:
+					case MII.EB:
 						_taskSucceeded = false;
-						_view.SetItemStatus(e.ItemId, ItemStatus.Failed);
-						TransferItem failedItem = sender as TransferItem;
+						_view.SetTaskState(e.ItemId, TransferTaskState.kTransferTaskState_TransferFailed);
+						LII failedItem = sender as LII;
 						if (failedItem.Message != null)
 						{
 							if (failedItem.Message != string.Empty)
@@ -1051,50 +1053,50 @@ namespace MobileTrans
 
 		private void ShowItemError(int itemId, string errorKey)
 		{
-			DebugLog.Write(string.Format(ResourceStrings.Get(16082), itemId, errorKey));
-			Console.WriteLine(ResourceStrings.Get(16082), itemId, errorKey);
-			TransferErrorCode code;
+			BJI.I(string.Format(MKI.I(16082), itemId, errorKey));
+			Console.WriteLine(MKI.I(16082), itemId, errorKey);
+			KnowedTaskErrorCode code;
 			// Messages that match a known error key are shown as a coded error. Any other text is
 			// shown as it is.
 			if (errorKey != null && ErrorCodes.TryGetValue(errorKey, out code))
 			{
-				_view.SetItemError(itemId, code);
+				_view.SetTaskFailErrorCode(itemId, code);
 				return;
 			}
-			_view.SetItemErrorText(itemId, errorKey);
+			_view.SetTaskFailErrorDescription(itemId, errorKey);
 		}
 
 		private void OnTaskProgressChanged(object sender, ProgressChangedEventArgs e)
 		{
 			BeginInvokeOnMainThread(() =>
 			{
-				TransferTask task = (TransferTask)sender;
+				SII task = (SII)sender;
 				// Indeterminate, overall and bulk tasks report per category. Every other kind
 				// reports per item through UserState.
-				if (task.Kind == TaskKind.Indeterminate || task.Kind == TaskKind.Overall || task.Kind == TaskKind.Bulk)
+				if (task.hp == TransferContent.kTransferContent_Calllog || task.hp == TransferContent.kTransferContent_SMS || task.hp == TransferContent.kTransfercontent_Calendar)
 				{
-					if (task.Kind == TaskKind.Indeterminate)
+					if (task.hp == TransferContent.kTransferContent_Calllog)
 					{
-						_view.RefreshCategory(task.Id);
+						_view.AddGroupFinishItemCount(task.hf);
 					}
 					else
 					{
 						// Only Android and Windows Phone targets get a numeric category
 						// percentage. Other targets only have the category refreshed.
-						if (_targetDevice.Info.Platform == DevicePlatform.Android || _targetDevice.Info.Platform == DevicePlatform.WindowsPhone)
+						if (_targetDevice.SC.KU == TUD.Android || _targetDevice.SC.KU == TUD.WindowsPhone)
 						{
-							_view.SetCategoryProgress(task.Id, e.ProgressPercentage);
+							_view.SetGroupFinishItemCount(task.hf, e.ProgressPercentage);
 						}
 						else
 						{
-							_view.RefreshCategory(task.Id);
+							_view.AddGroupFinishItemCount(task.hf);
 						}
 						// When the tag matches this marker, the view switches to a busy state. The
 						// next per-item progress event switches it back to normal.
-						if (ProgressTag == ResourceStrings.Get(18616))
+						if (ProgressTag == MKI.I(18616))
 						{
-							Console.WriteLine(ResourceStrings.Get(5331));
-							_view.SetState(ViewState.Busy);
+							Console.WriteLine(MKI.I(5331));
+							_view.SetTranferState(TransferState.kTransferState_iOSRebooting);
 							_showingBusy = true;
 						}
 					}
@@ -1103,25 +1105,25 @@ namespace MobileTrans
 				{
 					if (_showingBusy)
 					{
-						_view.SetState(ViewState.Normal);
+						_view.SetTranferState(TransferState.kTransferState_Normal);
 						_showingBusy = false;
 					}
-					TransferItem item = e.UserState as TransferItem;
+					LII item = e.UserState as LII;
 					if (item != null)
 					{
 						// ProgressPercentage runs from 0 to 100, and the view expects a value from
 						// 0 to 1. For example, 45 becomes 0.45.
-						_view.SetItemProgress(item.Id, e.ProgressPercentage / 100f);
+						_view.SetTaskProgress(item.Id, e.ProgressPercentage / 100f);
 					}
 				}
 			});
 		}
 
-		private void SetCategoryState(int categoryId, CategoryState state)
+		private void SetCategoryState(int categoryId, TransferGroupState state)
 		{
 			// This call is synchronous, so the category state is on screen before the worker
 			// starts the task.
-			InvokeOnMainThread(() => _view.SetCategoryState(categoryId, state));
+			InvokeOnMainThread(() => _view.SetGroupState(categoryId, state));
 		}
 
 		private int PrepareTransfer()
@@ -1133,10 +1135,10 @@ namespace MobileTrans
 			{
 				return result;
 			}
-			_view.SetInteractive(false);
+			_view.DisplayChildItem(false);
 			PrepareTasks();
 			SyncSourceStorage();
-			_view.SetInteractive(true);
+			_view.DisplayChildItem(true);
 			// The free-space check shows modal alerts, so it has to run on the main thread.
 			// InvokeOnMainThread is synchronous, so result is set before it is returned below.
 			InvokeOnMainThread(() =>
@@ -1156,18 +1158,18 @@ namespace MobileTrans
 
 		private void PrepareTasks()
 		{
-			foreach (TransferTask task in _tasks)
+			foreach (SII task in _tasks)
 			{
-				task.Prepare();
+				task.Z();
 			}
 		}
 
 		private void SyncSourceStorage()
 		{
-			if (_sourceDevice.Storage.SyncState != SyncState.Completed)
+			if (_sourceDevice.CC.SyncState != ZGK.Synced)
 			{
-				_currentOperation = _sourceDevice.Storage.BeginSync(null, null);
-				_currentOperation.Wait();
+				_currentOperation = _sourceDevice.CC.Z(null, null);
+				_currentOperation.BE();
 				_currentOperation = null;
 			}
 		}
@@ -1176,7 +1178,7 @@ namespace MobileTrans
 		{
 			if (!HasEnoughSpace())
 			{
-				DebugLog.Write(ResourceStrings.Get(16287));
+				BJI.I(MKI.I(16287));
 				return -1;
 			}
 			return 0;
@@ -1185,9 +1187,9 @@ namespace MobileTrans
 		private long GetClearableSize()
 		{
 			long size = 0L;
-			foreach (TransferTask task in _tasks)
+			foreach (SII task in _tasks)
 			{
-				size += task.ExistingSize;
+				size += task.CB;
 			}
 			return size;
 		}
@@ -1199,10 +1201,10 @@ namespace MobileTrans
 			bool retry = false;
 			do
 			{
-				if (_targetDevice == null || !_targetDevice.Device.IsConnected)
+				if (_targetDevice == null || !_targetDevice.FC.CD)
 				{
-					Console.WriteLine(ResourceStrings.Get(16380));
-					DebugLog.Write(ResourceStrings.Get(16380));
+					Console.WriteLine(MKI.I(16380));
+					BJI.I(MKI.I(16380));
 					break;
 				}
 				RefreshTargetFreeSpace();
@@ -1213,9 +1215,9 @@ namespace MobileTrans
 					_availableSpace += GetClearableSize();
 				}
 				long required = 0L;
-				foreach (TransferTask task in _tasks)
+				foreach (SII task in _tasks)
 				{
-					required += task.RequiredSpace;
+					required += task.BB;
 				}
 				// A required size of zero counts as enough even when the free space is unknown or
 				// zero. When the sync fails, free space is taken as long.MaxValue, so the check
@@ -1230,27 +1232,27 @@ namespace MobileTrans
 				}
 				// The message uses the device's reported free bytes and whole mebibytes, rounded
 				// down. For example, 1610612736 bytes is shown as 1536.
-				string message = string.Format(ResourceStrings.Get(16505), _targetDevice.Storage.FreeSpace.Bytes / 1048576L, required / 1048576L);
-				if (_sourceDevice != null && _targetDevice.Device.ConnectionType == ConnectionType.Wifi)
+				string message = string.Format(MKI.I(16505), _targetDevice.CC.FreeSpace / 1048576L, required / 1048576L);
+				if (_sourceDevice != null && _targetDevice.FC.DE.ConnectionType == ConnectionType.Network)
 				{
-					Statistics.AddEvent(ResourceStrings.Get(16556), ResourceStrings.Get(16589));
-					Statistics.SetProperty(ResourceStrings.Get(16556), message);
+					CJI.BB(MKI.I(16556), MKI.I(16589));
+					CJI.Z(MKI.I(16556), message);
 				}
 				else
 				{
-					Statistics.AddEvent(ResourceStrings.Get(16630), message);
+					CJI.BB(MKI.I(16630), message);
 				}
-				DebugLog.Write(string.Format(ResourceStrings.Get(16669), required, _availableSpace));
+				BJI.I(string.Format(MKI.I(16669), required, _availableSpace));
 				// A Windows Phone target only gets an informational alert. The result is always
 				// false here, whatever the user chooses.
-				if (_targetDevice.Info.Platform == DevicePlatform.WindowsPhone)
+				if (_targetDevice.SC.KU == TUD.WindowsPhone)
 				{
-					NSAlert stopAlert = _view.CreateAlert(AlertKind.LowSpaceUnsupported, ResourceStrings.Get(16801));
+					NSAlert stopAlert = _view.CommonAlertWithString(TransferAlertID.kTransferAlertID_DiskNotEnoughError, MKI.I(16801));
 					response = stopAlert.RunModal();
 					enough = false;
 					break;
 				}
-				NSAlert alert = _view.CreateAlert(AlertKind.LowSpace, ResourceStrings.Get(16832));
+				NSAlert alert = _view.CommonAlertWithString(TransferAlertID.kTransferAlertID_SpaceNotEnoughError, MKI.I(16832));
 				response = alert.RunModal();
 				// A response of 0 from the low-space alert is treated as permission to go on
 				// despite the shortage.
@@ -1262,7 +1264,7 @@ namespace MobileTrans
 			return enough;
 		}
 
-		public TransferState State
+		public HII State
 		{
 			get { return _state; }
 		}
@@ -1270,19 +1272,19 @@ namespace MobileTrans
 		[Browsable(false)]
 		public bool IsCompleted
 		{
-			get { return _state == TransferState.Completed; }
+			get { return _state == HII.AB; }
 		}
 
 		[Browsable(false)]
 		public bool IsFailed
 		{
-			get { return _state == TransferState.Failed; }
+			get { return _state == HII.BB; }
 		}
 
 		[Browsable(false)]
 		public bool IsTransferCanceled
 		{
-			get { return _state == TransferState.Canceled; }
+			get { return _state == HII.CB; }
 		}
 
 		public bool IsClearData
@@ -1303,14 +1305,34 @@ namespace MobileTrans
 			}
 		}
 
-		public ITransferView View
+		public Transface View
 		{
 			get { return _view; }
 		}
 
 		public bool IsConnected
 		{
-			get { return _sourceDevice.Device.IsConnected && _targetDevice.Device.IsConnected; }
+			get { return _sourceDevice.FC.CD && _targetDevice.FC.CD; }
 		}
+
+		bool GII.FB { get { return IsClearData; } }
+
+		HII GII.CB { get { return State; } }
+
+		bool GII.DB { get { return IsCompleted; } }
+
+		bool GII.EB { get { return IsTransferCanceled; } }
+
+		string GII.GB { get { return ProgressTag; } set { ProgressTag = value; } }
+
+		Transface GII.HB { get { return View; } }
+
+		bool GII.IB { get { return IsConnected; } }
+
+		void GII.I() { Cancel(); }
+
+		bool GII.Z(long size) { return TryReserveSpace(size); }
+
+		void GII.AB(int taskId, int steps) { ReportProgress(taskId, steps); }
 	}
 }

@@ -8,6 +8,10 @@ using MonoMac.AppKit;
 
 using WMM;
 using WMM.Device;
+using A;
+using MobileTrans.UI;
+using Ak.MobiTrans;
+using Product.Registration;
 
 namespace MobileTrans {
     /// <summary>
@@ -16,13 +20,13 @@ namespace MobileTrans {
     /// window.
     /// </summary>
     public class MobileTransController : MonoMac.AppKit.NSWindowDelegate, NGI {
-        private DGI leftPanel;
+        private DeviceController leftPanel;
 
-        private DGI rightPanel;
+        private DeviceController rightPanel;
 
-        private EHI contentSelection;
+        private UIStateDispatcher contentSelection;
 
-        private RGI transferEngine;
+        private BackupFilesWindow transferEngine;
 
         private HGI sourceSlot;
 
@@ -36,9 +40,9 @@ namespace MobileTrans {
 
         private bool isTrial;
 
-        private GIK mainWindow;
+        private Transface mainWindow;
 
-        private FII transferJob;
+        private DeviceToDeviceMediator transferJob;
 
         private bool clearBeforeCopy;
 
@@ -48,13 +52,13 @@ namespace MobileTrans {
         /// </summary>
         private int deviceCount;
 
-        private LIJ registerWindow;
+        private RegisterCtl registerWindow;
 
         private AIJ registerDelegate;
 
-        private VIK mode;
+        private TransMode mode;
 
-        private UHI wipeTask;
+        private WipeDeviceController wipeTask;
 
         /// <summary>
         /// A source kept over from a finished transfer; AssignDevices in mode VIK.BB puts it back
@@ -88,33 +92,33 @@ namespace MobileTrans {
         private void AttachSlotEvents() {
             this.DetachSlotEvents();
             if (this.sourceSlot != null) {
-                this.sourceSlot.CB += this.OnSourceReset;
-                this.sourceSlot.DB += this.OnSourceLoaded;
-                this.sourceSlot.EB += this.OnSourceUnloaded;
+                this.sourceSlot.DeviceChanged += this.OnSourceReset;
+                this.sourceSlot.Connected += this.OnSourceLoaded;
+                this.sourceSlot.Disconnected += this.OnSourceUnloaded;
             }
 
             if (this.contentSelection != null) {
-                this.contentSelection.DB += this.OnContentChanged;
+                this.contentSelection.StateChanged += this.OnContentChanged;
             }
 
             if (this.destinationSlot != null) {
-                this.destinationSlot.CB += this.OnDestinationReset;
-                this.destinationSlot.DB += this.OnDestinationLoaded;
-                this.destinationSlot.EB += this.OnDestinationUnloaded;
+                this.destinationSlot.DeviceChanged += this.OnDestinationReset;
+                this.destinationSlot.Connected += this.OnDestinationLoaded;
+                this.destinationSlot.Disconnected += this.OnDestinationUnloaded;
             }
         }
 
         private void DetachSlotEvents() {
             if (this.sourceSlot != null) {
-                this.sourceSlot.CB -= this.OnSourceReset;
-                this.sourceSlot.DB -= this.OnSourceLoaded;
-                this.sourceSlot.EB -= this.OnSourceUnloaded;
+                this.sourceSlot.DeviceChanged -= this.OnSourceReset;
+                this.sourceSlot.Connected -= this.OnSourceLoaded;
+                this.sourceSlot.Disconnected -= this.OnSourceUnloaded;
             }
 
             if (this.destinationSlot != null) {
-                this.destinationSlot.CB -= this.OnDestinationReset;
-                this.destinationSlot.DB -= this.OnDestinationLoaded;
-                this.destinationSlot.EB -= this.OnDestinationUnloaded;
+                this.destinationSlot.DeviceChanged -= this.OnDestinationReset;
+                this.destinationSlot.Connected -= this.OnDestinationLoaded;
+                this.destinationSlot.Disconnected -= this.OnDestinationUnloaded;
             }
         }
 
@@ -123,31 +127,66 @@ namespace MobileTrans {
         /// call can raise a callback.
         /// </summary>
         private void Initialize() {
-            this.leftPanel = new DGI();
-            this.rightPanel = new DGI();
-            this.contentSelection = new EHI();
-            this.transferEngine = new RGI();
-            this.transferEngine.FB = this;
-            this.leftPanel.FB = VFI.I;
-            this.rightPanel.ag = VFI.Z;
+            this.leftPanel = new DeviceController();
+            this.rightPanel = new DeviceController();
+            this.contentSelection = new UIStateDispatcher();
+            this.transferEngine = new BackupFilesWindow();
+            this.transferEngine.RestoreAgentListener = this;
+            this.leftPanel.Role = VFI.I;
+            this.rightPanel.Role = VFI.Z;
+        }
+
+        /// <summary>
+        /// Takes over the main window from the application delegate: the panels are the slots, and
+        /// device arrivals and window closes come here from now on.
+        /// </summary>
+        public void SetMainWindow(Transface window) {
+            this.mainWindow = window;
+            this.sourceSlot = this.leftPanel;
+            this.destinationSlot = this.rightPanel;
+            this.leftPanel.m_windowController = window;
+            this.rightPanel.m_windowController = window;
+            this.contentSelection.UI = window;
+            this.AttachSlotEvents();
+            foreach (NSWindow tip in new NSWindow[] { window.ConnectWindow, window.AndroidAuthorizeTipWindow, window.AndroidRecommendationWindow,
+                window.iOSRecommendationWindow, window.USBDebugTipWindow, window.AndroidReconnectTipWindow, window.LGPTPWindow, window.InstallDeamonWindow }) {
+                tip.WillClose += this.OnWindowWillClose;
+            }
+
+            XHE.I.DeviceConnected += this.OnDeviceConnected;
+            XHE.I.DeviceDisconnected += this.OnDeviceDisconnected;
+            XHE.I.ConnectionAdded += this.OnConnectionAdded;
+            XHE.I.ConnectionRemoved += this.OnConnectionRemoved;
+            this.AssignDevices();
+        }
+
+        /// <summary>
+        /// Entering a mode page empties both slots, so AssignDevices fills them the way the new mode
+        /// wants.
+        /// </summary>
+        public void SetMode(TransMode mode) {
+            this.mode = mode;
+            this.sourceSlot.Device = TLI.I;
+            this.destinationSlot.Device = TLI.I;
+            this.AssignDevices();
         }
 
         /// <summary>
         /// Unknown kinds fall back to TGI.I, the same as WIK.I, so the result is never left unset.
         /// </summary>
-        public TGI ToTransferMode(WIK kind) {
+        public TGI ToTransferMode(RestoreMode kind) {
             TGI transferMode = TGI.I;
-            if (kind == WIK.I) {
+            if (kind == RestoreMode.kRestoreMode_FromMobileTrans) {
                 transferMode = TGI.I;
-            } else if (kind == WIK.Z) {
+            } else if (kind == RestoreMode.kRestoreMode_FromBlackBerry) {
                 transferMode = TGI.Z;
-            } else if (kind == WIK.AB) {
+            } else if (kind == RestoreMode.kRestoreMode_FromiTunesBackup) {
                 transferMode = TGI.AB;
-            } else if (kind == WIK.BB) {
+            } else if (kind == RestoreMode.kRestoreMode_FromiTunesMusic) {
                 transferMode = TGI.BB;
-            } else if (kind == WIK.DB) {
+            } else if (kind == RestoreMode.kRestoreMode_FromiCloud) {
                 transferMode = TGI.DB;
-            } else if (kind == WIK.EB) {
+            } else if (kind == RestoreMode.kRestoreMode_FromOneDriver) {
                 transferMode = TGI.EB;
             } else {
                 transferMode = TGI.I;
@@ -156,13 +195,13 @@ namespace MobileTrans {
             return transferMode;
         }
 
-        public void SetTransferMode(WIK kind) {
-            this.transferEngine.FB = this.ToTransferMode(kind);
+        public void SetTransferMode(RestoreMode kind) {
+            this.transferEngine.BackupSource = this.ToTransferMode(kind);
         }
 
-        public void SelectTransferMode(WIK kind) {
+        public void SelectTransferMode(RestoreMode kind) {
             TGI transferMode = this.ToTransferMode(kind);
-            this.transferEngine.GB(transferMode);
+            this.transferEngine.SwitchBackupSource(transferMode);
         }
 
         /// <summary>
@@ -171,7 +210,7 @@ namespace MobileTrans {
         /// </summary>
         public void OpenRecord(NSDictionary record) {
             this.ClearContent(true);
-            this.transferEngine.FB(record);
+            this.transferEngine.PostInitializeWindows(record);
             this.UpdateStartButton();
         }
 
@@ -180,46 +219,46 @@ namespace MobileTrans {
         /// together with OKI.I instead of the typed password.
         /// </summary>
         public void SignIn(NSString account, NSString password) {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.FB(UKI.I(account, TKI.I) ? account.ToString() : null,
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.StartRestore(UKI.I(account, TKI.I) ? account.ToString() : null,
                     UKI.I(account, TKI.I) ? password.ToString() : OKI.I);
             }
         }
 
         public void SignOut() {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.GB();
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.GoBackWList();
             }
         }
 
         public void SelectRecord(NSDictionary record) {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.GB(record);
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.NotificationProceedDecode(record);
             }
         }
 
         public void DeleteRecord(NSDictionary record) {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.HB(record);
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.NotificationStopDecode(record);
             }
         }
 
         public void DownloadRecord(NSDictionary record) {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.IB(record);
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.NotificationExtractBackupItem(record);
             }
         }
 
         public void RenameRecord(NSDictionary record) {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.JB(record);
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.NotificationCancelDencrypt(record);
             }
         }
 
         public void LoadRecord(NSDictionary record) {
-            if (this.mode == VIK.Z) {
+            if (this.mode == TransMode.kTransMode_Restore) {
                 this.ClearContent(true);
-                this.transferEngine.KB(record);
+                this.transferEngine.NotificationObtainSelectedBackupItem(record);
                 this.UpdateStartButton();
             }
         }
@@ -229,24 +268,24 @@ namespace MobileTrans {
         /// result without checking it.
         /// </summary>
         public NSArray GetRecords() {
-            if (this.mode == VIK.Z) {
-                return this.transferEngine.FB();
+            if (this.mode == TransMode.kTransMode_Restore) {
+                return this.transferEngine.GetDeviceList();
             }
 
             return new NSArray();
         }
 
         public bool IsSignedIn() {
-            if (this.mode == VIK.Z) {
-                return this.transferEngine.oz();
+            if (this.mode == TransMode.kTransMode_Restore) {
+                return this.transferEngine.IsEncryptedSomeDeivce();
             }
 
             return false;
         }
 
         public void RefreshRecords() {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.HB();
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.ObtainBackupFiles();
             }
         }
 
@@ -254,36 +293,36 @@ namespace MobileTrans {
         /// Engine callbacks can come from worker threads; window updates are marshalled to the main
         /// thread asynchronously so the engine does not block.
         /// </summary>
-        public void OnTransferStatus(RGI engine, YIK status) {
-            base.BeginInvokeOnMainThread(() => this.mainWindow.FC(status));
+        public void OnTransferStatus(BackupFilesWindow engine, LogoinAuthResult status) {
+            base.BeginInvokeOnMainThread(() => this.mainWindow.iCloudLoginResult(status));
         }
 
         /// <summary>
         /// The 64-bit counts are cast to int for the window; values above int.MaxValue would wrap.
         /// </summary>
-        public void OnTransferProgress(RGI engine, long current, long total) {
-            base.BeginInvokeOnMainThread(() => this.mainWindow.CC((int)current, (int)total));
+        public void OnTransferProgress(BackupFilesWindow engine, long current, long total) {
+            base.BeginInvokeOnMainThread(() => this.mainWindow.iCloudDownloadProgress((int)current, (int)total));
         }
 
-        public void OnTransferStep(RGI engine, ZIK step) {
-            base.BeginInvokeOnMainThread(() => this.mainWindow.EC(step));
+        public void OnTransferStep(BackupFilesWindow engine, DownloadBackupResult step) {
+            base.BeginInvokeOnMainThread(() => this.mainWindow.iCloudDownloadResult(step));
         }
 
-        public void OnTransferItems(RGI engine, AJK kind, NSArray items) {
-            base.BeginInvokeOnMainThread(() => this.mainWindow.QC(kind, items));
+        public void OnTransferItems(BackupFilesWindow engine, ParseBackupInfoResult kind, NSArray items) {
+            base.BeginInvokeOnMainThread(() => this.mainWindow.ParseiCloudBackupInfoResult(kind, items));
         }
 
-        public void OnTransferBusy(RGI engine, bool busy) {
-            base.BeginInvokeOnMainThread(() => this.mainWindow.VB(busy));
+        public void OnTransferBusy(BackupFilesWindow engine, bool busy) {
+            base.BeginInvokeOnMainThread(() => this.mainWindow.decryptBackupFileResult(busy));
         }
 
         /// <summary>
         /// Returns an empty string unless mode is VIK.AB and a destination is set.
         /// </summary>
         public NSString GetBackupFolder() {
-            if (this.mode == VIK.AB) {
-                if (this.destinationSlot.BB != null) {
-                    return new NSString(((GMK)SJI.I).AB.AB);
+            if (this.mode == TransMode.kTransMode_Backup) {
+                if (this.destinationSlot.Device != null) {
+                    return new NSString(((GMK)TransPreferences.Instance).AB.AB);
                 }
             }
 
@@ -296,13 +335,13 @@ namespace MobileTrans {
         /// renamed source.
         /// </summary>
         public void SetName(NSString name) {
-            if (this.mode == VIK.Z) {
-                this.transferEngine.FB(UKI.I(name, TKI.I) ? name.ToString() : OKI.I);
+            if (this.mode == TransMode.kTransMode_Restore) {
+                this.transferEngine.OpenBackupPath(UKI.I(name, TKI.I) ? name.ToString() : OKI.I);
                 this.UpdateStartButton();
-            } else if (this.mode == VIK.I || this.mode == VIK.AB) {
+            } else if (this.mode == TransMode.kTransMode_Phone || this.mode == TransMode.kTransMode_Backup) {
                 if (UKI.I(name, TKI.I)) {
                     string value = AOL.I(VKI.I(name));
-                    ZNL record = DNI.I(this.sourceSlot.BB);
+                    ZNL record = DNI.I(this.sourceSlot.Device);
                     record.UC = value;
                     this.ClearContent(true);
                     this.LoadContent(true);
@@ -312,11 +351,11 @@ namespace MobileTrans {
         }
 
         public void SetAccountInfo(string first, string second, string third) {
-            this.transferEngine.GB(first, second, third);
+            this.transferEngine.DecodeBackup(first, second, third);
         }
 
         public void CancelRequest() {
-            this.transferEngine.IB();
+            this.transferEngine.CancelDecode();
         }
 
         /// <summary>
@@ -324,7 +363,7 @@ namespace MobileTrans {
         /// it); the destination is handled before the source.
         /// </summary>
         public void ReloadDevices() {
-            CBI device = this.destinationSlot.BB;
+            CBI device = this.destinationSlot.Device;
             if (device != null) {
                 if (device.FC.FD == YVD.IQ) {
                     if (device.FC.GD == ZVD.IQ) {
@@ -333,7 +372,7 @@ namespace MobileTrans {
                 }
             }
 
-            device = this.sourceSlot.BB;
+            device = this.sourceSlot.Device;
             if (device != null) {
                 if (device.FC.FD == YVD.IQ) {
                     if (device.FC.GD == ZVD.IQ) {
@@ -344,10 +383,10 @@ namespace MobileTrans {
         }
 
         public void ReloadActivePanel() {
-            if (this.rightPanel.al) {
-                this.rightPanel.LB();
+            if (this.rightPanel.IsAndroidAuthorizing) {
+                this.rightPanel.Disconnect();
             } else {
-                this.leftPanel.LB();
+                this.leftPanel.Disconnect();
             }
         }
 
@@ -355,37 +394,37 @@ namespace MobileTrans {
         /// Matches the picked entry to a connected device by the identifier stored under key
         /// MKI.I(8325). JIK.I means the source side; any other side is the destination.
         /// </summary>
-        public void SelectDevice(NSDictionary info, JIK side) {
+        public void SelectDevice(NSDictionary info, MobileIdentifier side) {
             CBI[] devices = XHE.I.BB();
             for (int i = 0; i < devices.Length; i++) {
                 CBI device = devices[i];
                 NSString key = new NSString(MKI.I(8325));
                 if (ZLI.I(device.FC.DE.TB, info.ObjectForKey(key)
                     .ToString())) {
-                    if (side == JIK.I) {
+                    if (side == MobileIdentifier.kMobileIdentifier_Source) {
                         // In mode VIK.AB the destination is derived from the source through TZ.I,
                         // so it is set before the source changes, inside the same clear/load pair.
-                        if (this.mode == VIK.I || this.mode == VIK.AB) {
+                        if (this.mode == TransMode.kTransMode_Phone || this.mode == TransMode.kTransMode_Backup) {
                             this.ClearContent(false);
-                            if (this.mode == VIK.AB) {
-                                this.destinationSlot.BB = TZ.I(device);
+                            if (this.mode == TransMode.kTransMode_Backup) {
+                                this.destinationSlot.Device = TZ.I(device);
                             }
 
-                            this.sourceSlot.BB = device;
+                            this.sourceSlot.Device = device;
                             this.LoadContent(false);
-                            this.UpdateDevicePair(this.destinationSlot.BB, this.sourceSlot.BB);
-                        } else if (this.mode == VIK.BB) {
+                            this.UpdateDevicePair(this.destinationSlot.Device, this.sourceSlot.Device);
+                        } else if (this.mode == TransMode.kTransMode_Erase) {
                             this.ClearContent(false);
-                            this.sourceSlot.BB = device;
+                            this.sourceSlot.Device = device;
                             this.LoadContent(false);
-                            this.UpdateDevicePair(this.destinationSlot.BB, this.sourceSlot.BB);
+                            this.UpdateDevicePair(this.destinationSlot.Device, this.sourceSlot.Device);
                         } else {
                             System.Console.WriteLine(MKI.I(8330));
                         }
-                    } else if (this.mode == VIK.I || this.mode == VIK.Z) {
-                        this.destinationSlot.BB = device;
+                    } else if (this.mode == TransMode.kTransMode_Phone || this.mode == TransMode.kTransMode_Restore) {
+                        this.destinationSlot.Device = device;
                         this.LoadContent(false);
-                        this.UpdateDevicePair(device, this.sourceSlot.BB);
+                        this.UpdateDevicePair(device, this.sourceSlot.Device);
                     } else {
                         System.Console.WriteLine(MKI.I(8369));
                     }
@@ -398,7 +437,7 @@ namespace MobileTrans {
         /// keys: the display name and the identifier that SelectDevice matches on.
         /// </summary>
         public NSArray GetSelectableDevices() {
-            if (this.mode != VIK.DB) {
+            if (this.mode != TransMode.kTransMode_Select) {
                 CBI[] devices = XHE.I.BB();
                 NSMutableArray result = new NSMutableArray();
                 for (int i = 0; i < devices.Length; i++) {
@@ -409,23 +448,23 @@ namespace MobileTrans {
                         continue;
                     }
 
-                    if (this.mode == VIK.BB && device.SC.KU == TUD.EQ) {
+                    if (this.mode == TransMode.kTransMode_Erase && device.SC.KU == TUD.EQ) {
                         continue;
                     }
 
-                    if (this.mode == VIK.I) {
-                        if (this.sourceSlot.BB == device) {
+                    if (this.mode == TransMode.kTransMode_Phone) {
+                        if (this.sourceSlot.Device == device) {
                             continue;
                         }
 
-                        if (this.destinationSlot.BB == device) {
+                        if (this.destinationSlot.Device == device) {
                             continue;
                         }
-                    } else if (this.mode == VIK.AB || this.mode == VIK.BB) {
-                        if (this.sourceSlot.BB == device) {
+                    } else if (this.mode == TransMode.kTransMode_Backup || this.mode == TransMode.kTransMode_Erase) {
+                        if (this.sourceSlot.Device == device) {
                             continue;
                         }
-                    } else if (this.mode == VIK.Z && this.destinationSlot.BB == device) {
+                    } else if (this.mode == TransMode.kTransMode_Restore && this.destinationSlot.Device == device) {
                         continue;
                     }
 
@@ -445,16 +484,16 @@ namespace MobileTrans {
         }
 
         public void SetBackupFile(NSString path) {
-            this.transferEngine.HB(VKI.I(path));
+            this.transferEngine.SetBackupPath(VKI.I(path));
         }
 
         public void ChooseBackup(NSDictionary backup) {
-            this.transferEngine.LB(backup);
+            this.transferEngine.NotificationDeleteBackup(backup);
             this.UpdateStartButton();
         }
 
         public void SetRecordItems(NSArray items) {
-            this.transferEngine.GB(items);
+            this.transferEngine.SelectDevices(items);
         }
 
         /// <summary>
@@ -487,12 +526,12 @@ namespace MobileTrans {
         /// never while a start is in progress.
         /// </summary>
         private void CheckSpecialConnections(object state) {
-            if (this.mode == VIK.I) {
+            if (this.mode == TransMode.kTransMode_Phone) {
                 if (!this.isStarting && !this.specialDeviceNotified) {
                     if (this.HasSpecialConnection(CNI.I)) {
                         this.specialDeviceNotified = true;
                         if (this.mainWindow != null) {
-                            this.mainWindow.LD();
+                            this.mainWindow.showBlackBerryGuide();
                         }
                     }
                 }
@@ -523,8 +562,8 @@ namespace MobileTrans {
         /// </summary>
         private void OnDeviceConnected(CBI device) {
             System.Console.WriteLine(ZKI.I(MKI.I(8427), device.SC.SerialNumber));
-            if (this.destinationSlot.BB != device) {
-                if (this.sourceSlot.BB != device) {
+            if (this.destinationSlot.Device != device) {
+                if (this.sourceSlot.Device != device) {
                     System.Threading.ThreadPool.QueueUserWorkItem(this.HandleDeviceConnected, device);
                 }
             }
@@ -544,46 +583,46 @@ namespace MobileTrans {
             CBI device = VMI.I(state);
             if (device.SC.KU == TUD.IQ) {
                 if (this.mainWindow != null) {
-                    this.mainWindow.LD();
+                    this.mainWindow.showBlackBerryGuide();
                 }
-            } else if (this.destinationSlot.BB != device) {
-                if (this.sourceSlot.BB != device) {
+            } else if (this.destinationSlot.Device != device) {
+                if (this.sourceSlot.Device != device) {
                     try {
                         System.Console.WriteLine(ZKI.I(MKI.I(8505), device.SC.SerialNumber));
-                        if (this.mode == VIK.I) {
-                            if (this.destinationSlot.BB == null) {
-                                this.destinationSlot.BB = device;
-                            } else if (this.sourceSlot.BB == null) {
-                                this.sourceSlot.BB = device;
+                        if (this.mode == TransMode.kTransMode_Phone) {
+                            if (this.destinationSlot.Device == null) {
+                                this.destinationSlot.Device = device;
+                            } else if (this.sourceSlot.Device == null) {
+                                this.sourceSlot.Device = device;
                             }
-                        } else if (this.mode == VIK.AB) {
-                            if (this.sourceSlot.BB == null) {
-                                this.sourceSlot.BB = device;
-                                this.destinationSlot.BB = TZ.I(device);
+                        } else if (this.mode == TransMode.kTransMode_Backup) {
+                            if (this.sourceSlot.Device == null) {
+                                this.sourceSlot.Device = device;
+                                this.destinationSlot.Device = TZ.I(device);
                             }
-                        } else if (this.mode == VIK.Z) {
-                            if (this.destinationSlot.BB == null) {
-                                this.destinationSlot.BB = device;
+                        } else if (this.mode == TransMode.kTransMode_Restore) {
+                            if (this.destinationSlot.Device == null) {
+                                this.destinationSlot.Device = device;
                             }
-                        } else if (this.mode == VIK.BB) {
+                        } else if (this.mode == TransMode.kTransMode_Erase) {
                             // In mode VIK.BB, while a wipe is running, a TUD.AQ device that comes
                             // back with the same XX identifier (compared without regard to case)
                             // as the current source is taken as the reconnected source, and the
                             // wipe continues on it.
                             if (device.SC.KU != TUD.EQ) {
                                 if (this.wipeTask != null) {
-                                    if (this.wipeTask.pp()) {
-                                        if (this.sourceSlot.BB != null) {
+                                    if (this.wipeTask.IsWaitingForReconnect()) {
+                                        if (this.sourceSlot.Device != null) {
                                             if (device.SC.KU == TUD.AQ) {
                                                 KTB.I(device);
                                                 ((VGK)device.SC)
                                                     .Z(null, NLI.I)
                                                     .BE();
                                                 if (ZLI.I(device.FC.DE.XX.ToLower(),
-                                                    this.sourceSlot.BB.FC.DE.XX.ToLower())) {
-                                                    this.sourceSlot.BB = device;
-                                                    this.wipeTask.I(device, this.mainWindow, WipeLevel.TotalWipe);
-                                                    this.wipeTask.AB(this, System.EventArgs.Empty);
+                                                    this.sourceSlot.Device.FC.DE.XX.ToLower())) {
+                                                    this.sourceSlot.Device = device;
+                                                    this.wipeTask.Setup(device, this.mainWindow, WipeLevel.TotalWipe);
+                                                    this.wipeTask.OnDeviceReconnected(this, System.EventArgs.Empty);
                                                 }
                                             }
                                         }
@@ -595,8 +634,8 @@ namespace MobileTrans {
                                     }
                                 }
 
-                                if (this.sourceSlot.BB == null) {
-                                    this.sourceSlot.BB = device;
+                                if (this.sourceSlot.Device == null) {
+                                    this.sourceSlot.Device = device;
                                 }
                             }
                         }
@@ -613,7 +652,7 @@ namespace MobileTrans {
 
                         System.Console.WriteLine(MKI.I(8633), this.deviceCount);
                         if (this.mainWindow != null) {
-                            if (this.mode == VIK.BB) {
+                            if (this.mode == TransMode.kTransMode_Erase) {
                                 foreach (CBI connected in XHE.I) {
                                     if (connected.SC.KU == TUD.EQ) {
                                         this.deviceCount--;
@@ -622,8 +661,8 @@ namespace MobileTrans {
                                 }
                             }
 
-                            this.mainWindow.GB(this.deviceCount);
-                            this.mainWindow.FB(this.deviceCount > 0);
+                            this.mainWindow.ChangeMobieConnectCount(this.deviceCount);
+                            this.mainWindow.ChangeFlipEnabled(this.deviceCount > 0);
                         }
                     } catch (System.Exception) {
                     }
@@ -640,10 +679,10 @@ namespace MobileTrans {
             System.Console.WriteLine(MKI.I(8803));
             try {
                 if (this.sourceSlot != null) {
-                    if (this.sourceSlot.BB != null) {
-                        if (this.sourceSlot.BB.SC.KU == TUD.AQ) {
+                    if (this.sourceSlot.Device != null) {
+                        if (this.sourceSlot.Device.SC.KU == TUD.AQ) {
                             if (this.wipeTask != null) {
-                                if (this.wipeTask.pp()) {
+                                if (this.wipeTask.IsWaitingForReconnect()) {
                                     return;
                                 }
                             }
@@ -654,16 +693,16 @@ namespace MobileTrans {
             }
 
             try {
-                if (this.sourceSlot.BB == device) {
-                    this.sourceSlot.BB = TLI.I;
-                    this.contentSelection.I = TLI.I;
-                } else if (this.destinationSlot.BB == device) {
-                    this.destinationSlot.BB = TLI.I;
-                    this.contentSelection.Z = TLI.I;
+                if (this.sourceSlot.Device == device) {
+                    this.sourceSlot.Device = TLI.I;
+                    this.contentSelection.Source = TLI.I;
+                } else if (this.destinationSlot.Device == device) {
+                    this.destinationSlot.Device = TLI.I;
+                    this.contentSelection.Target = TLI.I;
                     // Losing the destination also turns off clear-before-copy, so a wipe never
                     // carries over to a different device.
                     this.clearBeforeCopy = false;
-                    this.mainWindow.EB(false);
+                    this.mainWindow.ChangeDestinationClearState(false);
                 }
 
                 // This count still includes TUD.IQ devices; AssignDevices right below recounts it
@@ -671,13 +710,13 @@ namespace MobileTrans {
                 this.deviceCount = XHE.I.Count;
                 this.AssignDevices();
                 if (this.wipeTask != null) {
-                    this.wipeTask.Z();
+                    this.wipeTask.OnDeviceRemoved();
                 }
 
                 System.Console.WriteLine(MKI.I(8844), this.deviceCount);
                 if (this.mainWindow != null) {
-                    this.mainWindow.GB(this.deviceCount);
-                    this.mainWindow.FB(this.deviceCount > 0);
+                    this.mainWindow.ChangeMobieConnectCount(this.deviceCount);
+                    this.mainWindow.ChangeFlipEnabled(this.deviceCount > 0);
                 }
             } catch (System.Exception) {
             }
@@ -699,7 +738,7 @@ namespace MobileTrans {
                 if (device.SC.KU != TUD.IQ) {
                     candidates.Add(device);
                 } else if (this.mainWindow != null) {
-                    this.mainWindow.LD();
+                    this.mainWindow.showBlackBerryGuide();
                 }
             }
 
@@ -714,30 +753,30 @@ namespace MobileTrans {
             }
 
             if (this.mainWindow != null) {
-                this.mainWindow.GB(this.deviceCount);
-                this.mainWindow.FB(this.deviceCount > 0);
+                this.mainWindow.ChangeMobieConnectCount(this.deviceCount);
+                this.mainWindow.ChangeFlipEnabled(this.deviceCount > 0);
             }
 
             for (int i = 0; i < available.Length; i++) {
                 CBI device = available[i];
-                if (this.mode == VIK.I) {
+                if (this.mode == TransMode.kTransMode_Phone) {
                     if (device.SC.KU != TUD.DQ) {
                         // In mode VIK.I the destination is filled first; a TUD.BQ device is not
                         // placed there while the source is still empty. TUD.DQ devices are never
                         // assigned.
-                        if (this.destinationSlot.AB == IGI.DB) {
-                            bool skip = this.sourceSlot.BB == null && device.SC.KU == TUD.BQ;
-                            if (!skip && this.sourceSlot.BB != device) {
-                                if (this.destinationSlot.BB == null) {
-                                    this.destinationSlot.BB = device;
+                        if (this.destinationSlot.Status == IGI.I) {
+                            bool skip = this.sourceSlot.Device == null && device.SC.KU == TUD.BQ;
+                            if (!skip && this.sourceSlot.Device != device) {
+                                if (this.destinationSlot.Device == null) {
+                                    this.destinationSlot.Device = device;
                                     continue;
                                 }
                             }
                         }
 
-                        if (this.sourceSlot.AB == IGI.DB && this.destinationSlot.BB != device) {
-                            if (this.sourceSlot.BB == null) {
-                                this.sourceSlot.BB = device;
+                        if (this.sourceSlot.Status == IGI.I && this.destinationSlot.Device != device) {
+                            if (this.sourceSlot.Device == null) {
+                                this.sourceSlot.Device = device;
                                 continue;
                             }
                         }
@@ -747,39 +786,39 @@ namespace MobileTrans {
                                 ILI.I(device.SC.Manufacturer, MKI.I(3616), device.SC.Model));
                         }
                     }
-                } else if (this.mode == VIK.AB) {
-                    if (this.sourceSlot.AB == IGI.DB) {
-                        if (this.sourceSlot.BB == null) {
-                            this.sourceSlot.BB = device;
-                            this.UpdateDevicePair(this.destinationSlot.BB, this.sourceSlot.BB);
-                            if (this.sourceSlot.BB != null) {
-                                this.destinationSlot.BB = TZ.I(this.sourceSlot.BB);
-                                this.destinationSlot.AB = IGI.AB;
+                } else if (this.mode == TransMode.kTransMode_Backup) {
+                    if (this.sourceSlot.Status == IGI.I) {
+                        if (this.sourceSlot.Device == null) {
+                            this.sourceSlot.Device = device;
+                            this.UpdateDevicePair(this.destinationSlot.Device, this.sourceSlot.Device);
+                            if (this.sourceSlot.Device != null) {
+                                this.destinationSlot.Device = TZ.I(this.sourceSlot.Device);
+                                this.destinationSlot.Status = IGI.AB;
                             }
 
                             // Modes VIK.AB, VIK.Z and VIK.BB assign at most one device per call.
                             break;
                         }
                     }
-                } else if (this.mode == VIK.Z) {
-                    if (this.destinationSlot.AB == IGI.DB && this.destinationSlot.BB == null) {
-                        this.destinationSlot.BB = device;
-                        this.UpdateDevicePair(device, this.sourceSlot.BB);
+                } else if (this.mode == TransMode.kTransMode_Restore) {
+                    if (this.destinationSlot.Status == IGI.I && this.destinationSlot.Device == null) {
+                        this.destinationSlot.Device = device;
+                        this.UpdateDevicePair(device, this.sourceSlot.Device);
                         break;
                     }
-                } else if (this.mode == VIK.BB) {
+                } else if (this.mode == TransMode.kTransMode_Erase) {
                     if (device.SC.KU != TUD.EQ) {
                         // A kept source takes priority over any newly found device, and is used
                         // only once.
                         if (this.pendingSource != null) {
-                            this.sourceSlot.BB = this.pendingSource;
+                            this.sourceSlot.Device = this.pendingSource;
                             this.pendingSource = TLI.I;
                             break;
                         }
 
-                        if (this.sourceSlot.AB == IGI.DB && this.sourceSlot.BB == null) {
-                            this.sourceSlot.BB = device;
-                            this.UpdateDevicePair(this.destinationSlot.BB, this.sourceSlot.BB);
+                        if (this.sourceSlot.Status == IGI.I && this.sourceSlot.Device == null) {
+                            this.sourceSlot.Device = device;
+                            this.UpdateDevicePair(this.destinationSlot.Device, this.sourceSlot.Device);
                             break;
                         }
                     }
@@ -792,21 +831,21 @@ namespace MobileTrans {
         /// calling this.
         /// </summary>
         private void LoadContent(bool forceReload) {
-            if (this.devicesToReload.Contains(this.sourceSlot.BB)) {
+            if (this.devicesToReload.Contains(this.sourceSlot.Device)) {
                 forceReload = true;
-                this.devicesToReload.Remove(this.sourceSlot.BB);
+                this.devicesToReload.Remove(this.sourceSlot.Device);
             }
 
             if (this.contentSelection != null) {
-                this.contentSelection.I = this.sourceSlot.BB;
-                this.contentSelection.Z = this.destinationSlot.BB;
-                this.contentSelection.FB(this.destinationSlot.BB, forceReload);
+                this.contentSelection.Source = this.sourceSlot.Device;
+                this.contentSelection.Target = this.destinationSlot.Device;
+                this.contentSelection.LoadSource(this.destinationSlot.Device, forceReload);
             }
         }
 
         private void ReloadDestinationContent(bool reload) {
             if (this.contentSelection != null) {
-                this.contentSelection.JB(this.destinationSlot.BB, reload);
+                this.contentSelection.ReloadMusic(this.destinationSlot.Device, reload);
             }
         }
 
@@ -816,11 +855,11 @@ namespace MobileTrans {
         /// </summary>
         private void ClearContent(bool keepSelection) {
             if (this.contentSelection != null) {
-                this.contentSelection.I = this.sourceSlot.BB;
-                this.contentSelection.Z = this.destinationSlot.BB;
-                this.contentSelection.EB(keepSelection);
-                this.contentSelection.I = TLI.I;
-                this.contentSelection.Z = TLI.I;
+                this.contentSelection.Source = this.sourceSlot.Device;
+                this.contentSelection.Target = this.destinationSlot.Device;
+                this.contentSelection.ResetItems(keepSelection);
+                this.contentSelection.Source = TLI.I;
+                this.contentSelection.Target = TLI.I;
                 VPK.I(MKI.I(8930), (UPK)16);
             }
         }
@@ -831,9 +870,9 @@ namespace MobileTrans {
         /// </summary>
         private void UpdateStartButton() {
             bool bothReady;
-            if (this.contentSelection.AB) {
-                if (this.sourceSlot.AB == IGI.AB || this.sourceSlot.AB == IGI.CB) {
-                    bothReady = (this.destinationSlot.AB == IGI.AB || this.destinationSlot.AB == IGI.CB);
+            if (this.contentSelection.CanStart) {
+                if (this.sourceSlot.Status == IGI.AB || this.sourceSlot.Status == IGI.CB) {
+                    bothReady = (this.destinationSlot.Status == IGI.AB || this.destinationSlot.Status == IGI.CB);
                 } else {
                     bothReady = false;
                 }
@@ -843,17 +882,17 @@ namespace MobileTrans {
 
             bool canStart = bothReady;
             if (canStart) {
-                bool hasContent = this.contentSelection.BB;
+                bool hasContent = this.contentSelection.HasSelection;
                 canStart &= hasContent;
             }
 
             if (this.mainWindow != null) {
-                this.mainWindow.NB(canStart);
+                this.mainWindow.ChangeStartCopyEnabled(canStart);
             }
         }
 
         private void OnSourceReset(object sender, System.EventArgs e) {
-            if (this.sourceSlot.BB == null) {
+            if (this.sourceSlot.Device == null) {
                 this.ClearContent(false);
             }
         }
@@ -864,11 +903,11 @@ namespace MobileTrans {
         /// </summary>
         private void OnSourceLoaded(object sender, System.EventArgs e) {
             base.InvokeOnMainThread(this.RefreshAfterSourceLoaded);
-            if (this.mode == VIK.BB) {
-                if (this.sourceSlot.BB != null) {
-                    this.UpdateDevicePair(this.destinationSlot.BB, this.sourceSlot.BB);
-                    this.mainWindow.NB(true);
-                    ((VGK)this.sourceSlot.BB.CC).Z(new SyncCompletedHandler(this.OnSourceSyncCompleted), NLI.I);
+            if (this.mode == TransMode.kTransMode_Erase) {
+                if (this.sourceSlot.Device != null) {
+                    this.UpdateDevicePair(this.destinationSlot.Device, this.sourceSlot.Device);
+                    this.mainWindow.ChangeStartCopyEnabled(true);
+                    ((VGK)this.sourceSlot.Device.CC).Z(new SyncCompletedHandler(this.OnSourceSyncCompleted), NLI.I);
                 }
             }
         }
@@ -879,18 +918,18 @@ namespace MobileTrans {
         /// </summary>
         private void OnSourceSyncCompleted(object sender, SyncCompletedEventArgs e) {
             try {
-                if (this.mode == VIK.BB && this.sourceSlot.BB != null) {
-                    VEI contacts = this.sourceSlot.BB.CC;
+                if (this.mode == TransMode.kTransMode_Erase && this.sourceSlot.Device != null) {
+                    VEI contacts = this.sourceSlot.Device.CC;
                     long total = contacts.UQ.I;
-                    if (this.sourceSlot.BB.SC.KU == TUD.CQ) {
-                        if (this.sourceSlot.BB.SC.IU.Major <= 4) {
-                            if (this.sourceSlot.BB.SC.IU.Minor < 4) {
+                    if (this.sourceSlot.Device.SC.KU == TUD.CQ) {
+                        if (this.sourceSlot.Device.SC.IU.Major <= 4) {
+                            if (this.sourceSlot.Device.SC.IU.Minor < 4) {
                                 total += ((contacts.VQ != null) ? contacts.VQ.I : 0L);
                             }
                         }
                     }
 
-                    this.mainWindow.MB(JIK.I, total);
+                    this.mainWindow.ChangeMobileTotalCapacity(MobileIdentifier.kMobileIdentifier_Source, total);
                 }
             } catch (System.Exception) {
             }
@@ -898,9 +937,9 @@ namespace MobileTrans {
 
         private void OnSourceUnloaded(object sender, System.EventArgs e) {
             base.BeginInvokeOnMainThread(this.ClearAfterSourceUnloaded);
-            if (this.mode == VIK.BB) {
-                if (this.sourceSlot.BB != null) {
-                    this.mainWindow.NB(false);
+            if (this.mode == TransMode.kTransMode_Erase) {
+                if (this.sourceSlot.Device != null) {
+                    this.mainWindow.ChangeStartCopyEnabled(false);
                 }
             }
         }
@@ -916,11 +955,11 @@ namespace MobileTrans {
         /// </summary>
         private void OnDestinationUnloaded(object sender, System.EventArgs e) {
             base.InvokeOnMainThread(this.UpdateAfterDestinationUnloaded);
-            if (this.mode == VIK.AB) {
-                if (this.sourceSlot.BB != null) {
-                    this.destinationSlot.BB = TZ.I(this.sourceSlot.BB);
+            if (this.mode == TransMode.kTransMode_Backup) {
+                if (this.sourceSlot.Device != null) {
+                    this.destinationSlot.Device = TZ.I(this.sourceSlot.Device);
                 } else {
-                    this.destinationSlot.BB = TLI.I;
+                    this.destinationSlot.Device = TLI.I;
                 }
             }
         }
@@ -945,29 +984,29 @@ namespace MobileTrans {
             HGI oldDestination = this.destinationSlot;
             this.sourceSlot = oldDestination;
             this.destinationSlot = oldSource;
-            oldSource.CB -= this.OnSourceReset;
-            oldSource.DB -= this.OnSourceLoaded;
-            oldSource.EB -= this.OnSourceUnloaded;
-            this.sourceSlot.CB += this.OnSourceReset;
-            this.sourceSlot.DB += this.OnSourceLoaded;
-            this.sourceSlot.EB += this.OnSourceUnloaded;
-            oldDestination.CB -= this.OnDestinationReset;
-            oldDestination.DB -= this.OnDestinationLoaded;
-            oldDestination.EB -= this.OnDestinationUnloaded;
-            this.destinationSlot.CB += this.OnDestinationReset;
-            this.destinationSlot.DB += this.OnDestinationLoaded;
-            this.destinationSlot.EB += this.OnDestinationUnloaded;
-            DGI sourcePanel = YMI.I(this.sourceSlot);
-            DGI destinationPanel = YMI.I(this.destinationSlot);
-            sourcePanel.ag = VFI.I;
-            destinationPanel.ag = VFI.Z;
-            sourcePanel.GB();
-            destinationPanel.GB();
+            oldSource.DeviceChanged -= this.OnSourceReset;
+            oldSource.Connected -= this.OnSourceLoaded;
+            oldSource.Disconnected -= this.OnSourceUnloaded;
+            this.sourceSlot.DeviceChanged += this.OnSourceReset;
+            this.sourceSlot.Connected += this.OnSourceLoaded;
+            this.sourceSlot.Disconnected += this.OnSourceUnloaded;
+            oldDestination.DeviceChanged -= this.OnDestinationReset;
+            oldDestination.Connected -= this.OnDestinationLoaded;
+            oldDestination.Disconnected -= this.OnDestinationUnloaded;
+            this.destinationSlot.DeviceChanged += this.OnDestinationReset;
+            this.destinationSlot.Connected += this.OnDestinationLoaded;
+            this.destinationSlot.Disconnected += this.OnDestinationUnloaded;
+            DeviceController sourcePanel = YMI.I(this.sourceSlot);
+            DeviceController destinationPanel = YMI.I(this.destinationSlot);
+            sourcePanel.Role = VFI.I;
+            destinationPanel.Role = VFI.Z;
+            sourcePanel.Refresh();
+            destinationPanel.Refresh();
             this.ClearContent(false);
             this.LoadContent(false);
             this.UpdateStartButton();
             this.clearBeforeCopy = false;
-            this.mainWindow.EB(this.clearBeforeCopy);
+            this.mainWindow.ChangeDestinationClearState(this.clearBeforeCopy);
         }
 
         /// <summary>
@@ -979,8 +1018,8 @@ namespace MobileTrans {
             if (clear) {
                 NSArray items = this.GetClearItems();
                 if (items.Count > 0u) {
-                    string displayName = this.destinationSlot.BB.SC.DisplayName;
-                    NSAlert alert = this.mainWindow.OB(items, displayName);
+                    string displayName = this.destinationSlot.Device.SC.DisplayName;
+                    NSAlert alert = this.mainWindow.ClearDataAlert(items, displayName);
                     int answer = alert.RunSheetModal(this.mainWindow.ConnectWindow);
                     if (answer == 1) {
                         confirmed = true;
@@ -991,7 +1030,7 @@ namespace MobileTrans {
             }
 
             this.clearBeforeCopy = confirmed;
-            this.mainWindow.EB(confirmed);
+            this.mainWindow.ChangeDestinationClearState(confirmed);
         }
 
         public void OnSwapClicked(object sender, System.EventArgs e) {
@@ -1001,27 +1040,27 @@ namespace MobileTrans {
         public void ActivatePanel(VFI side) {
             if (side == VFI.Z) {
                 YMI.I(this.destinationSlot)
-                    .MB();
+                    .Connect();
             } else {
                 YMI.I(this.sourceSlot)
-                    .MB();
+                    .Connect();
             }
         }
 
         public void DeactivatePanel(VFI side) {
             if (side == VFI.Z) {
                 YMI.I(this.destinationSlot)
-                    .PB();
+                    .Cancel();
             } else {
                 YMI.I(this.sourceSlot)
-                    .PB();
+                    .Cancel();
             }
         }
 
-        public void SetContentChecked(KIK content, bool isChecked) {
+        public void SetContentChecked(TransferContent content, bool isChecked) {
             if (this.sourceSlot != null) {
-                if (this.sourceSlot.BB != null) {
-                    this.contentSelection.IB(content, isChecked);
+                if (this.sourceSlot.Device != null) {
+                    this.contentSelection.SetOptionChecked(content, isChecked);
                     this.UpdateStartButton();
                 }
             }
@@ -1031,15 +1070,15 @@ namespace MobileTrans {
         /// Returns RIK.Z for TUD.AQ, RIK.AB for TUD.CQ and RIK.I for anything else or an empty
         /// slot.
         /// </summary>
-        public RIK GetDeviceKind(JIK side) {
-            RIK result = RIK.I;
-            if (side == JIK.Z) {
-                if (this.destinationSlot.BB != null) {
-                    if (this.destinationSlot.BB.SC != null) {
-                        if (this.destinationSlot.BB.SC.KU == TUD.AQ) {
-                            result = RIK.Z;
-                        } else if (this.destinationSlot.BB.SC.KU == TUD.CQ) {
-                            result = RIK.AB;
+        public MobileSystemType GetDeviceKind(MobileIdentifier side) {
+            MobileSystemType result = MobileSystemType.kMobileSystemType_Unknown;
+            if (side == MobileIdentifier.kMobileIdentifier_Target) {
+                if (this.destinationSlot.Device != null) {
+                    if (this.destinationSlot.Device.SC != null) {
+                        if (this.destinationSlot.Device.SC.KU == TUD.AQ) {
+                            result = MobileSystemType.kMobileSystemType_iOS;
+                        } else if (this.destinationSlot.Device.SC.KU == TUD.CQ) {
+                            result = MobileSystemType.kMobileSystemType_Android;
                         }
 
                         return result;
@@ -1047,12 +1086,12 @@ namespace MobileTrans {
                 }
             }
 
-            if (side == JIK.I && this.sourceSlot.BB != null) {
-                if (this.sourceSlot.BB.SC != null) {
-                    if (this.sourceSlot.BB.SC.KU == TUD.AQ) {
-                        result = RIK.Z;
-                    } else if (this.sourceSlot.BB.SC.KU == TUD.CQ) {
-                        result = RIK.AB;
+            if (side == MobileIdentifier.kMobileIdentifier_Source && this.sourceSlot.Device != null) {
+                if (this.sourceSlot.Device.SC != null) {
+                    if (this.sourceSlot.Device.SC.KU == TUD.AQ) {
+                        result = MobileSystemType.kMobileSystemType_iOS;
+                    } else if (this.sourceSlot.Device.SC.KU == TUD.CQ) {
+                        result = MobileSystemType.kMobileSystemType_Android;
                     }
                 }
             }
@@ -1061,7 +1100,7 @@ namespace MobileTrans {
         }
 
         public void ReloadSourceContent() {
-            if (this.sourceSlot.BB != null) {
+            if (this.sourceSlot.Device != null) {
                 this.LoadContent(true);
             }
         }
@@ -1071,7 +1110,7 @@ namespace MobileTrans {
         /// XVD.IQ-type, since canTransfer is passed here.
         /// </summary>
         private FGI GetTransferOptions(bool ignoreClear) {
-            FGI options = this.contentSelection.HB();
+            FGI options = this.contentSelection.GetSelection();
             bool clear;
             if (ignoreClear) {
                 clear = false;
@@ -1086,15 +1125,15 @@ namespace MobileTrans {
         private int ConfirmClear() {
             string sourceName = string.Empty;
             string destinationName = string.Empty;
-            if (this.sourceSlot.BB != null) {
-                sourceName = this.sourceSlot.BB.SC.DisplayName;
+            if (this.sourceSlot.Device != null) {
+                sourceName = this.sourceSlot.Device.SC.DisplayName;
             }
 
-            if (this.destinationSlot.BB != null) {
-                destinationName = this.destinationSlot.BB.SC.DisplayName;
+            if (this.destinationSlot.Device != null) {
+                destinationName = this.destinationSlot.Device.SC.DisplayName;
             }
 
-            NSAlert alert = this.mainWindow.TB(sourceName, destinationName);
+            NSAlert alert = this.mainWindow.ConfirmContentAlert(sourceName, destinationName);
             return alert.RunSheetModal(this.mainWindow.ConnectWindow);
         }
 
@@ -1145,9 +1184,9 @@ namespace MobileTrans {
         /// one. Not recorded in mode VIK.AB or when there is no IMEI.
         /// </summary>
         private void RecordDeviceUsage(bool transferred) {
-            if (this.mode != VIK.AB) {
+            if (this.mode != TransMode.kTransMode_Backup) {
                 if (transferred) {
-                    var value = this.destinationSlot.BB;
+                    var value = this.destinationSlot.Device;
                     if (string.IsNullOrEmpty(value.SC.IMEI)) {
                         System.Console.WriteLine(ZKI.I(MKI.I(9135), value.SC.IMEI));
                     } else {
@@ -1199,13 +1238,13 @@ namespace MobileTrans {
             int state = app.I(TKI.I);
             if (state == 1) {
                 if (this.wipeTask != null) {
-                    this.wipeTask.I();
+                    this.wipeTask.ReleaseOnExit();
                 }
 
-                this.wipeTask = new UHI();
-                this.wipeTask.eu = option;
-                this.wipeTask.I(this.sourceSlot.BB, this.mainWindow, WipeLevel.TotalWipe);
-                this.wipeTask.CB();
+                this.wipeTask = new WipeDeviceController();
+                this.wipeTask.ShowingPos = option;
+                this.wipeTask.Setup(this.sourceSlot.Device, this.mainWindow, WipeLevel.TotalWipe);
+                this.wipeTask.PrepareWipeDevice();
             }
         }
 
@@ -1214,13 +1253,13 @@ namespace MobileTrans {
             int state = app.I(TKI.I);
             if (state == 1) {
                 if (this.wipeTask != null) {
-                    this.wipeTask.Z(this, System.EventArgs.Empty);
+                    this.wipeTask.OnStartWipe(this, System.EventArgs.Empty);
                 }
             }
         }
 
         public void OnWipeCancel(object sender, System.EventArgs e) {
-            this.wipeTask.BB();
+            this.wipeTask.AbortWipe();
         }
 
         /// <summary>
@@ -1230,16 +1269,16 @@ namespace MobileTrans {
         /// </summary>
         public int CheckDeviceLimit() {
             int limit = 0;
-            limit = this.mainWindow.ND();
+            limit = this.mainWindow.TransferLimitTimes();
             string text = GJI.Z();
             if (!string.IsNullOrEmpty(text)) {
-                if (!string.IsNullOrEmpty(this.sourceSlot.BB.SC.IMEI)) {
+                if (!string.IsNullOrEmpty(this.sourceSlot.Device.SC.IMEI)) {
                     // A plain substring test, so an IMEI contained inside a longer stored id
                     // counts as already used.
-                    if (!text.Contains(this.sourceSlot.BB.SC.IMEI)) {
+                    if (!text.Contains(this.sourceSlot.Device.SC.IMEI)) {
                         string[] entries = text.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                         if (entries.Length >= limit) {
-                            this.mainWindow.SB(QIK.CachedTransferMode, limit.ToString());
+                            this.mainWindow.CommonAlertWithString(TransferAlertID.kTransferAlertID_TransLimit6thDeviceTip, limit.ToString());
                             return 1;
                         }
 
@@ -1259,8 +1298,8 @@ namespace MobileTrans {
         public void OnStartClicked(object sender, System.EventArgs e) {
             this.isStarting = true;
             string backupFolder;
-            if (this.mode == VIK.AB) {
-                backupFolder = ((GMK)SJI.I).AB.AB;
+            if (this.mode == TransMode.kTransMode_Backup) {
+                backupFolder = ((GMK)TransPreferences.Instance).AB.AB;
                 if (!string.IsNullOrEmpty(backupFolder)) {
                     if (!FJI.Z(backupFolder)) {
                         this.isStarting = false;
@@ -1275,24 +1314,24 @@ namespace MobileTrans {
             bool keepSource = false;
             int contactLimit = int.MaxValue;
             TFI app = WMI.I(NSApplication.SharedApplication.Delegate);
-            app.Z(UIK.Z);
-            app.I(UIK.Z);
+            app.Z(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_StartCopy);
+            app.I(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_StartCopy);
             int licenseState = 1;
             isRegistered = app.oh();
-            if (this.destinationSlot.BB != null) {
-                if (this.destinationSlot.BB.FC.JD != XVD.IQ) {
-                    licenseState = app.I(this.GetDeviceId(this.destinationSlot.BB));
+            if (this.destinationSlot.Device != null) {
+                if (this.destinationSlot.Device.FC.JD != XVD.IQ) {
+                    licenseState = app.I(this.GetDeviceId(this.destinationSlot.Device));
                 }
             }
 
             // Transfers to a destination of kind XVD.IQ are always allowed; for other destinations
             // the clear flag is ignored unless the trial is accepted.
-            canTransfer = this.destinationSlot.BB.FC.JD == XVD.IQ;
+            canTransfer = this.destinationSlot.Device.FC.JD == XVD.IQ;
 
-            if (!isRegistered && this.destinationSlot.BB.FC.JD != XVD.IQ) {
-                bool preview = this.contentSelection.CB;
-                if (this.destinationSlot.BB.SC != null) {
-                    if (this.destinationSlot.BB.SC.KU == TUD.EQ) {
+            if (!isRegistered && this.destinationSlot.Device.FC.JD != XVD.IQ) {
+                bool preview = this.contentSelection.SourceContactsSelected;
+                if (this.destinationSlot.Device.SC != null) {
+                    if (this.destinationSlot.Device.SC.KU == TUD.EQ) {
                         preview = false;
                     }
                 }
@@ -1300,19 +1339,19 @@ namespace MobileTrans {
                 // An unregistered user gets a preview of up to five contact names, or none for
                 // TUD.EQ destinations or when preview is off. The count also becomes the contact
                 // limit.
-                NSArray names = this.GetContactNames(this.sourceSlot.BB, preview);
+                NSArray names = this.GetContactNames(this.sourceSlot.Device, preview);
                 contactLimit = (int)names.Count;
                 if (this.registerWindow == null) {
                     this.registerDelegate = new AIJ();
                     NSObject bundleValue = NSBundle.MainBundle.ObjectForInfoDictionary(MKI.I(838));
                     this.registerDelegate.DB(bundleValue.ToString(), string.Empty);
-                    this.registerWindow = new LIJ();
+                    this.registerWindow = new RegisterCtl();
                     this.registerWindow.Delegate = this.registerDelegate;
                 }
 
                 this.registerWindow.FirstWindow = this.mainWindow.ConnectWindow;
                 this.registerWindow.IsForlaunch = true;
-                this.registerWindow.OB(this);
+                this.registerWindow.ShowRegisterSheet(this);
                 // Blocks until the registration window ends the modal session.
                 NSApplication.SharedApplication.RunModalForWindow(this.mainWindow.ConnectWindow);
                 int isTrialClicked = 0;
@@ -1329,11 +1368,11 @@ namespace MobileTrans {
 
                 System.Console.WriteLine(string.Format(MKI.I(9250), isTrialClicked, canTransfer, isRegistered));
             } else if (licenseState == 4 || licenseState == 5) {
-                if (this.destinationSlot.BB.FC.JD != XVD.IQ) {
+                if (this.destinationSlot.Device.FC.JD != XVD.IQ) {
                     if (licenseState == 4) {
-                        this.mainWindow.TC(QIK.LicenseDeviceLimit);
+                        this.mainWindow.runWAFLimitAlert(TransferAlertID.kTransferAlertID_WAFDeviceExpire);
                     } else {
-                        this.mainWindow.TC(QIK.LicenseExpired);
+                        this.mainWindow.runWAFLimitAlert(TransferAlertID.kTransferAlertID_WAFTimeExpire);
                     }
 
                     this.isStarting = false;
@@ -1341,7 +1380,7 @@ namespace MobileTrans {
                 }
             }
 
-            if (!this.contentSelection.BB) {
+            if (!this.contentSelection.HasSelection) {
                 System.Console.WriteLine(MKI.I(9404));
                 this.isStarting = false;
                 return;
@@ -1354,29 +1393,29 @@ namespace MobileTrans {
                 }
 
                 if (confirmed == 1) {
-                    ((UVD)this.destinationSlot.BB.FC).RD -= new DWD(this.OnSyncStateChanged);
-                    ((UVD)this.destinationSlot.BB.FC).RD += new DWD(this.OnSyncStateChanged);
+                    ((UVD)this.destinationSlot.Device.FC).RD -= new DWD(this.OnSyncStateChanged);
+                    ((UVD)this.destinationSlot.Device.FC).RD += new DWD(this.OnSyncStateChanged);
                     if (this.transferJob != null) {
                         this.transferJob = null;
                     }
 
-                    this.transferJob = new FII(this.destinationSlot.BB, this.sourceSlot.BB, this.GetTransferOptions(canTransfer), contactLimit, this.mainWindow);
-                    this.transferJob.gn = this.mode;
+                    this.transferJob = new DeviceToDeviceMediator(this.destinationSlot.Device, this.sourceSlot.Device, this.GetTransferOptions(canTransfer), contactLimit, this.mainWindow);
+                    this.transferJob.ViewOptions = this.mode;
                     // Result 1 means success; the destination id is recorded with the app, and
                     // unregistered users are shown the upgrade prompt.
-                    int result = this.transferJob.pv();
+                    int result = this.transferJob.Start();
                     if (result == 1) {
                         CBI source = TLI.I;
                         CBI destination = TLI.I;
                         try {
-                            source = this.sourceSlot.BB;
-                            destination = this.destinationSlot.BB;
+                            source = this.sourceSlot.Device;
+                            destination = this.destinationSlot.Device;
                         } catch {
                             source = TLI.I;
                             destination = TLI.I;
                         }
 
-                        if (destination != null && this.mode != VIK.AB) {
+                        if (destination != null && this.mode != TransMode.kTransMode_Backup) {
                             app.Z(this.GetDeviceId(destination));
                         }
 
@@ -1397,23 +1436,23 @@ namespace MobileTrans {
 
                             if (!isRegistered || recommendation != III.I) {
                                 if (!isRegistered && !keepSource) {
-                                    app.Z(UIK.AB);
-                                    app.I(UIK.AB);
-                                    app.I.OB(this.mainWindow.ConnectWindow);
+                                    app.Z(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_EndCopy);
+                                    app.I(FunctionOrderFrontPlace.kFunctionOrderFrontPlace_EndCopy);
+                                    app.AppWindow.ShowRegisterSheet(this.mainWindow.ConnectWindow);
                                 }
                             }
                         }
                     }
 
-                    if (this.destinationSlot.BB != null) {
-                        if (this.destinationSlot.BB.FC.JD == XVD.IQ) {
-                            string backupPath = this.destinationSlot.BB.FC.DE.TB;
-                            AGK syncResult = this.destinationSlot.BB.FC.YB(null, NLI.I);
+                    if (this.destinationSlot.Device != null) {
+                        if (this.destinationSlot.Device.FC.JD == XVD.IQ) {
+                            string backupPath = this.destinationSlot.Device.FC.DE.TB;
+                            AGK syncResult = this.destinationSlot.Device.FC.YB(null, NLI.I);
                             // When the destination is of kind XVD.IQ and the transfer fails, the
                             // partial file at its path is deleted.
                             if (result != 1) {
                                 File.Delete(backupPath);
-                                if (this.sourceSlot.BB == null) {
+                                if (this.sourceSlot.Device == null) {
                                     base.BeginInvokeOnMainThread(this.ResetPanels);
                                 }
                             }
@@ -1421,8 +1460,8 @@ namespace MobileTrans {
                     }
 
                     if (keepSource) {
-                        this.pendingSource = this.sourceSlot.BB;
-                        this.mainWindow.MC(VIK.BB, WIK.None);
+                        this.pendingSource = this.sourceSlot.Device;
+                        this.mainWindow.modeChanged(TransMode.kTransMode_Erase, RestoreMode.kRestoreMode_None);
                     } else {
                         this.pendingSource = TLI.I;
                     }
@@ -1452,20 +1491,20 @@ namespace MobileTrans {
         /// </summary>
         public void StopTransfer() {
             if (this.transferJob != null) {
-                if (this.transferJob.CB == HII.Z) {
-                    this.mainWindow.GD(OIK.A);
-                    NSAlert alert = this.mainWindow.RB(QIK.StopTransfer);
+                if (this.transferJob.State == HII.Z) {
+                    this.mainWindow.SetTranferState(TransferState.kTransferState_WillCancel);
+                    NSAlert alert = this.mainWindow.CommonAlert(TransferAlertID.kTransferAlertID_ComfirmCancelTransfer);
                     int answer = alert.RunModal();
                     if (answer == 1) {
-                        if (this.transferJob.CB != HII.AB) {
-                            this.mainWindow.GD(OIK.B);
-                            this.transferJob.LB();
+                        if (this.transferJob.State != HII.AB) {
+                            this.mainWindow.SetTranferState(TransferState.kTransferState_Canceling);
+                            this.transferJob.Stop();
                             this.transferJob = null;
                             return;
                         }
                     }
 
-                    this.mainWindow.GD(OIK.C);
+                    this.mainWindow.SetTranferState(TransferState.kTransferState_DidCancel);
                     return;
                 }
             }
@@ -1496,19 +1535,19 @@ namespace MobileTrans {
         }
 
         private void ReportBackupStatistics() {
-            if (this.sourceSlot.BB == null || this.destinationSlot.BB == null) {
+            if (this.sourceSlot.Device == null || this.destinationSlot.Device == null) {
                 return;
             }
 
             // Only the first entry of CB is read; an empty CB array throws here.
-            string current = ((GMK)SJI.I).AB.Z;
-            string first = ((GMK)SJI.I).AB.CB[0];
+            string current = ((GMK)TransPreferences.Instance).AB.Z;
+            string first = ((GMK)TransPreferences.Instance).AB.CB[0];
             if (string.IsNullOrEmpty(current) || string.IsNullOrEmpty(first)) {
                 return;
             }
 
             string value = string.Empty;
-            if (this.mode == VIK.AB) {
+            if (this.mode == TransMode.kTransMode_Backup) {
                 if (current.Equals(first, StringComparison.InvariantCultureIgnoreCase)) {
                     value = MKI.I(9507);
                 } else {
@@ -1518,14 +1557,14 @@ namespace MobileTrans {
                 CJI.BB(MKI.I(9579), value);
             }
 
-            if (this.mode == VIK.I) {
+            if (this.mode == TransMode.kTransMode_Phone) {
                 value = string.Empty;
                 bool found = false;
                 XVH[] backups = TZ.I();
                 for (int i = 0; i < backups.Length; i++) {
                     var backup = backups[i] as VZ;
-                    if (!string.IsNullOrEmpty(this.sourceSlot.BB.SC.DisplayName)) {
-                        if (((BNK)backup).BE.Contains(this.sourceSlot.BB.SC.DisplayName)) {
+                    if (!string.IsNullOrEmpty(this.sourceSlot.Device.SC.DisplayName)) {
+                        if (((BNK)backup).BE.Contains(this.sourceSlot.Device.SC.DisplayName)) {
                             found = true;
                             break;
                         }
@@ -1598,8 +1637,8 @@ namespace MobileTrans {
         }
 
         private void ReportTransferStart() {
-            CBI source = this.sourceSlot.BB;
-            CBI destination = this.destinationSlot.BB;
+            CBI source = this.sourceSlot.Device;
+            CBI destination = this.destinationSlot.Device;
             if (source != null) {
                 if (destination != null) {
                     string sourceKind = source.SC.KU.ToString();
@@ -1610,7 +1649,7 @@ namespace MobileTrans {
                     string summary = string.Format(MKI.I(9924), sourceName, destinationName,
                         (!this.clearBeforeCopy) ? MKI.I(9966) : MKI.I(9955));
                     CJI.Z(MKI.I(9981), summary);
-                    this.contentSelection.GB(this.mode);
+                    this.contentSelection.SetTransferMode(this.mode);
                     this.ReportBackupStatistics();
                     if (destination.FC.JD == XVD.IQ) {
                         this.ReportDeviceKind(source, true);
@@ -1627,7 +1666,7 @@ namespace MobileTrans {
                             return;
                         }
 
-                        TGI transferMode = this.transferEngine.FB;
+                        TGI transferMode = this.transferEngine.BackupSource;
                         switch (transferMode) {
                             case TGI.Z:
                                 value = MKI.I(10048);
@@ -1653,29 +1692,29 @@ namespace MobileTrans {
                             CJI.BB(MKI.I(10302), value);
                         }
 
-                        if (this.transferEngine.FB == TGI.AB) {
+                        if (this.transferEngine.BackupSource == TGI.AB) {
                             // Dates at or before 1971-01-01 count as never set, so no interval is
                             // reported. The AB and BB branches each store the timestamp that the
                             // other branch reads.
-                            if (DateTime.Compare(SJI.I.Z.Z, new DateTime(1971, 1, 1)) > 0) {
-                                this.ReportInterval(SJI.I.Z.Z, MKI.I(10337), new string[] {
+                            if (DateTime.Compare(TransPreferences.Instance.Tips.RestoreiTunesMusicDate, new DateTime(1971, 1, 1)) > 0) {
+                                this.ReportInterval(TransPreferences.Instance.Tips.RestoreiTunesMusicDate, MKI.I(10337), new string[] {
                                     MKI.I(10394),
                                     MKI.I(10441),
                                     MKI.I(10482)
                                 });
                             }
 
-                            SJI.I.Z.I = System.DateTime.Now;
-                        } else if (this.transferEngine.FB == TGI.BB) {
-                            if (DateTime.Compare(SJI.I.Z.I, new DateTime(1971, 1, 1)) > 0) {
-                                this.ReportInterval(SJI.I.Z.I, MKI.I(10533), new string[] {
+                            TransPreferences.Instance.Tips.RestoreiTunesDate = System.DateTime.Now;
+                        } else if (this.transferEngine.BackupSource == TGI.BB) {
+                            if (DateTime.Compare(TransPreferences.Instance.Tips.RestoreiTunesDate, new DateTime(1971, 1, 1)) > 0) {
+                                this.ReportInterval(TransPreferences.Instance.Tips.RestoreiTunesDate, MKI.I(10533), new string[] {
                                     MKI.I(10590),
                                     MKI.I(10637),
                                     MKI.I(10678)
                                 });
                             }
 
-                            SJI.I.Z.Z = System.DateTime.Now;
+                            TransPreferences.Instance.Tips.RestoreiTunesMusicDate = System.DateTime.Now;
                         }
                     }
                 }
@@ -1767,8 +1806,8 @@ namespace MobileTrans {
         private void ShowDevicePicker(object sender, System.EventArgs e) {
             int count = XHE.I.Count;
             if (count > 2) {
-                DGI panel = PMI.I(sender);
-                panel.I(this.sourceSlot.BB, this.destinationSlot.BB);
+                DeviceController panel = PMI.I(sender);
+                panel.SelectDevice(this.sourceSlot.Device, this.destinationSlot.Device);
             }
         }
 
@@ -1803,86 +1842,86 @@ namespace MobileTrans {
             }
         }
 
-        public void OnItemStarted(RGI engine) {
-            CHI item = this.contentSelection.JB(engine.BB);
+        public void OnItemStarted(BackupFilesWindow engine) {
+            AppleScriptHrefVersion item = this.contentSelection.Find(engine.DeviceInfo);
             if (item != null) {
-                item.I.FB = TJI.I;
+                item.MusicOption.State = TJI.I;
             }
         }
 
-        public void OnItemProgress(RGI engine, int percent, long elapsed) {
-            CHI item = this.contentSelection.JB(engine.BB);
+        public void OnItemProgress(BackupFilesWindow engine, int percent, long elapsed) {
+            AppleScriptHrefVersion item = this.contentSelection.Find(engine.DeviceInfo);
             if (item != null) {
-                item.I.FB = percent;
+                item.MusicOption.Count = percent;
             }
 
             // Elapsed time is passed through FJI.BB with 1000 before display.
-            this.mainWindow.AD(FJI.BB(elapsed, 1000L));
+            this.mainWindow.SetiTunesMusicSelectSize(FJI.BB(elapsed, 1000L));
         }
 
-        public void OnItemFinished(RGI engine) {
-            CHI item = this.contentSelection.JB(engine.BB);
+        public void OnItemFinished(BackupFilesWindow engine) {
+            AppleScriptHrefVersion item = this.contentSelection.Find(engine.DeviceInfo);
             if (item != null) {
-                item.I.FB = TJI.I;
+                item.MusicOption.State = TJI.I;
             }
         }
 
-        public void OnPaused(RGI engine) {
+        public void OnPaused(BackupFilesWindow engine) {
         }
 
-        public void OnFailed(RGI engine, TGI transferMode) {
+        public void OnFailed(BackupFilesWindow engine, TGI transferMode) {
             if (transferMode == TGI.Z) {
-                NSAlert alert = this.mainWindow.RB(QIK.TransferFailedContent);
+                NSAlert alert = this.mainWindow.CommonAlert(TransferAlertID.kTransferAlertID_BlackBerryBackupFileEncrypted);
                 alert.RunModal();
             }
 
             if (transferMode == TGI.AB) {
-                NSAlert alert = this.mainWindow.RB(QIK.TransferFailedContact);
+                NSAlert alert = this.mainWindow.CommonAlert(TransferAlertID.kTransferAlertID_iTunesBackupFileEncrypted);
                 alert.RunModal();
             }
         }
 
-        public void OnFinished(RGI engine) {
-            NSAlert alert = this.mainWindow.RB(QIK.TransferFinished);
+        public void OnFinished(BackupFilesWindow engine) {
+            NSAlert alert = this.mainWindow.CommonAlert(TransferAlertID.kTransferAlertID_CloseiTunesTip);
             alert.RunModal();
         }
 
-        public void OnItemsLoaded(RGI engine, NSArray items) {
+        public void OnItemsLoaded(BackupFilesWindow engine, NSArray items) {
             if (items == null) {
                 items = new NSArray();
             }
 
-            base.BeginInvokeOnMainThread(() => this.mainWindow.BD(items));
+            base.BeginInvokeOnMainThread(() => this.mainWindow.SetRestoreData(items));
         }
 
-        public void OnContentCleared(RGI engine) {
+        public void OnContentCleared(BackupFilesWindow engine) {
             this.ClearContent(false);
         }
 
-        public void OnContentReloaded(RGI engine) {
+        public void OnContentReloaded(BackupFilesWindow engine) {
             this.LoadContent(false);
         }
 
-        public void OnContentReset(RGI engine, bool forceReload) {
+        public void OnContentReset(BackupFilesWindow engine, bool forceReload) {
             this.ClearContent(true);
             this.LoadContent(forceReload);
         }
 
-        public void OnContentRefreshed(RGI engine, bool reload) {
-            this.mainWindow.XC(KIK.DB, MIK.Z);
+        public void OnContentRefreshed(BackupFilesWindow engine, bool reload) {
+            this.mainWindow.SetContentState(TransferContent.kTransferContent_Music, TransferContentState.kTransferContentState_Loading);
             this.ReloadDestinationContent(reload);
         }
 
-        public void OnMessage(RGI engine, string title, string message) {
-            this.mainWindow.ZB(title, message);
+        public void OnMessage(BackupFilesWindow engine, string title, string message) {
+            this.mainWindow.getBlackBerryPasswordWithAccount(title, message);
         }
 
-        public void OnResult(RGI engine, int code, bool success, string message) {
-            this.mainWindow.DB(code, success, message);
+        public void OnResult(BackupFilesWindow engine, int code, bool success, string message) {
+            this.mainWindow.BB10PasswordValidOrBackupDecryptFinished(code, success, message);
         }
 
         private void RefreshAfterSourceLoaded() {
-            if (this.mode != VIK.BB) {
+            if (this.mode != TransMode.kTransMode_Erase) {
                 this.LoadContent(false);
                 this.UpdateStartButton();
             }
@@ -1912,8 +1951,8 @@ namespace MobileTrans {
         }
 
         private void ResetPanels() {
-            this.mainWindow.LB(JIK.Z, LIK.BB);
-            this.mainWindow.LB(JIK.I, LIK.I);
+            this.mainWindow.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Target, MobileState.kMobileState_ConnectSucceed);
+            this.mainWindow.ChangeMobileState(MobileIdentifier.kMobileIdentifier_Source, MobileState.kMobileState_Welcome);
         }
     }
 }

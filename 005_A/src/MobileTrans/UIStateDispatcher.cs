@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using MonoMac.Foundation;
+using A;
+using MobileTrans.UI;
 using Helper;
 using MonoMac.AppKit;
 using System.Globalization;
@@ -32,7 +34,7 @@ namespace MobileTrans
 	{
 		private BackupRecord msg;
 
-		private ConnectedDevice usmessage;
+		private CBI usmessage;
 
 		public string RunStateString;
 
@@ -54,7 +56,7 @@ namespace MobileTrans
 				// Trims the last underscore and the nine characters before it, but only when the
 				// cut point is past index 0; shorter names fall back to the bare file name so
 				// Substring never gets a zero or negative length.
-				if (data.FileHeaderType.Contains (StringTable.Get (3616)) && data.FileHeaderType.LastIndexOf ('_') - 9 > 0) {
+				if (data.FileHeaderType.Contains (MKI.I (3616)) && data.FileHeaderType.LastIndexOf ('_') - 9 > 0) {
 					RunStateString = data.FileHeaderType.Substring (0, data.FileHeaderType.LastIndexOf ('_') - 9);
 				} else {
 					RunStateString = Path.GetFileNameWithoutExtension (data.FileHeaderType);
@@ -81,10 +83,10 @@ namespace MobileTrans
 			string result = string.Empty;
 			CultureInfo culture = CultureInfo.CurrentCulture;
 			DateTime reference = msg.ModifiedDate;
-			if (DateHandling.AreDatesEqual (reference.Date, DateTime.Now.Date)) {
+			if (HMI.I (reference.Date, DateTime.Now.Date)) {
 				result = reference.ToString (culture.DateTimeFormat.LongTimePattern);
 			} else {
-				int daysDiff = DateCalculation.Difference (DateTime.Now, reference).Days;
+				int daysDiff = ALI.I (DateTime.Now, reference).Days;
 				if (daysDiff <= 30) {
 					// A record from yesterday evening can be less than 24 hours old and give 0
 					// days, so it is shown as 1 rather than 0.
@@ -105,7 +107,7 @@ namespace MobileTrans
 			return result;
 		}
 
-		public ConnectedDevice UIStateMessages {
+		public CBI UIStateMessages {
 			get {
 				return  usmessage;
 			}
@@ -128,11 +130,11 @@ namespace MobileTrans
 
 		private object sender;
 
-		private UIControlType kind;
+		private TransferContent kind;
 
 		private int value;
 
-		public DgarationEventArgs (object caller, object sender, UIControlType kind, int value)
+		public DgarationEventArgs (object caller, object sender, TransferContent kind, int value)
 		{
 			this.caller = caller;
 			this.sender = sender;
@@ -152,7 +154,7 @@ namespace MobileTrans
 			}
 		}
 
-		public UIControlType ControlType {
+		public TransferContent ControlType {
 			get {
 				return  kind;
 			}
@@ -169,23 +171,23 @@ namespace MobileTrans
 	/// Keeps one AppleScriptHrefVersion per source device and turns their option states into the
 	/// transfer window's item states.
 	/// </summary>
-	public class UIStateDispatcher : NSObject, ITransferStateProvider
+	public class UIStateDispatcher : NSObject, GGI
 	{
 		private static object syncRoot = new object ();
 
-		private ConnectedDevice source;
+		private CBI source;
 
-		private ConnectedDevice target;
+		private CBI target;
 
 		private List<AppleScriptHrefVersion> controllers;
 
-		public TransferViewController UI;
+		public Transface UI;
 
 		private EventHandler controlSelectedHandler;
 
-		private ContentCapability sourceCapabilities;
+		private IBI sourceCapabilities;
 
-		private ContentCapability targetCapabilities;
+		private IBI targetCapabilities;
 
 		public event EventHandler StateChanged;
 
@@ -207,11 +209,11 @@ namespace MobileTrans
 		/// Decides whether one content kind can be offered and pushes its state, count and checkbox
 		/// to the UI; source must be set before this is called because its platform is read first.
 		/// </summary>
-		private void UpdateItem (ContentCapability capability, UIControlType kind, ContentOption option)
+		private void UpdateItem (IBI capability, TransferContent kind, DataInstaller option)
 		{
 			bool available = false;
-			DevicePlatform platform = source.Info.Platform;
-			PlatformOverride platformOverride = PlatformOverrides.Find (source.Info);
+			TUD platform = source.SC.KU;
+			PlatformOverride platformOverride = PlatformOverrides.Find (source.SC);
 			if (platformOverride != null) {
 				platform = platformOverride.Platform;
 			}
@@ -219,74 +221,74 @@ namespace MobileTrans
 				// With both phones present, the kind must be in both capability sets.
 				available = (TargetCapabilities & capability & (SourceCapabilities & capability)) == capability;
 			} else if (Source != null) {
-				if (option.Status != null) {
-					if ((option.Status.Access & AccessRights.Read) == AccessRights.Read) {
+				if (option.Syncable != null) {
+					if ((option.Syncable.CB & 1) == 1) {
 						available = (SourceCapabilities & capability) == capability;
 					}
 				}
 			}
 			// With no account for the target, contacts are disabled, but a loaded count is still
 			// shown.
-			if (Target != null && capability == ContentCapability.Contacts) {
-				AccountRecord account = AccountStore.Find (Target.AccountId);
+			if (Target != null && capability == IBI.Music) {
+				FZH account = Target.EC;
 				if (account == null) {
-					Console.WriteLine (StringTable.Get (7848));
+					Console.WriteLine (MKI.I (7848));
 					available = false;
-					if (option.IsLoaded) {
+					if (option.IsReady) {
 						if (option.Count >= 0) {
-							UI.SetItemCount (kind, option.Count);
+							UI.SetContentItemCount (kind, option.Count);
 						}
 					}
 				}
 			}
-			if (Source != null && Target != null && capability == ContentCapability.Calendar && available) {
+			if (Source != null && Target != null && capability == IBI.Videos && available) {
 				bool writable;
 				// Calendar copies only between phones of the same platform, or to a target with
 				// platform Any, and need write access on both sides; otherwise the saved check is
 				// cleared too.
-				if ((platform == Target.Info.Platform || Target.Info.Platform == DevicePlatform.Any) && (Source.Features.Access & AccessRights.Write) == AccessRights.Write) {
-					writable = (Target.Features.Storage.Access & AccessRights.Write) == AccessRights.Write;
+				if ((platform == Target.SC.KU || Target.SC.KU == TUD.All) && (Source.PB.BB & DHK.SaveAll) == DHK.SaveAll) {
+					writable = (Target.PB.BB & DHK.SaveAll) == DHK.SaveAll;
 				} else {
 					writable = false;
 				}
 				available = writable;
 				if (!available) {
-					SetOptionChecked (UIControlType.Calendar, available);
+					SetOptionChecked (TransferContent.kTransfercontent_Calendar, available);
 				}
-			} else if (Source != null && capability == ContentCapability.Calendar) {
+			} else if (Source != null && capability == IBI.Videos) {
 				if (available) {
-					available = (Source.Features.Access & AccessRights.Write) == AccessRights.Write;
+					available = (Source.PB.BB & DHK.SaveAll) == DHK.SaveAll;
 					if (!available) {
-						SetOptionChecked (UIControlType.Calendar, available);
+						SetOptionChecked (TransferContent.kTransfercontent_Calendar, available);
 					}
 				}
 			}
-			if (Target != null && capability == ContentCapability.CallLogs) {
+			if (Target != null && capability == IBI.Bookmarks) {
 				if (available) {
-					available = (Target.Services.Telephony.Access & AccessRights.Write) != 0;
+					available = (Target.QB.BB & DHK.SaveAll) != 0;
 				}
 			}
 			// Every disabled item is also unchecked, so no unavailable kind stays selected.
 			if (!available) {
-				UI.SetItemState (kind, ItemState.Disabled);
-				UI.SetItemChecked (kind, false);
-			} else if (option.IsLoaded && option.Count >= 0) {
-				UI.SetItemCount (kind, option.Count);
-				UI.SetItemState (kind, ItemState.Ready);
+				UI.SetContentState (kind, TransferContentState.kTransferContentState_NotSupport);
+				UI.SetContentChecked (kind, false);
+			} else if (option.IsReady && option.Count >= 0) {
+				UI.SetContentItemCount (kind, option.Count);
+				UI.SetContentState (kind, TransferContentState.kTransferContentState_LoadSucceed);
 				// An item with a zero count, or with no target yet, is shown as ready but cannot
 				// be checked.
 				if (option.Count > 0 && target != null) {
-					UI.SetItemEnabled (kind, true);
-					UI.SetItemChecked (kind, option.SaveChecked);
+					UI.SetContentEnable (kind, true);
+					UI.SetContentChecked (kind, option.SaveChecked);
 				} else {
-					UI.SetItemEnabled (kind, false);
-					UI.SetItemChecked (kind, false);
+					UI.SetContentEnable (kind, false);
+					UI.SetContentChecked (kind, false);
 				}
-				if (option.Status != null) {
+				if (option.Syncable != null) {
 					// Failed replaces Ready after the count has been set, so the count stays
 					// visible.
-					if (option.Status.SyncState == SyncStatus.Failed) {
-						UI.SetItemState (kind, ItemState.Failed);
+					if (option.Syncable.SyncState == ZGK.Outdated) {
+						UI.SetContentState (kind, TransferContentState.kTransferContentState_LoadFailed);
 					}
 				}
 			}
@@ -301,14 +303,14 @@ namespace MobileTrans
 			if (UI != null) {
 				AppleScriptHrefVersion controller = Find (this.Source);
 				if (controller != null) {
-					UpdateItem (ContentCapability.Contacts, UIControlType.Contacts, controller.ContactsOption);
-					UpdateItem (ContentCapability.Apps, UIControlType.Apps, controller.AppsOption);
-					UpdateItem (ContentCapability.Calendar, UIControlType.Calendar, controller.CalendarOption);
-					UpdateItem (ContentCapability.CallLogs, UIControlType.CallLogs, controller.CallLogsOption);
-					UpdateItem (ContentCapability.Messages, UIControlType.Messages, controller.MessagesOption);
-					UpdateItem (ContentCapability.Photos, UIControlType.Photos, controller.PhotosOption);
-					UpdateItem (ContentCapability.Music, UIControlType.Music, controller.MusicOption);
-					UpdateItem (ContentCapability.Videos, UIControlType.Videos, controller.VideosOption);
+					UpdateItem (IBI.Music, TransferContent.kTransferContent_Contacts, controller.ContactsOption);
+					UpdateItem (IBI.Messages, TransferContent.kTransferContent_Application, controller.AppsOption);
+					UpdateItem (IBI.Videos, TransferContent.kTransfercontent_Calendar, controller.CalendarOption);
+					UpdateItem (IBI.Bookmarks, TransferContent.kTransferContent_Calllog, controller.CallLogsOption);
+					UpdateItem (IBI.Photos, TransferContent.kTransferContent_SMS, controller.MessagesOption);
+					UpdateItem (IBI.Contacts, TransferContent.kTransferContent_Picture, controller.PhotosOption);
+					UpdateItem (IBI.Calendars, TransferContent.kTransferContent_Music, controller.MusicOption);
+					UpdateItem (IBI.Voicemail, TransferContent.kTransferContent_Video, controller.VideosOption);
 				}
 			}
 		}
@@ -318,7 +320,7 @@ namespace MobileTrans
 			controlSelectedHandler = new EventHandler (OnControlSelected);
 		}
 
-		public ConnectedDevice Source {
+		public CBI Source {
 			get {
 				return source;
 			}
@@ -327,7 +329,7 @@ namespace MobileTrans
 			// reuses its loaded options.
 			set {
 				source = value;
-				SourceCapabilities = ContentCapability.None;
+				SourceCapabilities = IBI.None;
 				lock (syncRoot) {
 					if (value != null) {
 						AppleScriptHrefVersion existing = Find (value);
@@ -343,24 +345,24 @@ namespace MobileTrans
 			}
 		}
 
-		public ConnectedDevice Target {
+		public CBI Target {
 			get {
 				return target;
 			}
 			set {
 				// Clearing the cache first makes the next read take the new target's capabilities.
-				TargetCapabilities = ContentCapability.None;
+				TargetCapabilities = IBI.None;
 				target = value;
 			}
 		}
 
-		public ContentCapability SourceCapabilities {
+		public IBI SourceCapabilities {
 			get {
 				// None serves as "not yet read", so a device that reports None is asked again on
 				// every read.
-				if (sourceCapabilities == ContentCapability.None) {
+				if (sourceCapabilities == IBI.None) {
 					if (Source != null) {
-						sourceCapabilities = Source.Capabilities;
+						sourceCapabilities = Source.DB;
 					}
 				}
 				return sourceCapabilities;
@@ -370,11 +372,11 @@ namespace MobileTrans
 			}
 		}
 
-		public ContentCapability TargetCapabilities {
+		public IBI TargetCapabilities {
 			get {
-				if (targetCapabilities == ContentCapability.None) {
+				if (targetCapabilities == IBI.None) {
 					if (Target != null) {
-						targetCapabilities = Target.Capabilities;
+						targetCapabilities = Target.DB;
 					}
 				}
 				return targetCapabilities;
@@ -386,11 +388,11 @@ namespace MobileTrans
 
 		private bool IsTargetConnected ()
 		{
-			ConnectedDevice device = Target;
-			return device != null && device.Connection.IsConnected;
+			CBI device = Target;
+			return device != null && device.FC.CD;
 		}
 
-		public void SetTransferMode (TransferMode mode)
+		public void SetTransferMode (TransMode mode)
 		{
 		}
 
@@ -398,9 +400,9 @@ namespace MobileTrans
 		/// Returns an empty selection unless both phones and a source controller exist. A kind is
 		/// chosen only if checked, non-empty and supported by the target.
 		/// </summary>
-		public TransferSelection GetSelection ()
+		public FGI GetSelection ()
 		{
-			TransferSelection empty = new TransferSelection ();
+			FGI empty = new FGI ();
 			if (Source == null) {
 				return empty;
 			}
@@ -411,27 +413,27 @@ namespace MobileTrans
 			if (controller == null) {
 				return empty;
 			}
-			TransferSelection selection = new TransferSelection ();
-			selection.Calendar = controller.CalendarOption.SaveChecked && (controller.CalendarOption.Count > 0 && (TargetCapabilities & ContentCapability.Calendar) == ContentCapability.Calendar);
-			selection.Apps = controller.AppsOption.SaveChecked && (controller.AppsOption.Count > 0 && (TargetCapabilities & ContentCapability.Apps) == ContentCapability.Apps);
-			selection.Contacts = controller.ContactsOption.SaveChecked && (controller.ContactsOption.Count > 0 && (TargetCapabilities & ContentCapability.Contacts) == ContentCapability.Contacts);
-			selection.CallLogs = controller.CallLogsOption.SaveChecked && (controller.CallLogsOption.Count > 0 && (TargetCapabilities & ContentCapability.CallLogs) == ContentCapability.CallLogs);
-			selection.Messages = controller.MessagesOption.SaveChecked && (controller.MessagesOption.Count > 0 && (TargetCapabilities & ContentCapability.Messages) == ContentCapability.Messages);
-			selection.Music = controller.MusicOption.SaveChecked && (controller.MusicOption.Count > 0 && (TargetCapabilities & ContentCapability.Music) == ContentCapability.Music);
-			selection.Videos = controller.VideosOption.SaveChecked && (controller.VideosOption.Count > 0 && (TargetCapabilities & ContentCapability.Videos) == ContentCapability.Videos);
-			selection.Photos = controller.PhotosOption.SaveChecked && (controller.PhotosOption.Count > 0 && (TargetCapabilities & ContentCapability.Photos) == ContentCapability.Photos);
+			FGI selection = new FGI ();
+			selection.Z = controller.CalendarOption.SaveChecked && (controller.CalendarOption.Count > 0 && (TargetCapabilities & IBI.Videos) == IBI.Videos);
+			selection.CB = controller.AppsOption.SaveChecked && (controller.AppsOption.Count > 0 && (TargetCapabilities & IBI.Messages) == IBI.Messages);
+			selection.I = controller.ContactsOption.SaveChecked && (controller.ContactsOption.Count > 0 && (TargetCapabilities & IBI.Music) == IBI.Music);
+			selection.BB = controller.CallLogsOption.SaveChecked && (controller.CallLogsOption.Count > 0 && (TargetCapabilities & IBI.Bookmarks) == IBI.Bookmarks);
+			selection.AB = controller.MessagesOption.SaveChecked && (controller.MessagesOption.Count > 0 && (TargetCapabilities & IBI.Photos) == IBI.Photos);
+			selection.EB = controller.MusicOption.SaveChecked && (controller.MusicOption.Count > 0 && (TargetCapabilities & IBI.Calendars) == IBI.Calendars);
+			selection.FB = controller.VideosOption.SaveChecked && (controller.VideosOption.Count > 0 && (TargetCapabilities & IBI.Voicemail) == IBI.Voicemail);
+			selection.DB = controller.PhotosOption.SaveChecked && (controller.PhotosOption.Count > 0 && (TargetCapabilities & IBI.Contacts) == IBI.Contacts);
 			// These repeat the contacts and call log checks of UpdateItem, so a checked item that
 			// the target cannot take is still dropped.
 			if (Target != null) {
-				AccountRecord account = AccountStore.Find (Target.AccountId);
+				FZH account = Target.EC;
 				if (account == null) {
-					selection.Contacts = false;
+					selection.I = false;
 				}
 			}
 			if (Target != null) {
-				bool writable = (Target.Services.Telephony.Access & AccessRights.Write) != 0;
+				bool writable = (Target.QB.BB & DHK.SaveAll) != 0;
 				if (!writable) {
-					selection.CallLogs = false;
+					selection.BB = false;
 				}
 			}
 			return selection;
@@ -457,27 +459,27 @@ namespace MobileTrans
 				bool result = false;
 				AppleScriptHrefVersion controller = Find (Source);
 				if (controller != null) {
-					result |= controller.CalendarOption.SaveChecked && (controller.CalendarOption.Count > 0 && (TargetCapabilities & ContentCapability.Calendar) == ContentCapability.Calendar);
-					result |= controller.AppsOption.SaveChecked && (controller.AppsOption.Count > 0 && (TargetCapabilities & ContentCapability.Apps) == ContentCapability.Apps);
-					result |= controller.MessagesOption.SaveChecked && (controller.MessagesOption.Count > 0 && (TargetCapabilities & ContentCapability.Messages) == ContentCapability.Messages);
-					result |= controller.MusicOption.SaveChecked && (controller.MusicOption.Count > 0 && (TargetCapabilities & ContentCapability.Music) == ContentCapability.Music);
-					result |= controller.VideosOption.SaveChecked && (controller.VideosOption.Count > 0 && (TargetCapabilities & ContentCapability.Videos) == ContentCapability.Videos);
-					result |= controller.PhotosOption.SaveChecked && (controller.PhotosOption.Count > 0 && (TargetCapabilities & ContentCapability.Photos) == ContentCapability.Photos);
+					result |= controller.CalendarOption.SaveChecked && (controller.CalendarOption.Count > 0 && (TargetCapabilities & IBI.Videos) == IBI.Videos);
+					result |= controller.AppsOption.SaveChecked && (controller.AppsOption.Count > 0 && (TargetCapabilities & IBI.Messages) == IBI.Messages);
+					result |= controller.MessagesOption.SaveChecked && (controller.MessagesOption.Count > 0 && (TargetCapabilities & IBI.Photos) == IBI.Photos);
+					result |= controller.MusicOption.SaveChecked && (controller.MusicOption.Count > 0 && (TargetCapabilities & IBI.Calendars) == IBI.Calendars);
+					result |= controller.VideosOption.SaveChecked && (controller.VideosOption.Count > 0 && (TargetCapabilities & IBI.Voicemail) == IBI.Voicemail);
+					result |= controller.PhotosOption.SaveChecked && (controller.PhotosOption.Count > 0 && (TargetCapabilities & IBI.Contacts) == IBI.Contacts);
 					if (Target != null) {
-						AccountRecord account = AccountStore.Find (Target.AccountId);
+						FZH account = Target.EC;
 						if (account != null) {
-							result |= controller.ContactsOption.SaveChecked && (controller.ContactsOption.Count > 0 && (TargetCapabilities & ContentCapability.Contacts) == ContentCapability.Contacts);
+							result |= controller.ContactsOption.SaveChecked && (controller.ContactsOption.Count > 0 && (TargetCapabilities & IBI.Music) == IBI.Music);
 						}
 					} else {
-						result |= controller.ContactsOption.SaveChecked && (controller.ContactsOption.Count > 0 && (TargetCapabilities & ContentCapability.Contacts) == ContentCapability.Contacts);
+						result |= controller.ContactsOption.SaveChecked && (controller.ContactsOption.Count > 0 && (TargetCapabilities & IBI.Music) == IBI.Music);
 					}
 					if (Target != null) {
-						bool writable = (Target.Services.Telephony.Access & AccessRights.Write) != 0;
+						bool writable = (Target.QB.BB & DHK.SaveAll) != 0;
 						if (writable) {
-							result |= controller.CallLogsOption.SaveChecked && (controller.CallLogsOption.Count > 0 && (TargetCapabilities & ContentCapability.CallLogs) == ContentCapability.CallLogs);
+							result |= controller.CallLogsOption.SaveChecked && (controller.CallLogsOption.Count > 0 && (TargetCapabilities & IBI.Bookmarks) == IBI.Bookmarks);
 						}
 					} else {
-						result |= controller.CallLogsOption.SaveChecked && (controller.CallLogsOption.Count > 0 && (TargetCapabilities & ContentCapability.CallLogs) == ContentCapability.CallLogs);
+						result |= controller.CallLogsOption.SaveChecked && (controller.CallLogsOption.Count > 0 && (TargetCapabilities & IBI.Bookmarks) == IBI.Bookmarks);
 					}
 				}
 				return result;
@@ -502,12 +504,12 @@ namespace MobileTrans
 		/// The device argument is ignored; this always loads for the current source, and only while
 		/// it is connected. The items are marked as loading before loading starts.
 		/// </summary>
-		public void LoadSource (ConnectedDevice device, bool enabled)
+		public void LoadSource (CBI device, bool enabled)
 		{
 			using (new NSAutoreleasePool ()) {
-				ConnectedDevice current = this.Source;
+				CBI current = this.Source;
 				if (current != null) {
-					if (current.Connection.IsConnected) {
+					if (current.FC.CD) {
 						base.InvokeOnMainThread (new NSAction (MarkAllLoading));
 						AppleScriptHrefVersion controller = Find (this.Source);
 						if (controller == null) {
@@ -519,12 +521,12 @@ namespace MobileTrans
 			}
 		}
 
-		public void ReloadMusic (ConnectedDevice device, bool enabled)
+		public void ReloadMusic (CBI device, bool enabled)
 		{
 			using (new NSAutoreleasePool ()) {
-				ConnectedDevice current = this.Source;
+				CBI current = this.Source;
 				if (current != null) {
-					if (current.Connection.IsConnected) {
+					if (current.FC.CD) {
 						base.InvokeOnMainThread (new NSAction (MarkMusicLoading));
 						AppleScriptHrefVersion controller = Find (this.Source);
 						if (controller != null) {
@@ -536,10 +538,10 @@ namespace MobileTrans
 		}
 
 		/// <summary>
-		/// Matches by reference, so a different ConnectedDevice object for the same phone is not
+		/// Matches by reference, so a different CBI object for the same phone is not
 		/// found.
 		/// </summary>
-		public AppleScriptHrefVersion Find (ConnectedDevice device)
+		public AppleScriptHrefVersion Find (CBI device)
 		{
 			AppleScriptHrefVersion result = null;
 			if (device == null) {
@@ -560,14 +562,14 @@ namespace MobileTrans
 		public void ResetItems (bool resetOptions)
 		{
 			base.InvokeOnMainThread (new NSAction (() => {
-				UI.SetItemState (UIControlType.Contacts, ItemState.None);
-				UI.SetItemState (UIControlType.Apps, ItemState.None);
-				UI.SetItemState (UIControlType.Messages, ItemState.None);
-				UI.SetItemState (UIControlType.CallLogs, ItemState.None);
-				UI.SetItemState (UIControlType.Calendar, ItemState.None);
-				UI.SetItemState (UIControlType.Photos, ItemState.None);
-				UI.SetItemState (UIControlType.Music, ItemState.None);
-				UI.SetItemState (UIControlType.Videos, ItemState.None);
+				UI.SetContentState (TransferContent.kTransferContent_Contacts, TransferContentState.kTransferContentState_Welcome);
+				UI.SetContentState (TransferContent.kTransferContent_Application, TransferContentState.kTransferContentState_Welcome);
+				UI.SetContentState (TransferContent.kTransferContent_SMS, TransferContentState.kTransferContentState_Welcome);
+				UI.SetContentState (TransferContent.kTransferContent_Calllog, TransferContentState.kTransferContentState_Welcome);
+				UI.SetContentState (TransferContent.kTransfercontent_Calendar, TransferContentState.kTransferContentState_Welcome);
+				UI.SetContentState (TransferContent.kTransferContent_Picture, TransferContentState.kTransferContentState_Welcome);
+				UI.SetContentState (TransferContent.kTransferContent_Music, TransferContentState.kTransferContentState_Welcome);
+				UI.SetContentState (TransferContent.kTransferContent_Video, TransferContentState.kTransferContentState_Welcome);
 				if (resetOptions) {
 					AppleScriptHrefVersion sourceController = Find (Source);
 					if (sourceController != null) {
@@ -581,7 +583,7 @@ namespace MobileTrans
 			}));
 		}
 
-		public void SetOptionChecked (UIControlType kind, bool value)
+		public void SetOptionChecked (TransferContent kind, bool value)
 		{
 			AppleScriptHrefVersion controller = Find (this.Source);
 			if (controller != null) {
@@ -595,32 +597,32 @@ namespace MobileTrans
 		/// </summary>
 		private void OnControlSelected (object sender, EventArgs args)
 		{
-			Console.WriteLine (StringTable.Get (7992));
+			Console.WriteLine (MKI.I (7992));
 			DgarationEventArgs e = (DgarationEventArgs)args;
 			if (e.Sender != (object)this.Source) {
 				if (e.Sender != (object)this.Target) {
 					return;
 				}
 			}
-			Console.WriteLine (StringTable.Get (8053) + e.ControlType.ToString ());
+			Console.WriteLine (MKI.I (8053) + e.ControlType.ToString ());
 			base.BeginInvokeOnMainThread (new NSAction (Refresh));
 		}
 
 		private void MarkAllLoading ()
 		{
-			UI.SetItemState (UIControlType.Contacts, ItemState.Loading);
-			UI.SetItemState (UIControlType.Messages, ItemState.Loading);
-			UI.SetItemState (UIControlType.Apps, ItemState.Loading);
-			UI.SetItemState (UIControlType.CallLogs, ItemState.Loading);
-			UI.SetItemState (UIControlType.Calendar, ItemState.Loading);
-			UI.SetItemState (UIControlType.Photos, ItemState.Loading);
-			UI.SetItemState (UIControlType.Music, ItemState.Loading);
-			UI.SetItemState (UIControlType.Videos, ItemState.Loading);
+			UI.SetContentState (TransferContent.kTransferContent_Contacts, TransferContentState.kTransferContentState_Loading);
+			UI.SetContentState (TransferContent.kTransferContent_SMS, TransferContentState.kTransferContentState_Loading);
+			UI.SetContentState (TransferContent.kTransferContent_Application, TransferContentState.kTransferContentState_Loading);
+			UI.SetContentState (TransferContent.kTransferContent_Calllog, TransferContentState.kTransferContentState_Loading);
+			UI.SetContentState (TransferContent.kTransfercontent_Calendar, TransferContentState.kTransferContentState_Loading);
+			UI.SetContentState (TransferContent.kTransferContent_Picture, TransferContentState.kTransferContentState_Loading);
+			UI.SetContentState (TransferContent.kTransferContent_Music, TransferContentState.kTransferContentState_Loading);
+			UI.SetContentState (TransferContent.kTransferContent_Video, TransferContentState.kTransferContentState_Loading);
 		}
 
 		private void MarkMusicLoading ()
 		{
-			UI.SetItemState (UIControlType.Music, ItemState.Loading);
+			UI.SetContentState (TransferContent.kTransferContent_Music, TransferContentState.kTransferContentState_Loading);
 		}
 
 		/// <summary>
@@ -634,6 +636,65 @@ namespace MobileTrans
 					OnStateChanged (EventArgs.Empty);
 				}
 			}
+		}
+	}
+}
+
+namespace MobileTrans
+{
+	public class ListItemBase
+	{
+	}
+
+	/// <summary>
+	/// A phone model that the device library takes for another platform.
+	/// </summary>
+	public class PlatformOverride
+	{
+		public TUD Platform { get; set; }
+	}
+
+	/// <summary>
+	/// The device library's list of such models. It names none here, so every phone keeps its own
+	/// platform.
+	/// </summary>
+	public static class PlatformOverrides
+	{
+		public static PlatformOverride Find (DeviceInfo info)
+		{
+			return null;
+		}
+	}
+
+	public enum StringValueExplicitType
+	{
+		Identity,
+		Name,
+		FullName
+	}
+
+	/// <summary>
+	/// A backup file as a list entry shows it: its file name, its date and the phone it belongs to.
+	/// </summary>
+	public class BackupRecord
+	{
+		public string FileHeaderType { get; set; }
+
+		public DateTime ModifiedDate { get; set; }
+
+		public string DateText { get; set; }
+
+		public CBI UIStateMessages { get; set; }
+	}
+}
+
+namespace Helper
+{
+	internal static class VectorHelper
+	{
+		internal static bool ValidateSource (A.CBI device)
+		{
+			return device != null;
 		}
 	}
 }

@@ -7,13 +7,15 @@ using System.Threading;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
 using MobileDevice;
+using MobileTrans.UI;
+using A;
 
 namespace Ak.MobiTrans
 {
     /// <summary>
     /// Back end of the restore screen. It keeps the chosen backup source, the listed backups or
     /// devices and the per-file check states, and reports every outcome to the
-    /// IRestoreAgentListener set in RestoreAgentListener. Every Notify helper does nothing while no
+    /// NGI set in RestoreAgentListener. Every Notify helper does nothing while no
     /// listener is set.
     /// </summary>
     public class BackupFilesWindow : MonoMac.Foundation.NSObject, IRestoreAgent
@@ -24,7 +26,7 @@ namespace Ak.MobiTrans
         private XVH m_SelectedBackupInfo;
         private KVG m_DevicesObtainResult;
         private KJE[] m_BackupFiles;
-        private IRestoreAgentListener m_RestoreAgent;
+        private NGI m_RestoreAgent;
         private XVH[] m_BackupInfos;
         private AGK m_DecodeTask;
         private bool m_DecryptMessageSMS;
@@ -117,7 +119,7 @@ namespace Ak.MobiTrans
         public void DeviceSwitched(CBI oldDevice, CBI newDevice) {
         }
 
-        public IRestoreAgentListener RestoreAgentListener {
+        public NGI RestoreAgentListener {
             get {
                 return m_RestoreAgent;
             }
@@ -354,19 +356,19 @@ namespace Ak.MobiTrans
         private void OnBackupRestoreEnd(object sender, WMM.Device.SyncCompletedEventArgs args) {
             // Any result that is neither finished nor MRE_CorruptAIT is reported as canceled,
             // including unknown error codes. The MRE_CorruptAD branch gives that same result.
-            RestoreAndFileSync result = RestoreAndFileSync.FS_Canceled;
-            if (args.Result == ResultType.RT_Finished) {
-                result = RestoreAndFileSync.FS_Success;
+            LogoinAuthResult result = LogoinAuthResult.LogoinAuth_Error;
+            if (args.Result == IHK.I) {
+                result = LogoinAuthResult.LogoinAuth_OK;
             }
-            else if (MRE_CorruptAD == ((WMM.Device.AsyncTaskCompletedEventArgs)args).ErrorCode) {
-                result = RestoreAndFileSync.FS_Canceled;
+            else if (MRE_CorruptAD == args.ErrorCode) {
+                result = LogoinAuthResult.LogoinAuth_Error;
             }
-            else if (MRE_CorruptAIT == ((WMM.Device.AsyncTaskCompletedEventArgs)args).ErrorCode) {
-                result = RestoreAndFileSync.FS_CancelTransfer;
+            else if (MRE_CorruptAIT == args.ErrorCode) {
+                result = LogoinAuthResult.LogoinAuth_RequestTimeout;
             }
 
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreResultCallback(this, result);
+                m_RestoreAgent.OnTransferStatus(this, result);
             }
         }
 
@@ -377,49 +379,49 @@ namespace Ak.MobiTrans
                 // 3 and 10. Text that does not split into exactly two parts is skipped.
                 string[] very = userState.Split('/');
                 if (very.Length == 2) {
-                    m_RestoreAgent.RestoreProgressStatusCallback(this, System.Convert.ToInt32(very[0]), System.Convert.ToInt32(very[1]));
+                    m_RestoreAgent.OnTransferProgress(this, System.Convert.ToInt32(very[0]), System.Convert.ToInt32(very[1]));
                 }
             }
         }
 
         private void OnBackupRestoreCompleted(object sender, WMM.Device.SyncCompletedEventArgs args) {
-            DecryptStatus result = DecryptStatus.DS_Failed;
-            if (args.Result == ResultType.RT_Finished) {
-                result = DecryptStatus.DS_Succeed;
+            DownloadBackupResult result = DownloadBackupResult.DownloadBackup_Fail;
+            if (args.Result == IHK.I) {
+                result = DownloadBackupResult.DownloadBackup_Success;
             }
 
             if (m_RestoreAgent != null) {
                 if (!m_DecryptMessageSMS) {
-                    result = DecryptStatus.DS_Canceled;
+                    result = DownloadBackupResult.DownloadBackup_Abort;
                 }
 
-                m_RestoreAgent.RestoreLogCallback(this, result);
+                m_RestoreAgent.OnTransferStep(this, result);
             }
         }
 
         private void OnExtractBackupItemCompleted(object sender, WMM.Device.SyncCompletedEventArgs args) {
             bool retval = false;
-            if (args.Result == ResultType.RT_Finished) {
+            if (args.Result == IHK.I) {
                 retval = true;
             }
 
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreFinishFetchingContentList(this, retval);
+                m_RestoreAgent.OnTransferBusy(this, retval);
             }
         }
 
         private void OnBackupObtainCompleted(object sender, WMM.Device.SyncCompletedEventArgs args) {
             NSMutableArray backupFileList = new NSMutableArray();
-            ObtainResult result = ObtainResult.OR_Failed;
-            if (args.Result == ResultType.RT_Finished) {
-                result = ObtainResult.OR_Finished;
+            ParseBackupInfoResult result = ParseBackupInfoResult.ParseBackupInfo_Fail;
+            if (args.Result == IHK.I) {
+                result = ParseBackupInfoResult.ParseBackupInfo_Success;
                 // On success the backup array comes in UserState and replaces m_BackupFiles, so
                 // ids handed out earlier now point into the new array.
                 m_BackupFiles = (KJE[])((WMM.Device.BaseAsyncTaskCompletedEventArgs)args).UserState;
                 // A null or empty array reports OR_NoItem with an empty list rather than a
                 // failure. The null-coalesce below keeps the loop from running on null.
                 if (m_BackupFiles == null || m_BackupFiles.Length <= 0) {
-                    result = ObtainResult.OR_NoItem;
+                    result = ParseBackupInfoResult.ParseBackupInfo_NoBackup;
                 }
 
                 int fileId = 0;
@@ -459,7 +461,7 @@ namespace Ak.MobiTrans
 
             // The listener always gets a result, with an empty list on failure.
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreFinishFetchBackupList(this, result, backupFileList);
+                m_RestoreAgent.OnTransferItems(this, result, backupFileList);
             }
         }
 
@@ -468,7 +470,7 @@ namespace Ak.MobiTrans
         /// </summary>
         public void OpenBackupPath(string path) {
             string backupPath = AOL.I(path);
-            CBI deviceInfo = m_BackupScanner.I(backupPath);
+            CBI deviceInfo = m_BackupScanner.Open(backupPath);
             if (deviceInfo == null) {
                 DeviceInfo = TLI.I;
                 GoBackWArrow();
@@ -517,68 +519,68 @@ namespace Ak.MobiTrans
         public void OnDecodeCompleted(object sender, WMM.Device.SyncCompletedEventArgs args) {
             string message = string.Empty;
             m_DecodeTask = null;
-            if (args.Result == ResultType.RT_Finished) {
+            if (args.Result == IHK.I) {
                 if (args.SyncResult != null) {
                     message = System.Convert.ToString(args.SyncResult);
                 }
                 NotifyDecrypted(true);
                 DeviceType = DeviceType.DT_Undefined;
             }
-            NotifyDecodeResult(((WMM.Device.AsyncTaskCompletedEventArgs)args).ErrorCode, false, message);
+            NotifyDecodeResult(args.ErrorCode, false, message);
         }
 
         private void NotifyPasswordRequired(TGI source) {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestorePasswordRequired(this, source);
+                m_RestoreAgent.OnFailed(this, source);
             }
         }
 
         private void NotifySourceAppRunning() {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreSourceAppRunning(this);
+                m_RestoreAgent.OnFinished(this);
             }
         }
 
         private void NotifyDeviceListChanged(NSArray deviceList) {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreDeviceListChanged(this, deviceList);
+                m_RestoreAgent.OnItemsLoaded(this, deviceList);
             }
         }
 
         private void NotifyDeviceSelected() {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreDeviceSelected(this);
+                m_RestoreAgent.OnContentReloaded(this);
             }
         }
 
         private void NotifyDecrypted(bool bSucceed) {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreDecrypted(this, bSucceed);
+                m_RestoreAgent.OnContentReset(this, bSucceed);
             }
         }
 
         private void GoBackWArrow()
         {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreGoBack(this);
+                m_RestoreAgent.OnContentCleared(this);
             }
         }
 
         private void NotifyProceed(bool bBackup) {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreProceed(this, bBackup);
+                m_RestoreAgent.OnContentRefreshed(this, bBackup);
             }
         }
 
         private void NotifyRequestDevicePin(string deviceId, string devicePin) {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreRequestDevicePin(this, deviceId, devicePin);
+                m_RestoreAgent.OnMessage(this, deviceId, devicePin);
             }
         }
 
         private void NotifyDecodeResult(int errorCode, bool bSucceed, string message) {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreDecodeResult(this, errorCode, bSucceed, message);
+                m_RestoreAgent.OnResult(this, errorCode, bSucceed, message);
             }
         }
 
@@ -730,7 +732,7 @@ namespace Ak.MobiTrans
             List<XVH> backupInfos = new List<XVH>();
             TGI source = m_BackupSource;
             IAsyncResult asyncResult = new Action<TGI>(type => {
-                m_BackupInfos = EZB.I.I;
+                m_BackupInfos = EZB.I.Backups;
                 if (m_BackupInfos != null) {
                     backupInfos.AddRange(m_BackupInfos);
                 }
@@ -802,21 +804,21 @@ namespace Ak.MobiTrans
         /// device start checked, and the first device is then chosen as the selection.
         /// </summary>
         private void LoadDeviceBackups() {
-            DeviceInfo = m_DevicesObtainResult.I;
+            DeviceInfo = m_DevicesObtainResult.Device;
             m_DeviceType = DeviceType.DT_Undefined;
             NotifyDeviceSelected();
             m_BackupFileStates.Clear();
             m_DeviceDataSource.RemoveRange(0, m_DeviceDataSource.Count);
             NSMutableArray deviceList = new NSMutableArray();
             if (m_DevicesObtainResult.I != null && YLI.I(m_DevicesObtainResult.I) > 0) {
-                for (int index = 0; index < YLI.I(m_DevicesObtainResult.I); index++) {
+                for (int index = 0; index < (int)YLI.I(m_DevicesObtainResult.I); index++) {
                     // Only the first device is built with the flag that marks it as the all-files
                     // entry.
-                    LGI device = new LGI(m_DevicesObtainResult.I, m_DevicesObtainResult.I[index], index == 0);
+                    LGI device = new LGI(m_DevicesObtainResult.Device, m_DevicesObtainResult.I[index], index == 0);
                     m_DeviceDataSource.Add(device);
-                    int count = device.Z.I;
+                    int count = device.Item.I.Length;
                     string detail = count.ToString();
-                    if (device.Z) {
+                    if (device.ShowsSize) {
                         detail = device.bg;
                     }
 
@@ -844,7 +846,7 @@ namespace Ak.MobiTrans
                 // With no devices, a placeholder entry is added and shown, queued to the main
                 // thread.
                 BeginInvokeOnMainThread(() => {
-                    LGI device = new LGI(m_DevicesObtainResult.I, new LVG(-1L, MKI.I(22290), HQI.I(0)), true);
+                    LGI device = new LGI(m_DevicesObtainResult.Device, new LVG(-1L, MKI.I(22290), HQI.I(0)), true);
                     m_DeviceDataSource.Add(device);
 
                     object[] objs = new object[3];
@@ -875,30 +877,30 @@ namespace Ak.MobiTrans
         }
 
         private void FetchDevices(object state) {
-            m_DevicesObtainResult = JVG.I();
+            m_DevicesObtainResult = JVG.Music();
         }
 
         private void NotifySelectionBegin() {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreSelectionBegin(this);
+                m_RestoreAgent.OnPaused(this);
             }
         }
 
         private void NotifySelectionSummary(int count, long size) {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreSelectionSummary(this, count, size);
+                m_RestoreAgent.OnItemProgress(this, count, size);
             }
         }
 
         private void NotifySelectionItemBegin() {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreSelectionItemBegin(this);
+                m_RestoreAgent.OnItemStarted(this);
             }
         }
 
         private void NotifySelectionItemEnd() {
             if (m_RestoreAgent != null) {
-                m_RestoreAgent.RestoreSelectionItemEnd(this);
+                m_RestoreAgent.OnItemFinished(this);
             }
         }
 
@@ -914,7 +916,7 @@ namespace Ak.MobiTrans
             foreach (KGI item in m_DeviceDataSource) {
                 LGI device = (LGI)item;
                 device.Z(false);
-                foreach (MVG file in device.Z.I) {
+                foreach (MVG file in device.Item.I) {
                     m_BackupFileStates[file] = false;
                 }
             }
@@ -954,7 +956,7 @@ namespace Ak.MobiTrans
         /// change a file that a second checked device also holds.
         /// </summary>
         private void SetBackupFilesChecked(LGI device, bool bChecked) {
-            if (device.Z) {
+            if (device.ShowsSize) {
                 // A new map is filled and swapped in because changing a Dictionary's values while
                 // enumerating it throws in .NET Framework.
                 Dictionary<MVG, bool> states = new Dictionary<MVG, bool>();
@@ -965,14 +967,14 @@ namespace Ak.MobiTrans
                 m_BackupFileStates = states;
             }
             else {
-                foreach (MVG file in device.Z.I) {
+                foreach (MVG file in device.Item.I) {
                     bool bShared = false;
                     foreach (KGI item in m_DeviceDataSource) {
                         LGI other = (LGI)item;
                         if (!object.ReferenceEquals(other, device)) {
                             if (!object.ReferenceEquals(other, m_DeviceDataSource[0])) {
                                 if (other.AB) {
-                                    foreach (MVG otherFile in other.Z.I) {
+                                    foreach (MVG otherFile in other.Item.I) {
                                         if (otherFile.I == file.I) {
                                             bShared = true;
                                             break;
@@ -1040,7 +1042,7 @@ namespace Ak.MobiTrans
         }
 
         public void SetBackupPath(string path) {
-            GMK.Z.AB.DB = path;
+            TransPreferences.Instance.AB.DB = path;
             LoadBackupSources();
         }
 

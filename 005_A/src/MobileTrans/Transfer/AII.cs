@@ -4,20 +4,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text.RegularExpressions;
 using MobileTrans;
-using MobileTrans.DataProvider.Contact;
-using MobileTrans.DataProvider.FilesSystem;
-using MobileTrans.Datas;
-using MobileTrans.Device;
-using WMM.Data;
-using WMM.Data.Provider.Calendar;
-using WMM.Data.Provider.CallLog;
-using WMM.Data.Provider.Contact;
-using WMM.Data.Provider.FilesSystem;
-using WMM.Data.Provider.Message;
+using MobileTrans.UI;
 using WMM.Device;
-using WMM.Resources;
 
-namespace MobileTrans.Transfer
+namespace A
 {
 	/// <summary>
 	/// Transfers the source phone's contacts to the target phone. Labels and accounts are copied
@@ -54,7 +44,7 @@ namespace MobileTrans.Transfer
 		{
 			targetFeatures = target.EC.XF;
 			batchMode = false;
-			hp = KIK.I;
+			hp = TransferContent.kTransferContent_None;
 			this.I(count);
 			this.alternateMode = alternateMode;
 		}
@@ -66,8 +56,8 @@ namespace MobileTrans.Transfer
 			int limit = count;
 			int available = (((object)hl.EC == null) ? 0 : hl.EC.KQ.Count);
 			int total = Math.Min(available, limit);
-			base.HB = BJN.I(MKI.I(13507), MKI.I(13544));
-			base.HB = total;
+			base.Name = BJN.I(MKI.I(13507), MKI.I(13544));
+			base.Weight = total;
 			// Item indexes continue from hf + 1 so they do not collide with items before this
 			// work.
 			int index = hf + 1;
@@ -94,7 +84,7 @@ namespace MobileTrans.Transfer
 						}
 					}
 					LII item = new LII(this, index, name, hf, contact);
-					((SII)this).HB.Add(item);
+					((SII)this).Items.Add(item);
 					index++;
 					added++;
 				}
@@ -127,7 +117,7 @@ namespace MobileTrans.Transfer
 				ho = provider.ZB(mode, null, NLI.I);
 				if (ho != null)
 				{
-					((WMM.Device.IAsyncTaskEvents)ho).StepChanged += new WMM.Device.IAsyncTaskStepEventHandler(((SII)this).HB);
+					((WMM.Device.IAsyncTaskEvents)ho).StepChanged += new WMM.Device.IAsyncTaskStepEventHandler(((SII)this).OnTaskStep);
 					bool started = ho.BE();
 					ho = MLI.I;
 				}
@@ -749,7 +739,7 @@ namespace MobileTrans.Transfer
 				{
 					return false;
 				}
-				using (IEnumerator<LII> enumerator = ((SII)this).HB.GetEnumerator())
+				using (IEnumerator<LII> enumerator = ((SII)this).Items.GetEnumerator())
 				{
 					while (((IEnumerator)enumerator).MoveNext())
 					{
@@ -761,9 +751,9 @@ namespace MobileTrans.Transfer
 							base.HB = TII.EB;
 							return false;
 						}
-						PZH contact = WNI.I(item.Z);
+						PZH contact = WNI.I(item.Tag);
 						currentItem = item;
-						currentItem.Z = batchMode;
+						currentItem.IsAsync = batchMode;
 						currentItem.Z = MII.AB;
 						PZH target = XNI.I;
 						try
@@ -808,7 +798,7 @@ namespace MobileTrans.Transfer
 							}
 							if (!batchMode && succeeded)
 							{
-								base.HB(1, true);
+								base.AddCompleted(1, true);
 							}
 							if (succeeded)
 							{
@@ -847,7 +837,7 @@ namespace MobileTrans.Transfer
 				// Without batching, a whole-store save runs when the target supports it (bit 1).
 				if (!batchMode && ((int)((CHK)targetContacts).BB & 1) == 1)
 				{
-					ho = ((EHK)targetContacts).AB(new WMM.Device.SyncCompletedHandler(((SII)this).HB), null, NLI.I);
+					ho = ((EHK)targetContacts).AB(new WMM.Device.SyncCompletedHandler(((SII)this).OnSyncCompleted), null, NLI.I);
 					if (ho != null)
 					{
 						bool saved = ho.BE();
@@ -892,7 +882,7 @@ namespace MobileTrans.Transfer
 
 		private void OnItemSyncCompleted(object sender, WMM.Device.SyncCompletedEventArgs e)
 		{
-			IB(new WMM.Device.SyncCompletedHandler(UpdateItemStatus), sender, e);
+			DispatchToMain(new WMM.Device.SyncCompletedHandler(UpdateItemStatus), sender, e);
 		}
 
 		private void UpdateItemStatus(object sender, WMM.Device.SyncCompletedEventArgs e)
@@ -917,10 +907,10 @@ namespace MobileTrans.Transfer
 			// once every item has succeeded; if any item fails, the count never reaches the total.
 			if (batchMode && e.Result == IHK.I)
 			{
-				base.HB(1, true);
+				base.AddCompleted(1, true);
 				int num = completedCount + 1;
 				completedCount = num;
-				if (num == ((SII)this).HB.Count)
+				if (num == ((SII)this).Items.Count)
 				{
 					base.HB = TII.DB;
 				}
@@ -1892,7 +1882,7 @@ namespace MobileTrans.Transfer
 			if (labels != null)
 			{
 				IZH[] array = labels;
-				for (int i = 0; i < UNI.I(array); i++)
+				for (int i = 0; i < (int)UNI.I(array); i++)
 				{
 					IZH label = array[i];
 					if (string.Compare(label.AJ, customName, true) == 0 || string.Compare(label.BE, labelName, true) == 0)

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text.RegularExpressions;
+using A;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The string table, the time-zone shift, the settings and the small rules of the program.</summary>
+	[Collection ("Program state")]
+	public class SmallTests : IDisposable
+	{
+		readonly string dir = Path.Combine (Path.GetTempPath (), "small-tests-" + Guid.NewGuid ().ToString ("N"));
+
+		public SmallTests () => Directory.CreateDirectory (dir);
+
+		public void Dispose () => Directory.Delete (dir, true);
+
+		static MemoryStream Pack (byte flags, byte [] payload, bool compress)
+		{
+			var packed = new MemoryStream ();
+			packed.Write (new byte [] { flags, 0, 0, 0 }, 0, 4);
+			if (compress) {
+				using (var deflate = new DeflateStream (packed, CompressionMode.Compress, true))
+					deflate.Write (payload, 0, payload.Length);
+			} else {
+				packed.Write (payload, 0, payload.Length);
+			}
+			packed.Position = 0;
+			return packed;
+		}
+
+		[Theory]
+		[InlineData (0xFF, false)]
+		[InlineData (0xF7, true)]
+		public void AResourceIsUnpackedAsItsInvertedFlagByteSays (int flags, bool compress)
+		{
+			var payload = Enumerable.Range (0, 5000).Select (i => (byte) (i * 7 % 251)).ToArray ();
+			Assert.Equal (payload, LKI.I (97, Pack ((byte) flags, payload, compress)));
+		}
+
+		[Fact]
+		public void ASmallerCompressedResourceAfterALargerOneGivesOnlyItsOwnBytes ()
+		{
+			LKI.I (97, Pack (0xF7, new byte [3000], true));
+			Assert.Equal (new byte [] { 1, 2, 3 }, LKI.I (97, Pack (0xF7, new byte [] { 1, 2, 3 }, true)));
+		}
+
+		[Fact]
+		public void AHiddenStringReadsAsTheTokenOfItsOffset ()
+		{
+			Assert.Equal ("#641", MKI.I (641));
+			Assert.NotEqual (MKI.I (19153), MKI.I (19156));
+		}
+
+		[Theory]
+		[InlineData ("Asia/Shanghai", true, 8 * 60)]
+		[InlineData ("Asia/Kolkata", true, 5 * 60 + 30)]
+		[InlineData ("No/Such_Zone", false, 0)]
+		public void ATimeIsShiftedByTheOffsetOfItsZone (string zone, bool known, int minutes)
+		{
+			NJI.I (new OFI ());
+			var time = new DateTime (2020, 1, 1, 1, 0, 0);
+			Assert.Equal (known, NJI.I (time, zone, out var shifted));
+			if (known)
+				Assert.Equal (time.AddMinutes (minutes), shifted);
+		}
+
+		[Fact]
+		public void SettingsWrittenAreReadBackAfterAReload ()
+		{
+			var path = Path.Combine (dir, "settings");
+			var time = new DateTime (2021, 2, 3, 4, 5, 6, 7);
+			var first = new TransPreferences (path);
+			first.Preferences.Email = "someone@example.org";
+			first.Preferences.TransferMode = 3;
+			first.Preferences.IsRegistered = true;
+			first.Preferences.LastBackupTime = time;
+			first.ConnectionStats.SetPinged ("phone1", "phone2");
+			first.Preferences.IsNetworkAvailable = false;
+			first.Preferences.LastBackupIOSTime = time;
+
+			var second = new TransPreferences (path);
+			Assert.Equal ("someone@example.org", second.Preferences.Email);
+			Assert.Equal (3, second.Preferences.TransferMode);
+			Assert.True (second.Preferences.IsRegistered);
+			Assert.Equal (time, second.Preferences.LastBackupTime);
+			Assert.True (second.ConnectionStats.WasPinged ("phone2", "phone1"));
+			Assert.False (second.ConnectionStats.WasPinged ("phone1", "phone3"));
+			// Written while the network was off, so it was not stored.
+			Assert.Equal (DateTime.MinValue, second.Preferences.LastBackupIOSTime);
+		}
+
+		[Fact]
+		public void UsedDevicesAreStoredEncodedAndACorruptValueReadsEmpty ()
+		{
+			var saved = TransPreferences.Instance;
+			try {
+				TransPreferences.Instance = new TransPreferences (Path.Combine (dir, "settings"));
+				GJI.I ("device1:2|");
+				Assert.Equal ("device1:2|", GJI.Z ());
+				Assert.DoesNotContain ("device1", TransPreferences.Instance.Preferences.DeviceInfoData);
+				TransPreferences.Instance.Preferences.DeviceInfoData = "not Base64";
+				Assert.Equal (string.Empty, GJI.Z ());
+			} finally {
+				TransPreferences.Instance = saved;
+			}
+		}
+
+		// "{n}" stands for the hidden string at offset n.
+		[Theory]
+		[InlineData (0, 10, "{945}")]
+		[InlineData (5, 10, "{19716}9")]
+		[InlineData (3, 5, "{19716}5")]
+		[InlineData (25, 10, "20{19721}29")]
+		[InlineData (120, 50, "100{19721}149")]
+		public void AValueIsNamedByTheRangeOfItsStep (long value, long step, string expected)
+		{
+			expected = Regex.Replace (expected, @"\{(\d+)\}", m => MKI.I (int.Parse (m.Groups [1].Value)));
+			Assert.Equal (expected, OJI.I (value, step));
+		}
+	}
+}
