@@ -4,7 +4,6 @@ using System.Linq;
 using A;
 using MobileTrans;
 using MobileTrans.UI;
-using MonoMac.Foundation;
 using Standin;
 using WMM.Device;
 using Xunit;
@@ -58,8 +57,11 @@ namespace Tests
 			return hub.First (d => d.SC.DisplayName == Path.GetFileName (folder));
 		}
 
+		/// <summary>Back on the mode chooser, the controller takes no more phones.</summary>
 		public void Dispose ()
 		{
+			MainLoop.Invoke (() => Controller.SetMode (TransMode.kTransMode_Select));
+			GJI.I (string.Empty);
 			foreach (string name in new [] { "Target", "Source", "Eraser" })
 				MainLoop.Type ("unplug " + Path.Combine (Dir, name));
 		}
@@ -99,6 +101,7 @@ namespace Tests
 		[InlineData ("111:1|333:2|444:1|555:1|666:1|", 1)]
 		[InlineData ("222:1|333:2|444:1|555:1|666:1|", 0)]
 		[InlineData ("111:1|333:2|", 0)]
+		[InlineData ("", 0)]
 		public void TheTrialTakesNoMoreDevicesThanItsLimit (string used, int limited)
 		{
 			GJI.I (used);
@@ -107,6 +110,7 @@ namespace Tests
 			Assert.Equal (limited, result);
 		}
 
+		/// <summary>The erase page starts an erase only for a paid account, so this begins behind that check.</summary>
 		[Fact]
 		public void ErasingAPhoneRemovesItsContent ()
 		{

@@ -13,10 +13,15 @@ namespace Tests
 	public class SmallTests : IDisposable
 	{
 		readonly string dir = Path.Combine (Path.GetTempPath (), "small-tests-" + Guid.NewGuid ().ToString ("N"));
+		readonly TransPreferences savedSettings = TransPreferences.Instance;
 
 		public SmallTests () => Directory.CreateDirectory (dir);
 
-		public void Dispose () => Directory.Delete (dir, true);
+		public void Dispose ()
+		{
+			TransPreferences.Instance = savedSettings;
+			Directory.Delete (dir, true);
+		}
 
 		static MemoryStream Pack (byte flags, byte [] payload, bool compress)
 		{
@@ -96,17 +101,12 @@ namespace Tests
 		[Fact]
 		public void UsedDevicesAreStoredEncodedAndACorruptValueReadsEmpty ()
 		{
-			var saved = TransPreferences.Instance;
-			try {
-				TransPreferences.Instance = new TransPreferences (Path.Combine (dir, "settings"));
-				GJI.I ("device1:2|");
-				Assert.Equal ("device1:2|", GJI.Z ());
-				Assert.DoesNotContain ("device1", TransPreferences.Instance.Preferences.DeviceInfoData);
-				TransPreferences.Instance.Preferences.DeviceInfoData = "not Base64";
-				Assert.Equal (string.Empty, GJI.Z ());
-			} finally {
-				TransPreferences.Instance = saved;
-			}
+			TransPreferences.Instance = new TransPreferences (Path.Combine (dir, "settings"));
+			GJI.I ("device1:2|");
+			Assert.Equal ("device1:2|", GJI.Z ());
+			Assert.DoesNotContain ("device1", TransPreferences.Instance.Preferences.DeviceInfoData);
+			TransPreferences.Instance.Preferences.DeviceInfoData = "not Base64";
+			Assert.Equal (string.Empty, GJI.Z ());
 		}
 
 		// "{n}" stands for the hidden string at offset n.
@@ -118,8 +118,32 @@ namespace Tests
 		[InlineData (120, 50, "100{19721}149")]
 		public void AValueIsNamedByTheRangeOfItsStep (long value, long step, string expected)
 		{
-			expected = Regex.Replace (expected, @"\{(\d+)\}", m => MKI.I (int.Parse (m.Groups [1].Value)));
-			Assert.Equal (expected, OJI.I (value, step));
+			Assert.Equal (Hidden (expected), OJI.I (value, step));
 		}
+
+		[Theory]
+		[InlineData (0, 1024, "{19386}")]
+		[InlineData (5, 1000, "{19391}{19447}")]
+		[InlineData (2048, 1024, "{19391}{19442}")]
+		[InlineData (5L << 20, 1024, "{19418}{19437}")]
+		[InlineData (200L << 20, 1024, "{19391}{19437}")]
+		[InlineData (3L << 30, 1024, "{19418}{19413}")]
+		[InlineData (2L << 40, 1024, "{19391}{19408}")]
+		[InlineData (4096, 7, "{19386}")]
+		public void ASizeIsWrittenInTheLargestUnitItFills (long size, long unit, string expected)
+		{
+			Assert.Equal (Hidden (expected), FJI.BB (size, unit));
+		}
+
+		[Theory]
+		[InlineData ("photo.JPG", true)]
+		[InlineData ("photo.jpeg", false)]
+		[InlineData ("notes", false)]
+		public void AFileIsTakenWhenItsExtensionIsListedInAnyCase (string file, bool taken)
+		{
+			Assert.Equal (taken, FJI.I (new [] { "png", "jpg" }, file));
+		}
+
+		static string Hidden (string pattern) => Regex.Replace (pattern, @"\{(\d+)\}", m => MKI.I (int.Parse (m.Groups [1].Value)));
 	}
 }

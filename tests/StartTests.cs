@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using A;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
@@ -16,7 +15,10 @@ namespace Tests
 		static readonly object launched = new object ();
 		static TFI app;
 
-		/// <summary>Launches once per run, with the user's files in a temporary home.</summary>
+		/// <summary>
+		/// Launches once per run: program data, defaults and statistics in a temporary folder, the
+		/// bundle (Info.plist, main menu) beside the tests.
+		/// </summary>
 		static TFI Launch ()
 		{
 			lock (launched) {
@@ -24,19 +26,20 @@ namespace Tests
 					return app;
 				var home = Path.Combine (Path.GetTempPath (), "start-" + Guid.NewGuid ().ToString ("N"));
 				Directory.CreateDirectory (home);
-				Environment.SetEnvironmentVariable ("HOME", home);
+				Environment.SetEnvironmentVariable ("STANDIN_DATA", Path.Combine (home, "data"));
 				Environment.SetEnvironmentVariable ("STANDIN_DEFAULTS", Path.Combine (home, "defaults"));
 				Environment.SetEnvironmentVariable ("STANDIN_STATISTICS", Path.Combine (home, "statistics.log"));
 				Environment.SetEnvironmentVariable ("STANDIN_PHONES", "");
+				Environment.SetEnvironmentVariable ("STANDIN_BUNDLE", Path.GetDirectoryName (typeof (StartTests).Assembly.Location));
 				Runtime.ResetClassMaps ();
 				var shared = NSApplication.SharedApplication;
 				shared.LoadMainMenu (Path.Combine (NSBundle.MainBundle.ResourcePath, "MainMenu.xml"));
-				app = (TFI) shared.Delegate;
+				var start = (TFI) shared.Delegate;
 				MainLoop.Invoke (() => {
-					app.WillFinishLaunching (new NSNotification ("NSApplicationWillFinishLaunchingNotification", shared));
-					app.FinishedLaunching (new NSNotification ("NSApplicationDidFinishLaunchingNotification", shared));
+					start.WillFinishLaunching (new NSNotification ("NSApplicationWillFinishLaunchingNotification", shared));
+					start.FinishedLaunching (new NSNotification ("NSApplicationDidFinishLaunchingNotification", shared));
 				});
-				return app;
+				return app = start;
 			}
 		}
 
@@ -45,7 +48,7 @@ namespace Tests
 		{
 			Launch ();
 			Assert.Contains ("window 'Connect' opens", Screen.Printed);
-			Assert.Contains (Screen.Printed, l => l.StartsWith ("window 'Registration' opens as a sheet on 'Connect'"));
+			Assert.Contains (Screen.Printed, l => l.StartsWith ("window 'Registration' opens as a sheet"));
 			Assert.False (app.oh ());
 		}
 

@@ -479,14 +479,12 @@ namespace A
 			}, completed, state);
 		}
 
-		/// <summary>Finishes the phone's writing: a backup gets its description.</summary>
+		/// <summary>Finishes the phone's writing at once: a backup gets its description.</summary>
 		public AGK YB (SyncCompletedHandler completed, object state)
 		{
-			return BGK.Run (this, op => {
-				if (Directory.Exists (device.Folder))
-					device.SC.Description.Write (device.Folder);
-				return IHK.I;
-			}, completed, state);
+			if (Directory.Exists (device.Folder))
+				device.SC.Description.Write (device.Folder);
+			return BGK.Done (this, completed, state);
 		}
 
 		/// <summary>The driver of the connection (a folder phone needs none).</summary>

@@ -69,7 +69,7 @@ namespace A
 	/// <summary>Runs one category (stage) of an erase.</summary>
 	public class VPC
 	{
-		const int Prepare = 64, First = 2, Second = 4, Third = 8, Restart = 16, Final = 32, Cleanup = 128;
+		const int Prepare = 64, First = 2, Second = 4, Third = 8, Restart = 16;
 
 		readonly UPC phone;
 

@@ -26,6 +26,9 @@ namespace Standin.NativeUI
 		[Export ("osVersionMinor")]
 		static int OsVersionMinor () => Environment.OSVersion.Version.Minor;
 
+		[Export ("osVersionBugFix")]
+		static int OsVersionBugFix () => Environment.OSVersion.Version.Build;
+
 		[Export ("addingPercentEncoding:")]
 		static string AddingPercentEncoding (string url) => url == null ? null : Uri.EscapeUriString (url);
 

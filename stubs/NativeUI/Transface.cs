@@ -37,6 +37,7 @@ namespace Standin.NativeUI
 			"The transfer needs iTunes 11.4 or later", "The licence's device count is reached", "The licence has expired", "Allow access on the iOS 11 phone" };
 
 		readonly Dictionary<string, NSWindow> windows = new Dictionary<string, NSWindow> ();
+		readonly Dictionary<int, int> finished = new Dictionary<int, int> ();
 		NSObject transDelegate;
 		NSObject collectDelegate;
 		NSArray devices = new NSArray ();
@@ -118,9 +119,6 @@ namespace Standin.NativeUI
 		[Export ("feedbackWindow")]
 		NSWindow FeedbackWindow () => Window ("Feedback");
 
-		[Export ("trialLimitWindow")]
-		NSWindow TrialLimitWindow () => Window ("Trial limit");
-
 		[Export ("androidAuthorizeTipWindow")]
 		NSWindow AndroidAuthorizeTipWindow () => Window ("Allow USB debugging on the Android phone");
 
@@ -201,6 +199,39 @@ namespace Standin.NativeUI
 
 		[Export ("transferStateDidChanged:")]
 		void TransferState (int state) => Screen.Print ("transfer: " + Name (TransferStates, state, -1));
+
+		[Export ("addGroupFinishItemCount:")]
+		void AddGroupFinished (int group)
+		{
+			int done;
+			lock (finished)
+				finished [group] = done = (finished.TryGetValue (group, out var n) ? n : 0) + 1;
+			Screen.Print ("transfer group " + group + ": " + done + " items done");
+		}
+
+		[Export ("group:didChangeFinishItemCount:")]
+		void GroupFinished (int group, int done)
+		{
+			lock (finished)
+				finished [group] = done;
+			Screen.Print ("transfer group " + group + ": " + done + " items done");
+		}
+
+		[Export ("task:didFailWithErrorCode:")]
+		void TaskFailCode (int task, int code) => Screen.Print ("transfer task " + task + ": failed (error " + code + ")");
+
+		[Export ("task:didFailWithErrorDescription:")]
+		void TaskFailText (int task, string text) => Screen.Print ("transfer task " + task + ": failed: " + text);
+
+		[Export ("displayChildItem:")]
+		void DisplayChildItem (bool on) => Screen.Print ("window 'Transfer': single items " + (on ? "shown" : "hidden"));
+
+		[Export ("mobile:didInstallDeamon:")]
+		void InstallDeamon (int id, bool installed) => Screen.Print (Side (id) + " helper app: " + (installed ? "installed" : "not installed"));
+
+		/// <summary>The driver window: 1 for a phone on the network, 0 for one on a cable.</summary>
+		[Export ("displayiOSRecoveryModeView:")]
+		NSWindow DriverWindow (int mode) => Window (mode == 1 ? "Install the driver (network)" : "Install the driver (cable)");
 
 		[Export ("group:didChangeState:")]
 		void GroupState (int group, int state) => Screen.Print ("transfer group " + group + ": " + Name (GroupStates, state, -1));
@@ -456,7 +487,7 @@ namespace Standin.NativeUI
 				var title = a.Length == 0 ? "Connect" : string.Join (" ", a);
 				NSWindow w;
 				lock (ui.windows)
-					w = ui.windows.Values.FirstOrDefault (x => x.Title.Equals (title, StringComparison.OrdinalIgnoreCase) && x.IsVisible);
+					w = ui.windows.Where (x => x.Key.StartsWith (title, StringComparison.OrdinalIgnoreCase) && x.Value.IsVisible).Select (x => x.Value).FirstOrDefault ();
 				if (w == null)
 					throw new ArgumentException ("no open window '" + title + "'");
 				w.Close ();

@@ -408,7 +408,16 @@ namespace MonoMac.Foundation
 
 		NSBundle (string path) { this.path = path; }
 
-		public static NSBundle MainBundle => main ?? (main = new NSBundle (AppDomain.CurrentDomain.BaseDirectory.TrimEnd ('/', '\\')));
+		/// <summary>The program's folder, or the folder named by STANDIN_BUNDLE (tests run from another folder).</summary>
+		public static NSBundle MainBundle {
+			get {
+				var p = Environment.GetEnvironmentVariable ("STANDIN_BUNDLE");
+				p = (string.IsNullOrEmpty (p) ? AppDomain.CurrentDomain.BaseDirectory : p).TrimEnd ('/', '\\');
+				if (main == null || main.path != p)
+					main = new NSBundle (p);
+				return main;
+			}
+		}
 
 		public string BundlePath => path;
 

@@ -538,7 +538,7 @@ namespace MobileTrans
 		}
 
 		/// <summary>
-		/// Matches by reference, so a different CBI object for the same phone is not
+		/// Matches by reference, so a different ConnectedDevice object for the same phone is not
 		/// found.
 		/// </summary>
 		public AppleScriptHrefVersion Find (CBI device)
