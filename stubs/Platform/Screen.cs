@@ -149,6 +149,7 @@ namespace Standin
 		static readonly Dictionary<string, KeyValuePair<string, Action<string>>> commands = new Dictionary<string, KeyValuePair<string, Action<string>>> ();
 		static readonly List<string> printed = new List<string> ();
 		static Thread reader;
+		static Action endOfInput;
 
 		static Screen ()
 		{
@@ -192,6 +193,8 @@ namespace Standin
 
 		internal static bool IsGlobal (string line)
 		{
+			if (line == null)
+				return true;
 			var name = Split (line).Key;
 			return name == "wait" || name == "sleep" || name == "help";
 		}
@@ -205,6 +208,10 @@ namespace Standin
 
 		internal static void Dispatch (string line)
 		{
+			if (line == null) {
+				endOfInput?.Invoke ();
+				return;
+			}
 			var parts = Split (line);
 			if (parts.Key.Length == 0 || parts.Key.StartsWith ("#"))
 				return;
@@ -253,7 +260,7 @@ namespace Standin
 
 		static int waitMark;
 
-		/// <summary>Reads standard input on a background thread; each line goes to the main loop. At the end of input, onEnd runs.</summary>
+		/// <summary>Reads standard input on a background thread; each line goes to the main loop. After the last line, onEnd runs.</summary>
 		public static void StartInput (Action onEnd)
 		{
 			if (reader != null)
@@ -262,8 +269,8 @@ namespace Standin
 				string line;
 				while ((line = Console.In.ReadLine ()) != null)
 					MainLoop.Type (line);
-				if (onEnd != null)
-					MainLoop.Post (onEnd);
+				endOfInput = onEnd;
+				MainLoop.Type (null);
 			}) { IsBackground = true, Name = "input" };
 			reader.Start ();
 		}

@@ -44,7 +44,7 @@ namespace A
 		{
 			targetFeatures = target.EC.XF;
 			batchMode = false;
-			hp = TransferContent.kTransferContent_None;
+			hp = TransferContent.kTransferContent_Contacts;
 			this.I(count);
 			this.alternateMode = alternateMode;
 		}
