@@ -18,20 +18,20 @@ namespace Tests
 
 		public DeviceControllerTests ()
 		{
-			foreach (CBI d in XHE.I.ToList ())
-				UnplugAndWait (d.SC.DisplayName);
+			UnplugAll ();
 		}
 
 		public void Dispose ()
 		{
-			foreach (CBI d in XHE.I.ToList ())
-				UnplugAndWait (d.SC.DisplayName);
+			UnplugAll ();
 		}
 
-		static void UnplugAndWait (string name)
+		static void UnplugAll ()
 		{
-			MainLoop.Type ("unplug " + name);
-			Assert.True (Screen.WaitFor (name + " unplugged", TimeSpan.FromSeconds (10)));
+			foreach (CBI d in XHE.I.ToList ()) {
+				MainLoop.Type ("unplug " + d.SC.DisplayName);
+				Assert.True (Until (() => !XHE.I.Contains (d)));
+			}
 		}
 
 		CBI Plug (string name, string platform, params string [] more)
@@ -40,7 +40,7 @@ namespace Tests
 			Directory.CreateDirectory (folder);
 			File.WriteAllLines (Path.Combine (folder, "phone.txt"), new [] { "platform = " + platform, "name = " + name, "serial = " + name, "os = 14.0" }.Concat (more));
 			MainLoop.Type ("plug " + folder);
-			Assert.True (Screen.WaitFor (name + " plugged in", TimeSpan.FromSeconds (10)));
+			Assert.True (Until (() => XHE.I.Any (d => d.SC.DisplayName == name)));
 			return XHE.I.First (d => d.SC.DisplayName == name);
 		}
 
