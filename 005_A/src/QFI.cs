@@ -211,31 +211,31 @@ namespace A {
 
 		public override void selectiCloudBackup (NSDictionary info) {
 			if (controller != null) {
-				controller.SelectRecord (info);
+				controller.LoadRecord (info);
 			}
 		}
 		
 		public override void deleteiCloudBackup (NSDictionary info) {
 			if (controller != null) {
-				controller.DeleteRecord (info);
+				controller.RenameRecord (info);
 			}
 		}
 		
 		public override void canceliCloudDownload (NSDictionary info) {
 			if (controller != null) {
-				controller.RenameRecord (info);
+				controller.DeleteRecord (info);
 			}
 		}
 
 		public override void iCloudBackupDownload (NSDictionary info) {
 			if (controller != null) {
-				controller.DownloadRecord (info);
+				controller.SelectRecord (info);
 			}
 		}
 
 		public override void decryptBackupFile (NSDictionary info) {
 			if (controller != null) {
-				controller.LoadRecord (info);
+				controller.DownloadRecord (info);
 			}
 		}
 

@@ -101,10 +101,10 @@ namespace A
 		IEnumerator IEnumerable.GetEnumerator () => GetEnumerator ();
 	}
 
-	/// <summary>The program's backups: folders in the phone layout under the library's default backup folder.</summary>
+	/// <summary>The program's backups: folders in the phone layout under the backup folder in use.</summary>
 	public static class TZ
 	{
-		static string Root => Path.Combine (GMK.Z, "Backup");
+		static string Root => GMK.Current != null ? GMK.Current.AB.AB : Path.Combine (Stores.Root, "Backup");
 
 		/// <summary>A new backup of the phone, written as a phone: "name yyyy-MM-dd HH-mm-ss".</summary>
 		public static CBI I (CBI source)

@@ -28,7 +28,11 @@ namespace A
 		{
 			store = new MMK (Path.Combine (Z, name));
 			AB = new LibrarySettings (store);
+			Current = this;
 		}
+
+		/// <summary>The settings the program opened last, which the library's own parts read.</summary>
+		public static GMK Current { get; private set; }
 
 		/// <summary>The general section of the program.</summary>
 		public YLK I { get; set; }
@@ -77,17 +81,17 @@ namespace A
 				this.store = store;
 			}
 
-			/// <summary>The backup folder chosen by the user (empty when none is chosen).</summary>
+			/// <summary>The folder added to search for backups (empty when none is added).</summary>
 			public string DB {
 				get { return store.Get (Section, "BackupFolder") ?? string.Empty; }
 				set { store.Set (Section, "BackupFolder", value); }
 			}
 
-			/// <summary>The default backup folders, the first one in use when none is chosen.</summary>
-			public string [] CB => new [] { Path.Combine (GMK.Z, "Backup") };
+			/// <summary>The default backup folders: Backup under the backup stores (stubs/Restore).</summary>
+			public string [] CB => new [] { Path.Combine (Stores.Root, "Backup") };
 
 			/// <summary>The backup folder in use.</summary>
-			public string AB => string.IsNullOrEmpty (DB) ? CB [0] : DB;
+			public string AB => CB [0];
 
 			public string Z => AB;
 

@@ -42,6 +42,8 @@ namespace Standin.NativeUI
 		NSObject collectDelegate;
 		NSArray devices = new NSArray ();
 		NSArray restoreData = new NSArray ();
+		// The folder shown on a backup restore page; the page hands it to the program, which lists the backups there.
+		string searchPath = "";
 		NSArray iCloudBackups = new NSArray ();
 
 		public TransfaceNative ()
@@ -413,11 +415,15 @@ namespace Standin.NativeUI
 				ui.Do ("mode", "enterTransModePage:restore:", mode, source);
 				if (mode == 2)
 					Screen.Print ("backup folder: " + ui.Ask ("getBackupDirPath"));
+				if (mode == 1 && source >= 0 && source <= 2)
+					ui.Do ("mode", "addBlackBerryBackupSearchPath:", new NSString (ui.searchPath));
 			});
 			Command ("back", "leave the mode page", (ui, a) => ui.Do ("back", "exitTranModePage"));
 			Command ("restore", "app|blackberry|itunes|music|icloud|onedrive: choose where to restore from", (ui, a) => {
 				int source = Index (RestoreSources, a [0], -1);
 				ui.Do ("restore", "changeRestoreMode:", source);
+				if (source >= 0 && source <= 2)
+					ui.Do ("restore", "addBlackBerryBackupSearchPath:", new NSString (ui.searchPath));
 				if (source == 4 && Runtime.Result<bool> (ui.Ask ("checkLocaliCloudPackage")))
 					PrintList ("iCloud backups", ui.iCloudBackups = (ui.Ask ("perDownloadedICloudBackupInfos") as NSArray) ?? new NSArray ());
 			});
@@ -445,12 +451,12 @@ namespace Standin.NativeUI
 			Command ("done", "close the finished transfer", (ui, a) => ui.Do ("done", "endTransfer"));
 			Command ("choose", "<n>: restore from backup n", (ui, a) => ui.Do ("choose", "changeSelectRestore:", Pick (ui.restoreData, a [0], "backup")));
 			Command ("delete", "<n>: delete backup n", (ui, a) => ui.Do ("delete", "deleteBackupFile:", Pick (ui.restoreData, a [0], "backup")));
-			Command ("decrypt", "<n>: open encrypted backup n", (ui, a) => ui.Do ("decrypt", "decryptBackupFile:", Pick (ui.restoreData, a [0], "backup")));
+			Command ("decrypt", "<n>: open encrypted backup n", (ui, a) => ui.Do ("decrypt", "decryptBackupFile:", Pick (ui.iCloudBackups, a [0], "iCloud backup")));
 			Command ("music", "<n> [<n> ...]: choose songs of the list", (ui, a) =>
 				ui.Do ("music", "changeiTunesMusicSelects:", NSArray.FromObjects (a.Select (n => Pick (ui.restoreData, n, "song")).ToArray ())));
-			Command ("bbpath", "<folder>: look for BlackBerry backups there", (ui, a) => ui.Do ("bbpath", "addBlackBerryBackupSearchPath:", new NSString (string.Join (" ", a))));
+			Command ("bbpath", "<folder>: look for BlackBerry backups there", (ui, a) => ui.Do ("bbpath", "addBlackBerryBackupSearchPath:", new NSString (ui.searchPath = string.Join (" ", a))));
 			Command ("bbkey", "<account> <password> [<secret key>]: open the BlackBerry 10 backup", (ui, a) =>
-				ui.Do ("bbkey", "sendBlackBerry10KeyWithAccount:Password:orSecretKey:", a [0], a [1], a.Length > 2 ? a [2] : ""));
+				ui.Do ("bbkey", "sendBlackBerry10KeyWithAccount:Password:orSecretKey:", a [0], a [1], a.Length > 2 ? a [2] : null));
 			Command ("bbcancel", "stop opening the BlackBerry 10 backup", (ui, a) => ui.Do ("bbcancel", "cancelBB10BackupDecrypt"));
 			Command ("onedrive", "<token>: use the OneDrive backup", (ui, a) => ui.Do ("onedrive", "changeoneDriveBackup:", new NSString (a [0])));
 			Command ("icloud", "login <apple id> <password> | logout | list | select|download|stop|delete <n>: iCloud backups", (ui, a) => {

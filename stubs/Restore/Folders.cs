@@ -31,6 +31,9 @@ namespace A
 		public static IEnumerable<string> BlackBerryPaths {
 			get {
 				yield return Path.Combine (Root, "BlackBerry");
+				string added = GMK.Current?.AB.DB;
+				if (!string.IsNullOrEmpty (added))
+					yield return added;
 			}
 		}
 	}

@@ -3,10 +3,6 @@ using System;
 
 namespace MobileDevice
 {
-	public interface IRestoreAgent
-	{
-	}
-
 	public enum AlertReply
 	{
 		AR_OK

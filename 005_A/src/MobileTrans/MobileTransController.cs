@@ -109,6 +109,10 @@ namespace MobileTrans {
         }
 
         private void DetachSlotEvents() {
+            if (this.contentSelection != null) {
+                this.contentSelection.StateChanged -= this.OnContentChanged;
+            }
+
             if (this.sourceSlot != null) {
                 this.sourceSlot.DeviceChanged -= this.OnSourceReset;
                 this.sourceSlot.Connected -= this.OnSourceLoaded;
@@ -168,6 +172,14 @@ namespace MobileTrans {
             this.mode = mode;
             this.sourceSlot.Device = TLI.I;
             this.destinationSlot.Device = TLI.I;
+            // In restore mode the source is the backup that the restore engine opens.
+            HGI source = mode == TransMode.kTransMode_Restore ? (HGI)this.transferEngine : this.leftPanel;
+            if (source != this.sourceSlot) {
+                this.DetachSlotEvents();
+                this.sourceSlot = source;
+                this.AttachSlotEvents();
+            }
+
             this.AssignDevices();
         }
 

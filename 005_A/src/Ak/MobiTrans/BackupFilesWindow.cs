@@ -18,7 +18,7 @@ namespace Ak.MobiTrans
     /// NGI set in RestoreAgentListener. Every Notify helper does nothing while no
     /// listener is set.
     /// </summary>
-    public class BackupFilesWindow : MonoMac.Foundation.NSObject, IRestoreAgent
+    public class BackupFilesWindow : MonoMac.Foundation.NSObject, HGI
     {
         private string m_DeviceUDID;
         private CBI m_DeviceInfo;
@@ -117,6 +117,44 @@ namespace Ak.MobiTrans
         public event System.EventHandler RestoreAgentRefreshBackupFiles;
 
         public void DeviceSwitched(CBI oldDevice, CBI newDevice) {
+        }
+
+        // In restore mode the engine is the controller's source slot: the backup it opens is the
+        // source device, ready once it is open.
+        private string m_Title;
+
+        IGI HGI.Status {
+            get { return m_DeviceInfo != null ? IGI.AB : IGI.I; }
+            set { }
+        }
+
+        string HGI.Title {
+            get { return m_Title; }
+            set { m_Title = value; }
+        }
+
+        CBI HGI.Device {
+            get { return DeviceInfo; }
+            set { DeviceInfo = value; }
+        }
+
+        event System.EventHandler HGI.DeviceChanged {
+            add { RestoreAgentConnectDevice += value; }
+            remove { RestoreAgentConnectDevice -= value; }
+        }
+
+        event System.EventHandler HGI.Connected {
+            add { RestoreAgentInitializeSuccess += value; }
+            remove { RestoreAgentInitializeSuccess -= value; }
+        }
+
+        event System.EventHandler HGI.Disconnected {
+            add { RestoreAgentInitializeFail += value; }
+            remove { RestoreAgentInitializeFail -= value; }
+        }
+
+        void HGI.SelectDevice(CBI I, CBI Z) {
+            DeviceSwitched(I, Z);
         }
 
         public NGI RestoreAgentListener {
