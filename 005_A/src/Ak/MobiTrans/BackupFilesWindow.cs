@@ -103,6 +103,7 @@ namespace Ak.MobiTrans
         }
 
         private void DeviceInfo_Initialized(object sender, System.EventArgs e) {
+            RestoreAgentInitializeSuccess?.Invoke(this, e);
         }
 
         //---------------------------------------------------------------------------------------------
