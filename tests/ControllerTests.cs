@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using A;
 using MobileTrans;
 using MobileTrans.UI;
+using MonoMac.Foundation;
 using Standin;
 using WMM.Device;
 using Xunit;
@@ -19,6 +21,7 @@ namespace Tests
 		public readonly string Dir = Path.Combine (Path.GetTempPath (), "controller-" + Guid.NewGuid ().ToString ("N"));
 		public MobileTransController Controller;
 		public Transface Window;
+		public QFI Delegate;
 
 		public ControllerFixture ()
 		{
@@ -31,7 +34,7 @@ namespace Tests
 			MainLoop.Invoke (() => {
 				Window = new Transface ();
 				Controller = new MobileTransController ();
-				Window.Delegate = new QFI (Controller);
+				Window.Delegate = Delegate = new QFI (Controller);
 				Controller.SetMainWindow (Window);
 			});
 			Assert.True (Screen.WaitFor ("contacts: 3 items", TimeSpan.FromSeconds (20)));
@@ -62,7 +65,7 @@ namespace Tests
 		{
 			MainLoop.Invoke (() => Controller.SetMode (TransMode.kTransMode_Select));
 			GJI.I (string.Empty);
-			foreach (string name in new [] { "Target", "Source", "Eraser" })
+			foreach (string name in new [] { "Target", "Source" })
 				MainLoop.Type ("unplug " + Path.Combine (Dir, name));
 		}
 	}
@@ -110,25 +113,74 @@ namespace Tests
 			Assert.Equal (limited, result);
 		}
 
-		/// <summary>The erase page starts an erase only for a paid account, so this begins behind that check.</summary>
-		[Fact]
-		public void ErasingAPhoneRemovesItsContent ()
+		/// <summary>Runs the action on the main thread and waits for a line it causes.</summary>
+		static bool Shows (Action action, string line)
 		{
-			string folder = f.Phone ("Eraser", "Android", "333", 2, 1);
+			int seen = Screen.Printed.Count;
+			MainLoop.Invoke (action);
+			for (int i = 0; i < 400; i++, System.Threading.Thread.Sleep (50))
+				if (Screen.Printed.Skip (seen).Any (l => l.Contains (line)))
+					return true;
+			return false;
+		}
+
+		/// <summary>Back on the phone-to-phone page, with the source's content loaded.</summary>
+		void PhonePage () => Assert.True (Shows (() => f.Delegate.EnterTransferPage (TransMode.kTransMode_Phone, RestoreMode.kRestoreMode_None), "contacts: 3 items"));
+
+		/// <summary>The backup page puts a new backup on the target side and the erase page leaves it empty; leaving keeps the phones.</summary>
+		[Theory]
+		[InlineData (TransMode.kTransMode_Backup, MobileSystemType.kMobileSystemType_Android)]
+		[InlineData (TransMode.kTransMode_Erase, MobileSystemType.kMobileSystemType_Unknown)]
+		public void AModePageFillsTheSidesItsWay (TransMode mode, MobileSystemType target)
+		{
+			MainLoop.Invoke (() => f.Delegate.EnterTransferPage (mode, RestoreMode.kRestoreMode_None));
+			Assert.Equal (target, f.Controller.GetDeviceKind (MobileIdentifier.kMobileIdentifier_Target));
+			Assert.Equal (mode == TransMode.kTransMode_Backup, f.Controller.GetBackupFolder ().ToString () != "");
+			MainLoop.Invoke (() => f.Delegate.ExitTranferPage ());
+			Assert.Equal (MobileSystemType.kMobileSystemType_Android, f.Controller.GetDeviceKind (MobileIdentifier.kMobileIdentifier_Source));
+			PhonePage ();
+		}
+
+		[Fact]
+		public void SwappingShowsTheTargetPhonesContent ()
+		{
+			Assert.True (Shows (() => f.Delegate.SwapSourceAndDestination (), "contacts: 0 items"));
+			Assert.True (Shows (() => f.Delegate.SwapSourceAndDestination (), "contacts: 3 items"));
+		}
+
+		/// <summary>
+		/// The erase page starts an erase only for a paid account, so this begins behind that check:
+		/// the erase is set up on the phone picked as the source. An iPhone restarts after the third
+		/// stage and the page finishes the erase when it comes back.
+		/// </summary>
+		[Theory]
+		[InlineData ("Android", 4)]
+		[InlineData ("iOS", 6)]
+		public void ErasingAPhoneRemovesItsContent (string platform, int lastStep)
+		{
+			string folder = f.Phone ("Eraser" + platform, platform, "333", 2, 1);
 			CBI phone = ControllerFixture.Plug (folder);
 			KTB.I (phone);
 			var wipe = new WipeDeviceController ();
 			MainLoop.Invoke (() => {
+				f.Delegate.EnterTransferPage (TransMode.kTransMode_Erase, RestoreMode.kRestoreMode_None);
+				NSDictionary picked = f.Controller.GetSelectableDevices ().Items.Cast<NSDictionary> ().First (d => d.Keys.Any (k => d.ObjectForKey (k).ToString () == folder));
+				f.Delegate.ChangeConnectDevice (picked, MobileIdentifier.kMobileIdentifier_Source);
+				typeof (MobileTransController).GetField ("wipeTask", BindingFlags.NonPublic | BindingFlags.Instance).SetValue (f.Controller, wipe);
 				wipe.Setup (phone, f.Window, WipeLevel.TotalWipe);
 				wipe.PrepareWipeDevice ();
 				wipe.OnStartWipe (null, EventArgs.Empty);
 			});
-			Assert.True (Screen.WaitFor ("being set up again", TimeSpan.FromSeconds (20)));
-			MainLoop.Type ("2");
-			Assert.True (Screen.WaitFor ("erase step 4: succeeded 100%", TimeSpan.FromSeconds (10)));
+			if (platform == "Android") {
+				Assert.True (Screen.WaitFor ("being set up again", TimeSpan.FromSeconds (20)));
+				MainLoop.Type ("2");
+			}
+			Assert.True (Screen.WaitFor ("erase step " + lastStep + ": succeeded 100%", TimeSpan.FromSeconds (20)));
 			Assert.DoesNotContain ("FN:", File.ReadAllText (Path.Combine (folder, "contacts.vcf")));
 			Assert.Empty (Directory.GetFiles (Path.Combine (folder, "photos"), "*", SearchOption.AllDirectories));
 			Assert.True (File.Exists (Path.Combine (folder, "phone.txt")));
+			MainLoop.Type ("unplug " + folder);
+			PhonePage ();
 		}
 	}
 }

@@ -83,5 +83,22 @@ namespace Tests
 			MainLoop.Type (answer);
 			Assert.True (Until (() => panel.Status == status), "status " + panel.Status);
 		}
+
+		/// <summary>A prompt in its own window (USB debugging) closes when the phone answers it; stopping
+		/// the connection while it shows closes it too, and the connection fails.</summary>
+		[Theory]
+		[InlineData (false, IGI.AB)]
+		[InlineData (true, IGI.BB)]
+		public void APromptWindowClosesWhenThePhoneAnswersOrTheUserStops (bool stop, IGI status)
+		{
+			CBI phone = Plug ("Debugging", "Android", "prompt = usb-debugging");
+			DeviceController panel = Panel ();
+			MainLoop.Invoke (() => panel.Device = phone);
+			Assert.True (Screen.WaitFor ("window 'Turn on USB debugging' opens", TimeSpan.FromSeconds (10)));
+			if (stop)
+				MainLoop.Invoke (panel.Cancel);
+			Assert.True (Screen.WaitFor ("window 'Turn on USB debugging' closes", TimeSpan.FromSeconds (10)));
+			Assert.True (Until (() => panel.Status == status), "status " + panel.Status);
+		}
 	}
 }

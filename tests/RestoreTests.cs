@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Tests
 {
+	[Collection ("Program state")]
 	public class RestoreTests : IDisposable
 	{
 		/// <summary>Records what the restore engine reports, as the main controller receives it.</summary>
@@ -50,15 +51,18 @@ namespace Tests
 		readonly string root = Path.Combine (Path.GetTempPath (), "restore-" + Guid.NewGuid ().ToString ("N"));
 		readonly Listener listener = new Listener ();
 		readonly BackupFilesWindow engine = new BackupFilesWindow ();
+		readonly TransPreferences savedSettings = TransPreferences.Instance;
 
 		public RestoreTests ()
 		{
 			Environment.SetEnvironmentVariable ("STANDIN_BACKUPS", root);
+			TransPreferences.Instance = new TransPreferences (Path.Combine (root, "settings"));
 			engine.RestoreAgentListener = listener;
 		}
 
 		public void Dispose ()
 		{
+			TransPreferences.Instance = savedSettings;
 			Environment.SetEnvironmentVariable ("STANDIN_BACKUPS", null);
 			if (Directory.Exists (root))
 				Directory.Delete (root, true);
@@ -73,6 +77,12 @@ namespace Tests
 			if (settings.Length > 0)
 				File.WriteAllLines (Path.Combine (folder, "backup.txt"), settings);
 			Directory.SetLastWriteTime (folder, date);
+			return folder;
+		}
+
+		static string Contact (string folder, string name)
+		{
+			File.WriteAllText (Path.Combine (folder, "contacts.vcf"), "BEGIN:VCARD\nVERSION:3.0\nFN:" + name + "\nEND:VCARD\n");
 			return folder;
 		}
 
@@ -132,6 +142,114 @@ namespace Tests
 
 			engine.StartRestore (account, password);
 			Assert.Equal (expected, listener.Wait ("Status") [1]);
+		}
+
+		[Fact]
+		public void TheRestorePageListsTheProgramsOwnBackupsAndAChosenOneIsTheSource ()
+		{
+			Contact (Backup ("Backup", "Pixel 2025-01-02", "Pixel", DateTime.Now), "Olga");
+			Directory.CreateDirectory (Path.Combine (root, "Backup", "not a backup"));
+
+			engine.BackupSource = TGI.I;
+			engine.SetBackupPath (string.Empty);
+			Assert.Equal (new[] { "Pixel 2025-01-02" }, Names ((NSArray) listener.Wait ("ItemsLoaded") [1]));
+			engine.PostInitializeWindows (Row (0));
+			listener.Wait ("ContentReloaded");
+			Assert.Equal (1, engine.DeviceInfo.EC.KQ.Count);
+		}
+
+		[Theory]
+		[InlineData ("iTunes/Backup", TGI.AB)]
+		[InlineData ("BlackBerry", TGI.Z)]
+		public void AnEncryptedBackupIsRefusedWithItsSourcesAlert (string store, TGI source)
+		{
+			Backup (store, "locked", "Eve", DateTime.Now, "encrypted=yes");
+
+			engine.SwitchBackupSource (source);
+			listener.Wait ("ItemsLoaded");
+			engine.PostInitializeWindows (Row (0));
+			Assert.Equal (source, listener.Wait ("Failed") [1]);
+			listener.Wait ("ContentCleared");
+			Assert.Null (engine.DeviceInfo);
+		}
+
+		[Fact]
+		public void ABlackBerry10BackupInAnAddedSearchPathHasNoContentUntilItsSecretKeyDecodesIt ()
+		{
+			Contact (Backup ("elsewhere", "z10", "Z10", DateTime.Now, "bb10=yes", "key=k1"), "Zed");
+
+			engine.BackupSource = TGI.Z;
+			engine.SetBackupPath (Path.Combine (root, "elsewhere"));
+			Assert.Equal (new[] { "z10" }, Names ((NSArray) listener.Wait ("ItemsLoaded") [1]));
+			engine.PostInitializeWindows (Row (0));
+			listener.Wait ("Message");
+			Assert.Equal (0, engine.DeviceInfo.EC.KQ.Count);
+
+			engine.DecodeBackup (null, null, "wrong");
+			Assert.NotEqual<object> (0, listener.Wait ("Result") [1]);
+			engine.DecodeBackup (null, null, "k1");
+			Assert.Equal<object> (0, listener.Wait ("Result") [1]);
+			Assert.Equal (1, engine.DeviceInfo.EC.KQ.Count);
+		}
+
+		[Fact]
+		public void ChoosingAnITunesPlaylistPutsOnlyItsSongsIntoTheSource ()
+		{
+			string music = Path.Combine (root, "iTunes", "Music", "music");
+			Directory.CreateDirectory (music);
+			File.WriteAllLines (Path.Combine (root, "iTunes", "Music", "phone.txt"), new[] { "platform = iOS", "name = Library" });
+			File.WriteAllBytes (Path.Combine (music, "a.mp3"), new byte [100]);
+			File.WriteAllBytes (Path.Combine (music, "b.mp3"), new byte [250]);
+			File.WriteAllText (Path.Combine (music, "Road.m3u"), "b.mp3\n");
+
+			engine.SwitchBackupSource (TGI.BB);
+			Assert.Equal (new[] { "Library", "Road" }, Names ((NSArray) listener.Wait ("ItemsLoaded") [1]));
+			engine.SelectDevices (NSArray.FromObjects (Row (1)));
+			Assert.Equal (new object[] { "ItemProgress", 1, 250L }, listener.Wait ("ItemProgress"));
+			Assert.Equal (1, engine.DeviceInfo.MB.JN.Count);
+		}
+
+		[Fact]
+		public void AnICloudDownloadCanBeStoppedAndADownloadedBackupIsChosenAndDeleted ()
+		{
+			Directory.CreateDirectory (Path.Combine (root, "iCloud", "ann"));
+			File.WriteAllText (Path.Combine (root, "iCloud", "ann", "password"), "secret");
+			string remote = Contact (Backup ("iCloud/ann", "iPhone", "Ann", DateTime.Now), "Cleo");
+			for (int i = 0; i < 20; i++)
+				File.WriteAllBytes (Path.Combine (remote, i + ".bin"), new byte [10]);
+			engine.StartRestore ("ann", "secret");
+			listener.Wait ("Status");
+			engine.ObtainBackupFiles ();
+			var row = (NSDictionary) ((NSArray) listener.Wait ("Items") [2]) [0];
+
+			engine.NotificationProceedDecode (row);
+			engine.NotificationStopDecode (row);
+			Assert.Equal (DownloadBackupResult.DownloadBackup_Abort, listener.Wait ("Step") [1]);
+			Assert.False (engine.IsEncryptedSomeDeivce ());
+
+			engine.NotificationProceedDecode (row);
+			Assert.Equal (DownloadBackupResult.DownloadBackup_Success, listener.Wait ("Step") [1]);
+			Assert.Equal (1u, engine.GetDeviceList ().Count);
+			engine.NotificationObtainSelectedBackupItem (row);
+			Assert.Equal (1, engine.DeviceInfo.EC.KQ.Count);
+			engine.NotificationCancelDencrypt (row);
+			Assert.False (engine.IsEncryptedSomeDeivce ());
+		}
+
+		[Fact]
+		public void AOneDriveBackupOpensOnlyWithTheTokenOfASignedInAccount ()
+		{
+			Directory.CreateDirectory (Path.Combine (root, "OneDrive", "bob"));
+			File.WriteAllText (Path.Combine (root, "OneDrive", "bob", "password"), "pw");
+			Contact (Backup ("OneDrive/bob", "Lumia", "Lumia", DateTime.Now), "Odin");
+
+			engine.OpenBackupPath ("bob");
+			listener.Wait ("ContentCleared");
+			Assert.Null (engine.DeviceInfo);
+
+			engine.OpenBackupPath (MobileDevice.OneDriveService.SignIn ("bob", "pw"));
+			listener.Wait ("ContentReloaded");
+			Assert.Equal (1, engine.DeviceInfo.EC.KQ.Count);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using A;
+using MobileTrans.UI;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
 using MonoMac.ObjCRuntime;
@@ -64,6 +65,34 @@ namespace Tests
 			Assert.True (Screen.WaitFor ("window 'Registration' closes", TimeSpan.FromSeconds (10)));
 			Assert.True (start.AppWindow.isTrialClicked);
 			Assert.False (start.oh ());
+		}
+
+		[Fact]
+		public void TheHelpMenuAttachesTheLogsToFeedbackAndTheUpdateCheckReadsTheLocalFeed ()
+		{
+			Launch ();
+			var feed = Path.Combine (Path.GetTempPath (), "feed-" + Guid.NewGuid ().ToString ("N"));
+			File.WriteAllText (feed, "9.1.0 http://localhost/download\n");
+			Environment.SetEnvironmentVariable ("STANDIN_UPDATE_FEED", feed);
+			MainLoop.Invoke (() => {
+				NSApplication.SharedApplication.PickMenuItem ("Feedback");
+				NSApplication.SharedApplication.PickMenuItem ("Check for Updates");
+			});
+			Assert.Contains ("window 'Feedback': 2 logs attached", Screen.Printed);
+			Assert.Contains ("update: version 9.1.0 is available (this is 1.0.0): http://localhost/download", Screen.Printed);
+		}
+
+		/// <summary>What the native interface collects reaches the statistics log that the launch handed to the collector.</summary>
+		[Theory]
+		[InlineData (DataCollectType.kDataCollectType_Common, "common")]
+		[InlineData (DataCollectType.kDataCollectType_AutoCreated, "auto-created")]
+		[InlineData (DataCollectType.kDataCollectType_CustomString, "custom")]
+		public void CollectedDataIsLoggedByItsKind (DataCollectType type, string kind)
+		{
+			Launch ();
+			var key = "key-" + Guid.NewGuid ().ToString ("N");
+			MainLoop.Invoke (() => Runtime.Send (new RFI ().Handle, Selector.GetHandle ("collect:key:type:"), "Connect", key, (int) type));
+			Assert.Contains ("\t" + kind + "\tConnect\t" + key + "\n", File.ReadAllText (StatisticsLog.FilePath));
 		}
 	}
 }

@@ -211,5 +211,27 @@ namespace Tests
 			Assert.Equal (HII.CB, session.State);
 			Assert.False (File.Exists (Path.Combine (target.FC.DE.TB, "contacts.vcf")));
 		}
+
+		/// <summary>A backup is a new phone folder under the backup folder, finished as the backup page does.</summary>
+		[Fact]
+		public void ABackupHoldsThePhonesContent ()
+		{
+			Environment.SetEnvironmentVariable ("STANDIN_BACKUPS", root);
+			try {
+				CBI source = Phone ("source", "contacts.vcf", Card ("Ann", "Lee", "555-1000"), "photos/Trip/beach.jpg", "jpeg bytes");
+				CBI backup = TZ.I (source);
+				KTB.I (backup);
+				var session = new DeviceToDeviceMediator (backup, source, new FGI { I = true, DB = true }, int.MaxValue, view) { ViewOptions = TransMode.kTransMode_Backup };
+				Assert.Equal (1, Run (session));
+				backup.FC.YB (null, null).BE ();
+
+				string folder = Directory.GetDirectories (Path.Combine (root, "Backup")).Single ();
+				Assert.Contains ("FN:Ann Lee", File.ReadAllText (Path.Combine (folder, "contacts.vcf")));
+				Assert.Equal ("jpeg bytes", File.ReadAllText (Path.Combine (folder, "photos/Trip/beach.jpg")));
+				Assert.Contains ("name = " + source.SC.DisplayName, File.ReadAllText (Path.Combine (folder, "phone.txt")));
+			} finally {
+				Environment.SetEnvironmentVariable ("STANDIN_BACKUPS", null);
+			}
+		}
 	}
 }

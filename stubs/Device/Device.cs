@@ -410,6 +410,9 @@ namespace A
 					state = ConnectionState.Authorized;
 				answered = true;
 				RaiseStep (ConnectionStep.AuthorizationAccepted);
+				// The connection goes on a moment after the answer, while the program closes its prompt.
+				for (int i = 0; i < 20 && PromptState != PromptKind.None; i++)
+					Thread.Sleep (100);
 			}
 			op.Progress (70);
 			device.SC.EnsureLoaded ();

@@ -17,7 +17,7 @@ namespace A
 	public delegate void ZPC (object sender, AQC e);
 
 	/// <summary>What an iOS phone says about erasing it: Find My iPhone (SFB), encryption (DFB), lock (LFB).</summary>
-	public class GYF : DeviceInfo
+	public class GYF : IosDeviceInfo
 	{
 		internal GYF (CBI device, Description description) : base (device, description)
 		{

@@ -42,8 +42,12 @@ namespace Standin.NativeUI
 		NSObject collectDelegate;
 		NSArray devices = new NSArray ();
 		NSArray restoreData = new NSArray ();
-		// The folder shown on a backup restore page; the page hands it to the program, which lists the backups there.
-		string searchPath = "";
+		// The folder shown on a backup restore page, kept between starts; the page hands it to the
+		// program, which lists the backups there.
+		string searchPath {
+			get { return NSUserDefaults.StandardUserDefaults.StringForKey ("BackupSearchPath") ?? ""; }
+			set { NSUserDefaults.StandardUserDefaults.SetString (value, "BackupSearchPath"); }
+		}
 		NSArray iCloudBackups = new NSArray ();
 
 		public TransfaceNative ()
@@ -294,7 +298,7 @@ namespace Standin.NativeUI
 		[Export ("BB10PasswordValidOrBackupDecryptDidFinished:passwordIsValid:key:")]
 		void BlackBerryResult (int code, bool valid, string key)
 		{
-			Screen.Print ("BlackBerry 10 backup: password " + (valid ? "accepted" : "refused") + " (code " + code + ")");
+			Screen.Print ("BlackBerry 10 backup: " + (valid ? "password accepted" : code == 0 ? "opened" : "refused (code " + code + ")"));
 		}
 
 		[Export ("showBlackBerryGuide")]
@@ -415,15 +419,13 @@ namespace Standin.NativeUI
 				ui.Do ("mode", "enterTransModePage:restore:", mode, source);
 				if (mode == 2)
 					Screen.Print ("backup folder: " + ui.Ask ("getBackupDirPath"));
-				if (mode == 1 && source >= 0 && source <= 2)
+				if (mode == 1 && source <= 3)
 					ui.Do ("mode", "addBlackBerryBackupSearchPath:", new NSString (ui.searchPath));
 			});
 			Command ("back", "leave the mode page", (ui, a) => ui.Do ("back", "exitTranModePage"));
 			Command ("restore", "app|blackberry|itunes|music|icloud|onedrive: choose where to restore from", (ui, a) => {
 				int source = Index (RestoreSources, a [0], -1);
 				ui.Do ("restore", "changeRestoreMode:", source);
-				if (source >= 0 && source <= 2)
-					ui.Do ("restore", "addBlackBerryBackupSearchPath:", new NSString (ui.searchPath));
 				if (source == 4 && Runtime.Result<bool> (ui.Ask ("checkLocaliCloudPackage")))
 					PrintList ("iCloud backups", ui.iCloudBackups = (ui.Ask ("perDownloadedICloudBackupInfos") as NSArray) ?? new NSArray ());
 			});
@@ -446,6 +448,8 @@ namespace Standin.NativeUI
 			Command ("start", "start the transfer", (ui, a) => {
 				if (Runtime.Result<int> (ui.Ask ("getisDeviceLimit")) == 0)
 					ui.Do ("start", "startTransfer");
+				else
+					Screen.Print ("start: refused, the trial's device limit is reached");
 			});
 			Command ("cancel", "cancel the transfer", (ui, a) => ui.Do ("cancel", "cancelTransfer"));
 			Command ("done", "close the finished transfer", (ui, a) => ui.Do ("done", "endTransfer"));

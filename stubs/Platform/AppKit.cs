@@ -33,10 +33,16 @@ namespace MonoMac.AppKit
 	public class NSApplication : NSResponder
 	{
 		static NSApplication shared;
-		readonly Stack<NSWindow> modal = new Stack<NSWindow> ();
+		readonly Stack<ModalSession> modal = new Stack<ModalSession> ();
 		readonly Dictionary<NSWindow, Action<int>> sheetEnds = new Dictionary<NSWindow, Action<int>> ();
-		int modalCode;
-		bool stopModal;
+
+		/// <summary>A modal window or alert that runs until it is answered or stopped.</summary>
+		internal sealed class ModalSession
+		{
+			public NSWindow Window;
+			public volatile bool Stopped;
+			public int Code;
+		}
 
 		public static NSApplication SharedApplication => shared ?? (shared = new NSApplication ());
 
@@ -44,7 +50,23 @@ namespace MonoMac.AppKit
 
 		public NSMenu MainMenu { get; set; }
 
-		public NSWindow ModalWindow => modal.Count > 0 ? modal.Peek () : null;
+		public NSWindow ModalWindow {
+			get { lock (modal) return modal.Count > 0 ? modal.Peek ().Window : null; }
+		}
+
+		internal ModalSession BeginModal (NSWindow window)
+		{
+			var session = new ModalSession { Window = window };
+			lock (modal)
+				modal.Push (session);
+			return session;
+		}
+
+		internal void EndModal ()
+		{
+			lock (modal)
+				modal.Pop ();
+		}
 
 		public static void Init ()
 		{
@@ -59,6 +81,7 @@ namespace MonoMac.AppKit
 		public static void Main (string [] args)
 		{
 			var app = SharedApplication;
+			MainLoop.Claim ();
 			app.LoadMainMenu (Path.Combine (NSBundle.MainBundle.ResourcePath, "MainMenu.xml"));
 			Screen.Command ("menu", "<item title>: pick a menu item", title => app.PickMenuItem (title));
 			Screen.Command ("quit", "quit the program", _ => app.Terminate (app));
@@ -125,21 +148,25 @@ namespace MonoMac.AppKit
 
 		public int RunModalForWindow (NSWindow theWindow)
 		{
-			modal.Push (theWindow);
-			stopModal = false;
+			var session = BeginModal (theWindow);
 			theWindow.Show ("runs modal");
-			MainLoop.RunNested (line => { Screen.Dispatch (line); return false; }, () => stopModal);
-			stopModal = false;
-			modal.Pop ();
-			return modalCode;
+			MainLoop.RunNested (line => { Screen.Dispatch (line); return false; }, () => session.Stopped);
+			EndModal ();
+			return session.Code;
 		}
 
 		public void StopModal () => StopModalWithCode (0);
 
+		/// <summary>Stops the innermost modal window or alert.</summary>
 		public void StopModalWithCode (int returnCode)
 		{
-			modalCode = returnCode;
-			stopModal = true;
+			lock (modal) {
+				if (modal.Count == 0)
+					return;
+				var session = modal.Peek ();
+				session.Code = returnCode;
+				session.Stopped = true;
+			}
 		}
 
 		public void BeginSheet (NSWindow sheet, NSWindow docWindow) => BeginSheet (sheet, docWindow, (Action<int>) null);
@@ -273,23 +300,29 @@ namespace MonoMac.AppKit
 
 		int Answer (int index) => tags.TryGetValue (index, out var tag) ? tag : 1000 + index;
 
+		/// <summary>Runs until a typed answer, or until the program stops it (StopModal); at the end of input the first button.</summary>
 		public int RunModal ()
 		{
 			var names = buttons.Count > 0 ? buttons : new List<string> { "OK" };
 			Screen.Print ("alert: " + MessageText + (string.IsNullOrEmpty (InformativeText) ? "" : " - " + InformativeText)
 				+ " [" + string.Join (", ", names.Select ((b, i) => (i + 1) + ") " + b)) + "]");
-			while (true) {
-				var answer = MainLoop.ReadLine ();
-				if (answer == null)
-					return Answer (0);
-				answer = answer.Trim ();
-				if (int.TryParse (answer, out var n) && n >= 1 && n <= names.Count)
-					return Answer (n - 1);
-				var i = names.FindIndex (b => string.Equals (b, answer, StringComparison.OrdinalIgnoreCase));
+			var app = NSApplication.SharedApplication;
+			var session = app.BeginModal (Window);
+			int? result = null;
+			MainLoop.RunNested (line => {
+				var answer = line.Trim ();
+				int i = int.TryParse (answer, out var n) && n >= 1 && n <= names.Count ? n - 1
+					: names.FindIndex (b => string.Equals (b, answer, StringComparison.OrdinalIgnoreCase));
 				if (i >= 0)
-					return Answer (i);
-				Screen.Print ("alert: answer with a button's number (1-" + names.Count + ")");
-			}
+					result = Answer (i);
+				else
+					Screen.Print ("alert: answer with a button's number (1-" + names.Count + ")");
+				return result != null;
+			}, () => session.Stopped);
+			app.EndModal ();
+			if (result == null && session.Stopped)
+				Screen.Print ("alert closed: " + MessageText);
+			return result ?? (session.Stopped ? session.Code : Answer (0));
 		}
 
 		public int RunSheetModal (NSWindow window) => RunModal ();

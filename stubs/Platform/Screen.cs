@@ -53,6 +53,13 @@ namespace Standin
 			return false;
 		}
 
+		/// <summary>Makes the calling thread the main thread before its loop runs, so that work posted meanwhile waits for it.</summary>
+		public static void Claim ()
+		{
+			lock (actions)
+				mainThread = Thread.CurrentThread;
+		}
+
 		public static void Stop ()
 		{
 			stopping = true;

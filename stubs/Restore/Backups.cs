@@ -71,7 +71,13 @@ namespace A
 		CBI phone;
 
 		/// <summary>The backup opened as a source phone (once it is on this computer).</summary>
-		public CBI PS => phone ?? (phone = Directory.Exists (Folder) ? Folders.Open (Folder) : null);
+		public CBI PS => phone ?? (phone = Directory.Exists (Folder) ? Folders.Open (Readable) : null);
+
+		/// <summary>The folder read as the phone.</summary>
+		internal virtual string Readable => Folder;
+
+		/// <summary>Reads the phone's folder again.</summary>
+		internal void Reopen () => phone?.Reload ();
 
 		/// <summary>Encrypted: it cannot be read without its password.</summary>
 		public bool QS => Setting ("encrypted") == "yes";

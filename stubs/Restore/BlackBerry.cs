@@ -1,6 +1,7 @@
 // Stand-in for the outside library's reader of BlackBerry backups: folders in the folder-phone layout
 // found in the search paths (Stores.BlackBerryPaths). A BB10 backup (backup.txt: bb10=yes) is read
-// only once it is decoded with its BlackBerry ID password or its secret key (password=, key=).
+// from its decoded copy (Stores.Downloads/BlackBerry/<name>), made once it is decoded with its
+// BlackBerry ID password or its secret key (password=, key=).
 using System;
 using System.IO;
 using System.Linq;
@@ -24,6 +25,22 @@ namespace A
 		public string BlackBerryId => Setting ("blackberry-id");
 
 		public string DevicePin => Setting ("pin");
+
+		/// <summary>A BB10 backup is read from its decoded copy, which holds only the description until it is decoded.</summary>
+		internal override string Readable {
+			get {
+				if (!OAB)
+					return Folder;
+				string copy = Path.Combine (Stores.Downloads, "BlackBerry", Name);
+				if (Folders.IsPhone (copy))
+					return copy;
+				if (PAB)
+					Stores.Copy (Folder, copy);
+				else
+					Folders.CopyDescription (Folder, copy);
+				return copy;
+			}
+		}
 	}
 
 	public static class EZB
@@ -66,7 +83,9 @@ namespace A
 				verified?.Invoke (this, EventArgs.Empty);
 				if (op.Canceled)
 					return Tuple.Create (Errors.Failed, (object)null);
+				Stores.Copy (backup.Folder, backup.Readable);
 				backup.SetSetting ("decoded", "yes");
+				backup.Reopen ();
 				return Tuple.Create (0, (object)backup.Name);
 			}, done, state);
 			return op;

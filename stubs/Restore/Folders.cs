@@ -27,6 +27,16 @@ namespace A
 
 		public static string Downloads => Path.Combine (Root, "Downloads");
 
+		/// <summary>Copies a folder's files into another folder.</summary>
+		internal static void Copy (string from, string to)
+		{
+			foreach (string file in Directory.GetFiles (from, "*", SearchOption.AllDirectories)) {
+				string copy = Path.Combine (to, file.Substring (from.Length).TrimStart ('/', '\\'));
+				Directory.CreateDirectory (Path.GetDirectoryName (copy));
+				File.Copy (file, copy, true);
+			}
+		}
+
 		/// <summary>The BlackBerry folder of the stores, then the search path that was added.</summary>
 		public static IEnumerable<string> BlackBerryPaths {
 			get {

@@ -1,6 +1,6 @@
 // Stand-in for the outside library's iCloud client: the accounts are folders under Stores.ICloud
 // (<account>/password holds the password, every other folder is a backup in the folder-phone layout);
-// a download copies a backup to Stores.Downloads/iCloud/<account>/<name>.
+// a download copies a backup to Stores.Downloads/iCloud/<account>/<name>, a file each 25 ms as over a network.
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -103,6 +103,7 @@ namespace A
 					string target = Path.Combine (cloud.Folder, files [i].Substring (cloud.Remote.Length).TrimStart ('/', '\\'));
 					Directory.CreateDirectory (Path.GetDirectoryName (target));
 					File.Copy (files [i], target, true);
+					Thread.Sleep (25);
 					task.Report (i + 1, files.Length);
 				}
 				File.Delete (cloud.Partial);

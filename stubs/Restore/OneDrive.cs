@@ -62,11 +62,7 @@ namespace A
 			if (newest == null)
 				return null;
 			string target = Path.Combine (Stores.Downloads, "OneDrive", account, Path.GetFileName (newest));
-			foreach (string file in Directory.GetFiles (newest, "*", SearchOption.AllDirectories)) {
-				string copy = Path.Combine (target, file.Substring (newest.Length).TrimStart ('/', '\\'));
-				Directory.CreateDirectory (Path.GetDirectoryName (copy));
-				File.Copy (file, copy, true);
-			}
+			Stores.Copy (newest, target);
 			return target;
 		}
 
