@@ -148,6 +148,26 @@ namespace Tests
 			Assert.True (Shows (() => f.Delegate.SwapSourceAndDestination (), "contacts: 3 items"));
 		}
 
+		/// <summary>An iPhone whose backups are encrypted gives its contacts to the content loader only after its backup password is typed.</summary>
+		[Theory]
+		[InlineData ("secret", 2)]
+		[InlineData ("wrong", 0)]
+		public void AnEncryptedPhonesContentNeedsItsBackupPassword (string answer, int count)
+		{
+			string folder = f.Phone ("Locked" + answer, "iOS", "44" + answer.Length, 2, 0);
+			File.AppendAllLines (Path.Combine (folder, "phone.txt"), new [] { "backup-password = secret" });
+			CBI phone = ControllerFixture.Plug (folder);
+			var loader = new MusicInstaller (f.Window);
+			var ready = new System.Threading.ManualResetEventSlim ();
+			loader.CountReady += (sender, e) => ready.Set ();
+			MainLoop.Invoke (() => loader.StartWatchInstallStatus (phone, false));
+			Assert.True (Screen.WaitFor ("asks for the backup password", TimeSpan.FromSeconds (20)));
+			MainLoop.Type (answer);
+			Assert.True (ready.Wait (TimeSpan.FromSeconds (20)));
+			Assert.Equal (count, loader.Count);
+			MainLoop.Type ("unplug " + folder);
+		}
+
 		/// <summary>
 		/// The erase page starts an erase only for a paid account, so this begins behind that check:
 		/// the erase is set up on the phone picked as the source. An iPhone restarts after the third

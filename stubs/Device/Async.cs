@@ -120,8 +120,11 @@ namespace A
 			EE?.Invoke (this, new ProgressChangedEventArgs (percent, state));
 		}
 
-		internal MHK Step (string name, FGK status)
+		internal MHK Step (string name, FGK status, bool needsAnswer = false)
 		{
+			// A step that needs an answer waits (up to 2 s) for the caller to listen to the operation.
+			for (int i = 0; needsAnswer && StepChanged == null && i < 100; i++)
+				Thread.Sleep (20);
 			var e = new MHK { Name = name, Status = status };
 			StepChanged?.Invoke (this, e);
 			return e;

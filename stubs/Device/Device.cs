@@ -50,6 +50,32 @@ namespace A
 	public class CBI
 	{
 		internal readonly string Folder;
+		readonly object unlock = new object ();
+		bool? unlocked;
+
+		/// <summary>
+		/// A phone whose backups are encrypted (phone.txt: backup-password) asks once, when its
+		/// content is first read, for that password (the operation's step "ContinueOrStop").
+		/// </summary>
+		/// <summary>Its content cannot be read: the backup password is not given yet, or was wrong.</summary>
+		internal bool Locked => unlocked != true && SC.Description.Get ("backup-password", null) != null;
+
+		internal bool Unlock (AGK op)
+		{
+			string password = SC.Description.Get ("backup-password", null);
+			if (password == null)
+				return true;
+			lock (unlock) {
+				if (unlocked == null) {
+					MHK e = op.Step ("ContinueOrStop", FGK.Waiting, true);
+					// Nobody asked the user: the phone stays locked and asks again at the next read.
+					if (!e.Handled)
+						return false;
+					unlocked = !e.Cancel && e.UserValue == password;
+				}
+				return unlocked.Value;
+			}
+		}
 
 		internal CBI (string folder, XVD kind, Description description = null)
 		{

@@ -85,7 +85,12 @@ namespace A
 		/// <summary>Loads the source from the phone folder, unless it is loaded.</summary>
 		public AGK Z (SyncCompletedHandler completed, object state)
 		{
-			return BGK.Run (this, op => { Owner.EnsureLoaded (); return IHK.I; }, completed, state);
+			return BGK.Run (this, op => {
+				if (!Owner.Device.Unlock (op))
+					return IHK.Z;
+				Owner.EnsureLoaded ();
+				return IHK.I;
+			}, completed, state);
 		}
 	}
 
@@ -271,7 +276,7 @@ namespace A
 		internal void EnsureLoaded ()
 		{
 			lock (sync) {
-				if (loaded || loading)
+				if (loaded || loading || this != Device.SC && Device.Locked)
 					return;
 				loading = true;
 				try {
