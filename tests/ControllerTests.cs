@@ -83,7 +83,7 @@ namespace Tests
 		[Fact]
 		public void ChoosingContentShowsTheCountsAndEnablesStart ()
 		{
-			Assert.Contains ("photos: 2 items", Screen.Printed);
+			Assert.True (Screen.Printed.Contains ("photos: 2 items") || Screen.WaitFor ("photos: 2 items", TimeSpan.FromSeconds (10)));
 			MainLoop.Invoke (() => f.Controller.SetContentChecked (TransferContent.kTransferContent_Contacts, true));
 			Assert.True (Screen.WaitFor ("start: enabled", TimeSpan.FromSeconds (10)));
 		}

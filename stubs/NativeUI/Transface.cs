@@ -455,7 +455,7 @@ namespace Standin.NativeUI
 			Command ("done", "close the finished transfer", (ui, a) => ui.Do ("done", "endTransfer"));
 			Command ("choose", "<n>: restore from backup n", (ui, a) => ui.Do ("choose", "changeSelectRestore:", Pick (ui.restoreData, a [0], "backup")));
 			Command ("delete", "<n>: delete backup n", (ui, a) => ui.Do ("delete", "deleteBackupFile:", Pick (ui.restoreData, a [0], "backup")));
-			Command ("decrypt", "<n>: open encrypted backup n", (ui, a) => ui.Do ("decrypt", "decryptBackupFile:", Pick (ui.iCloudBackups, a [0], "iCloud backup")));
+			Command ("decrypt", "<n>: decrypt downloaded iCloud backup n", (ui, a) => ui.Do ("decrypt", "decryptBackupFile:", Pick (ui.iCloudBackups, a [0], "iCloud backup")));
 			Command ("music", "<n> [<n> ...]: choose songs of the list", (ui, a) =>
 				ui.Do ("music", "changeiTunesMusicSelects:", NSArray.FromObjects (a.Select (n => Pick (ui.restoreData, n, "song")).ToArray ())));
 			Command ("bbpath", "<folder>: look for BlackBerry backups there", (ui, a) => ui.Do ("bbpath", "addBlackBerryBackupSearchPath:", new NSString (ui.searchPath = string.Join (" ", a))));
