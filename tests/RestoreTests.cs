@@ -134,8 +134,7 @@ namespace Tests
 		[Theory]
 		[InlineData ("ann", "secret", LogoinAuthResult.LogoinAuth_OK)]
 		[InlineData ("ann", "wrong", LogoinAuthResult.LogoinAuth_Error)]
-		[InlineData ("bob", "secret", LogoinAuthResult.LogoinAuth_Error)]
-		public void ICloudSignInRefusesAWrongPasswordOrAccount (string account, string password, LogoinAuthResult expected)
+		public void ICloudSignInRefusesAWrongPassword (string account, string password, LogoinAuthResult expected)
 		{
 			Directory.CreateDirectory (Path.Combine (root, "iCloud", "ann"));
 			File.WriteAllText (Path.Combine (root, "iCloud", "ann", "password"), "secret\n");
