@@ -204,8 +204,14 @@ namespace MonoMac.AppKit
 			}
 		}
 
+		bool terminating;
+
+		/// <summary>Ends the main loop; NSApplication.Main then ends the process.</summary>
 		public void Terminate (NSObject sender)
 		{
+			if (terminating)
+				return;
+			terminating = true;
 			Screen.Print ("the program quits");
 			MainLoop.Stop ();
 		}
