@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 
 namespace A
 {
@@ -9,7 +8,6 @@ namespace A
 	/// </summary>
 	public class LII
 	{
-		private static JII stateChanged;
 		private readonly int id;
 		private readonly string name;
 		private readonly int category;
@@ -24,29 +22,7 @@ namespace A
 			Tag = tag;
 		}
 
-		public static event JII StateChanged
-		{
-			add
-			{
-				JII current = stateChanged;
-				JII seen;
-				do
-				{
-					seen = current;
-					current = Interlocked.CompareExchange(ref stateChanged, (JII)Delegate.Combine(seen, value), seen);
-				} while (current != seen);
-			}
-			remove
-			{
-				JII current = stateChanged;
-				JII seen;
-				do
-				{
-					seen = current;
-					current = Interlocked.CompareExchange(ref stateChanged, (JII)Delegate.Remove(seen, value), seen);
-				} while (current != seen);
-			}
-		}
+		public static event JII StateChanged;
 
 		public int Id
 		{
@@ -96,7 +72,7 @@ namespace A
 
 		private void RaiseStateChanged()
 		{
-			JII handler = stateChanged;
+			JII handler = StateChanged;
 			if (handler != null)
 			{
 				handler(this, new KII(id, state, IsAsync));

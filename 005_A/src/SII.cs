@@ -182,19 +182,7 @@ namespace A
 		/// </summary>
 		protected internal void OnSyncCompleted(object sender, SyncCompletedEventArgs e)
 		{
-			MII result;
-			switch (e.Result)
-			{
-			case IHK.I:
-				result = MII.FB;
-				break;
-			case IHK.Z:
-				result = MII.EB;
-				break;
-			default:
-				result = MII.DB;
-				break;
-			}
+			MII result = StateOf(e.Result);
 			foreach (LII item in items)
 			{
 				item.IsAsync = true;
@@ -202,6 +190,20 @@ namespace A
 				{
 					item.Z = result;
 				}
+			}
+		}
+
+		/// <summary>The item state that a write's result gives.</summary>
+		protected static MII StateOf(IHK result)
+		{
+			switch (result)
+			{
+			case IHK.I:
+				return MII.FB;
+			case IHK.Z:
+				return MII.EB;
+			default:
+				return MII.DB;
 			}
 		}
 

@@ -55,18 +55,7 @@ namespace A
 			{
 				return;
 			}
-			switch (e.Result)
-			{
-			case IHK.I:
-				item.Z = MII.FB;
-				break;
-			case IHK.Z:
-				item.Z = MII.EB;
-				break;
-			default:
-				item.Z = MII.DB;
-				break;
-			}
+			item.Z = StateOf(e.Result);
 			// A queued write is counted only here, once its batch has committed it.
 			if (item.IsAsync && item.Z == MII.FB)
 			{

@@ -192,9 +192,6 @@ namespace MonoMac.Foundation
 		public NSNumber (bool value) { this.value = value ? 1 : 0; }
 
 		public int IntValue => (int) value;
-		public long Int64Value => (long) value;
-		public bool BoolValue => value != 0;
-		public double DoubleValue => value;
 
 		public override string Description => value.ToString (System.Globalization.CultureInfo.InvariantCulture);
 	}
@@ -205,10 +202,7 @@ namespace MonoMac.Foundation
 
 		public NSData (byte [] bytes) { this.bytes = bytes ?? new byte [0]; }
 
-		public uint Length => (uint) bytes.Length;
-
-		public byte [] ToArray () => (byte []) bytes.Clone ();
-	}
+		public uint Length => (uint) bytes.Length;	}
 
 	public class NSUrl : NSObject
 	{
@@ -365,11 +359,7 @@ namespace MonoMac.Foundation
 			}
 		}
 
-		public static NSTimeZone LocalTimeZone => new NSTimeZone (TimeZoneInfo.Local);
-
 		public int GetSecondsFromGMT => (int) zone.GetUtcOffset (DateTime.UtcNow).TotalSeconds;
-
-		public string Name => zone.Id;
 	}
 
 	public class NSFileAttributes
@@ -430,12 +420,6 @@ namespace MonoMac.Foundation
 		public string LocalizedString (string key, string value)
 		{
 			return string.IsNullOrEmpty (value) ? key : value;
-		}
-
-		public string PathForResource (string name, string ofType)
-		{
-			var p = Path.Combine (ResourcePath, string.IsNullOrEmpty (ofType) ? name : name + "." + ofType);
-			return File.Exists (p) || Directory.Exists (p) ? p : null;
 		}
 	}
 
@@ -554,8 +538,5 @@ namespace MonoMac.Foundation
 				if (values.Remove (defaultName))
 					Save ();
 			}
-		}
-
-		public bool Synchronize () => true;
-	}
+		}	}
 }

@@ -43,21 +43,20 @@ namespace MonoMac.ObjCRuntime
 		public string Name { get; }
 	}
 
-	public class Selector
+	/// <summary>Names and their handles, one table for selectors and one for classes.</summary>
+	sealed class NameTable
 	{
-		static readonly Dictionary<string, IntPtr> handles = new Dictionary<string, IntPtr> ();
-		static readonly Dictionary<IntPtr, string> names = new Dictionary<IntPtr, string> ();
+		readonly Dictionary<string, IntPtr> handles = new Dictionary<string, IntPtr> ();
+		readonly Dictionary<IntPtr, string> names = new Dictionary<IntPtr, string> ();
+		readonly long first;
 
-		public Selector (string name) { Name = name; Handle = GetHandle (name); }
+		public NameTable (long first) { this.first = first; }
 
-		public IntPtr Handle { get; }
-		public string Name { get; }
-
-		public static IntPtr GetHandle (string name)
+		public IntPtr GetHandle (string name)
 		{
 			lock (handles) {
 				if (!handles.TryGetValue (name, out var h)) {
-					h = new IntPtr (0x100000 + handles.Count * 8);
+					h = new IntPtr (first + handles.Count * 8);
 					handles [name] = h;
 					names [h] = name;
 				}
@@ -65,11 +64,25 @@ namespace MonoMac.ObjCRuntime
 			}
 		}
 
-		public static string GetName (IntPtr handle)
+		public string GetName (IntPtr handle)
 		{
 			lock (handles)
 				return names.TryGetValue (handle, out var n) ? n : null;
 		}
+	}
+
+	public class Selector
+	{
+		static readonly NameTable table = new NameTable (0x100000);
+
+		public Selector (string name) { Name = name; Handle = GetHandle (name); }
+
+		public IntPtr Handle { get; }
+		public string Name { get; }
+
+		public static IntPtr GetHandle (string name) => table.GetHandle (name);
+
+		public static string GetName (IntPtr handle) => table.GetName (handle);
 
 		public static bool operator == (Selector left, Selector right)
 		{
@@ -86,26 +99,11 @@ namespace MonoMac.ObjCRuntime
 
 	public class Class
 	{
-		static readonly Dictionary<string, IntPtr> handles = new Dictionary<string, IntPtr> ();
-		static readonly Dictionary<IntPtr, string> names = new Dictionary<IntPtr, string> ();
+		static readonly NameTable table = new NameTable (0x200000);
 
-		public static IntPtr GetHandle (string name)
-		{
-			lock (handles) {
-				if (!handles.TryGetValue (name, out var h)) {
-					h = new IntPtr (0x200000 + handles.Count * 8);
-					handles [name] = h;
-					names [h] = name;
-				}
-				return h;
-			}
-		}
+		public static IntPtr GetHandle (string name) => table.GetHandle (name);
 
-		public static string GetName (IntPtr handle)
-		{
-			lock (handles)
-				return names.TryGetValue (handle, out var n) ? n : null;
-		}
+		public static string GetName (IntPtr handle) => table.GetName (handle);
 	}
 
 	public static class Dlfcn

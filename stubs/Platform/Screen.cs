@@ -179,8 +179,6 @@ namespace Standin
 			get { lock (sync) return printed.ToList (); }
 		}
 
-		public static event Action<string> LinePrinted;
-
 		public static void Print (string line)
 		{
 			lock (sync) {
@@ -188,7 +186,6 @@ namespace Standin
 				Console.Out.WriteLine (line);
 				Console.Out.Flush ();
 			}
-			LinePrinted?.Invoke (line);
 		}
 
 		/// <summary>Registers a typed command; the handler gets the rest of the line.</summary>
@@ -256,13 +253,7 @@ namespace Standin
 			else
 				while (!Found () && DateTime.UtcNow < until)
 					Thread.Sleep (20);
-			return Found () || LastFound (text, from);
-		}
-
-		static bool LastFound (string text, int from)
-		{
-			lock (sync)
-				return printed.Skip (from).Any (p => p.Contains (text));
+			return Found ();
 		}
 
 		static int waitMark;
