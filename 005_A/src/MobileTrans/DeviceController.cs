@@ -364,9 +364,9 @@ namespace MobileTrans
 
 		private void LoadDeviceImage(string imagePath)
 		{
-			// The lock only covers the synchronous hand-off to the main thread. A failure to load
-			// the image is logged and the current image stays in place.
-			lock (this)
+			// No lock around the synchronous hand-off: a pool thread holding one while it waits for
+			// the main thread would block a slot assignment on the main thread for good. A failure
+			// to load the image is logged and the current image stays in place.
 			{
 				InvokeOnMainThread(delegate
 				{
