@@ -199,8 +199,9 @@ namespace Tests
 			Assert.DoesNotContain ("FN:", File.ReadAllText (Path.Combine (folder, "contacts.vcf")));
 			Assert.Empty (Directory.GetFiles (Path.Combine (folder, "photos"), "*", SearchOption.AllDirectories));
 			Assert.True (File.Exists (Path.Combine (folder, "phone.txt")));
-			MainLoop.Type ("unplug " + folder);
 			PhonePage ();
+			MainLoop.Type ("unplug " + folder);
+			Assert.True (Screen.WaitFor ("phone: Eraser" + platform + " unplugged", TimeSpan.FromSeconds (20)));
 		}
 	}
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using A;
+using MobileTrans;
 using MobileTrans.UI;
 using MonoMac.AppKit;
 using MonoMac.Foundation;
@@ -39,6 +41,8 @@ namespace Tests
 				MainLoop.Invoke (() => {
 					start.WillFinishLaunching (new NSNotification ("NSApplicationWillFinishLaunchingNotification", shared));
 					start.FinishedLaunching (new NSNotification ("NSApplicationDidFinishLaunchingNotification", shared));
+					// On the mode chooser the launched program takes no phones, so those of later tests go to their own controllers.
+					((MobileTransController) typeof (TFI).GetField ("filemanager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue (start)).SetMode (TransMode.kTransMode_Select);
 				});
 				return app = start;
 			}
