@@ -105,6 +105,7 @@ namespace Tests
 				"photos/Trip/beach.jpg", "jpeg bytes",
 				"music/song.mp3", "mp3 bytes",
 				"videos/Clips/clip.mp4", "mp4 bytes",
+				"videos/Trips/trip.mp4", "trip bytes",
 				"apps.csv", "id,name,version,file,system\norg.example.notes,Notes,1.0,notes.apk,no\n",
 				"apps/notes.apk", "apk bytes");
 			CBI target = Phone ("target");
@@ -121,6 +122,7 @@ namespace Tests
 			Assert.Equal ("jpeg bytes", Read (target, "photos/Trip/beach.jpg"));
 			Assert.Equal ("mp3 bytes", Read (target, "music/song.mp3"));
 			Assert.Equal ("mp4 bytes", Read (target, "videos/Clips/clip.mp4"));
+			Assert.Equal ("trip bytes", Read (target, "videos/Trips/trip.mp4"));
 		}
 
 		/// <summary>A source contact that matches a target one (the same name, given and family names

@@ -263,8 +263,8 @@ namespace A
             }
             int batchCount = 0;
 
-            // itemIndex starts at base.IB and runs across all source collections, so each item is
-            // handled only once even though the item loop restarts for every collection.
+            // itemIndex starts at base.IB and runs across all source collections, so each
+            // collection's files are matched to their items in order.
             int itemIndex = base.IB;
 
             try
@@ -365,16 +365,14 @@ namespace A
                         ho = null;
                     }
 
-                    foreach (var itemObject in Items)
+                    foreach (var fileObject in sourceCollection.HBB)
                     {
-                        var item = INI.I(itemObject);
                         if (hn.EB)
                         {
                             return;
                         }
 
-                        // Stops once every item is used, so later source collections copy nothing
-                        // more.
+                        // Stops once every item is used.
                         if (itemIndex >= Items.Count)
                         {
                             break;
@@ -385,7 +383,7 @@ namespace A
 
                         hs.Z = MII.AB;
 
-                        LXH sourceFile = QPI.I(item.Tag);
+                        LXH sourceFile = QPI.I(fileObject);
                         LXH copiedFile = CopyFile(sourceFile, targetCollection, inBatch);
 
                         // Progress moves on at once only outside a batch; batched files are
