@@ -48,9 +48,12 @@ namespace A
 
 		IEnumerator IEnumerable.GetEnumerator () => GetEnumerator ();
 
+		/// <summary>A folder as typed, with ~/ taken as the user's home.</summary>
+		static string Expand (string folder) => folder.StartsWith ("~/") ? Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.UserProfile), folder.Substring (2)) : folder;
+
 		internal CBI Plug (string folder)
 		{
-			folder = folder.StartsWith ("~/") ? Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.UserProfile), folder.Substring (2)) : folder;
+			folder = Expand (folder);
 			if (!Folders.IsPhone (folder)) {
 				Standin.Screen.Print ("plug: " + folder + " holds no " + PhoneFolder.DescriptionFile);
 				return null;
@@ -75,7 +78,8 @@ namespace A
 		{
 			CBI device;
 			lock (devices) {
-				string full = which.Length > 0 && Directory.Exists (which) ? Path.GetFullPath (which) : null;
+				string folder = Expand (which);
+				string full = folder.Length > 0 && Directory.Exists (folder) ? Path.GetFullPath (folder) : null;
 				device = devices.FirstOrDefault (d => d.Folder == full) ?? devices.FirstOrDefault (d => d.SC.DisplayName == which);
 				if (device != null)
 					devices.Remove (device);

@@ -477,11 +477,12 @@ namespace A
 			using (var output = File.Create (to)) {
 				var buffer = new byte [65536];
 				long total = Math.Max (1, input.Length), done = 0;
-				int n;
+				int n, shown = -1;
 				while ((n = input.Read (buffer, 0, buffer.Length)) > 0 && !op.Canceled) {
 					output.Write (buffer, 0, n);
 					done += n;
-					op.Progress ((int)(done * 100 / total));
+					if ((int)(done * 100 / total) != shown)
+						op.Progress (shown = (int)(done * 100 / total));
 				}
 			}
 		}

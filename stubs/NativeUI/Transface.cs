@@ -49,6 +49,17 @@ namespace Standin.NativeUI
 			set { NSUserDefaults.StandardUserDefaults.SetString (value, "BackupSearchPath"); }
 		}
 		NSArray iCloudBackups = new NSArray ();
+		// The kinds whose last shown state is not supported, and those shown disabled: their
+		// checkboxes cannot be clicked.
+		readonly HashSet<int> unsupported = new HashSet<int> (), disabled = new HashSet<int> ();
+
+		static void Mark (HashSet<int> kinds, int content, bool on)
+		{
+			if (on)
+				kinds.Add (content);
+			else
+				kinds.Remove (content);
+		}
 
 		public TransfaceNative ()
 		{
@@ -174,13 +185,21 @@ namespace Standin.NativeUI
 		void MobileCapacity (int id, long capacity) => Screen.Print (Side (id) + " capacity: " + capacity + " bytes");
 
 		[Export ("content:didChangeState:")]
-		void ContentState (int content, int state) => Screen.Print (Content (content) + ": " + Name (ContentStates, state));
+		void ContentState (int content, int state)
+		{
+			Mark (unsupported, content, state == 4);
+			Screen.Print (Content (content) + ": " + Name (ContentStates, state));
+		}
 
 		[Export ("content:didChangeItemCount:")]
 		void ContentCount (int content, int count) => Screen.Print (Content (content) + ": " + count + " items");
 
 		[Export ("content:didChangeEnable:")]
-		void ContentEnable (int content, bool on) => Screen.Print (Content (content) + ": " + (on ? "enabled" : "disabled"));
+		void ContentEnable (int content, bool on)
+		{
+			Mark (disabled, content, !on);
+			Screen.Print (Content (content) + ": " + (on ? "enabled" : "disabled"));
+		}
 
 		[Export ("content:didChangeCheckState:")]
 		void ContentCheck (int content, bool on) => Screen.Print (Content (content) + ": " + (on ? "ticked" : "not ticked"));
@@ -443,8 +462,13 @@ namespace Standin.NativeUI
 			Command ("supported", "open the list of supported phones", (ui, a) => ui.Do ("supported", "readSupportedList"));
 			Command ("swap", "swap source and target", (ui, a) => ui.Do ("swap", "swapSourceAndDestination"));
 			Command ("clear", "on|off: clear the target before copying", (ui, a) => ui.Do ("clear", "setClearDestination:", a [0] == "on"));
-			Command ("tick", "<kind> [off]: choose a kind of content (" + string.Join (", ", Contents) + ")", (ui, a) =>
-				ui.Do ("tick", "setContent:isTransfer:", 1 << Index (Contents, a [0], 0), a.Length < 2 || a [1] != "off"));
+			Command ("tick", "<kind> [off]: choose a kind of content (" + string.Join (", ", Contents) + ")", (ui, a) => {
+				int content = 1 << Index (Contents, a [0], 0);
+				if (ui.unsupported.Contains (content) || ui.disabled.Contains (content))
+					Screen.Print ("tick: " + a [0] + " is not available and cannot be ticked");
+				else
+					ui.Do ("tick", "setContent:isTransfer:", content, a.Length < 2 || a [1] != "off");
+			});
 			Command ("start", "start the transfer", (ui, a) => {
 				if (Runtime.Result<int> (ui.Ask ("getisDeviceLimit")) == 0)
 					ui.Do ("start", "startTransfer");

@@ -16,6 +16,9 @@ namespace Standin
 		static readonly BlockingCollection<string> lines = new BlockingCollection<string> ();
 		static Thread mainThread;
 		static volatile bool stopping;
+		// Set after posted work runs, so that a typed line that waits is taken next, as a window's
+		// clicks are read between its events.
+		static bool lineTurn;
 
 		public static bool IsMainThread => Thread.CurrentThread == mainThread;
 
@@ -39,11 +42,15 @@ namespace Standin
 		{
 			action = null;
 			line = null;
-			if (actions.TryTake (out action))
+			if (lineTurn && lines.TryTake (out line)) {
+				lineTurn = false;
+				return true;
+			}
+			if (lineTurn = actions.TryTake (out action))
 				return true;
 			var until = timeout < 0 ? DateTime.MaxValue : DateTime.UtcNow.AddMilliseconds (timeout);
 			while (!stopping) {
-				if (actions.TryTake (out action, 10))
+				if (lineTurn = actions.TryTake (out action, 10))
 					return true;
 				if (lines.TryTake (out line))
 					return true;
