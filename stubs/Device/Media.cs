@@ -481,8 +481,9 @@ namespace A
 				while ((n = input.Read (buffer, 0, buffer.Length)) > 0 && !op.Canceled) {
 					output.Write (buffer, 0, n);
 					done += n;
-					if ((int)(done * 100 / total) != shown)
-						op.Progress (shown = (int)(done * 100 / total));
+					int percent = (int)(done * 100 / total);
+					if (percent != shown)
+						op.Progress (shown = percent);
 				}
 			}
 		}
