@@ -213,7 +213,7 @@ namespace A
                         // turned into '_', then a second separator and the extension.
                         string apkPath = string.Concat(FileNameHelper.ReplaceInvalidChars(string.Concat(app.Name, StringTable.Get(3693), app.PackageName), '_'), StringTable.Get(10991), app.Extension);
                         AppItem newApp = _oTo.AppService.Apps.Add(apkPath);
-                        _currentTask = newApp.Install(source, InstallLocation.Auto, InstallMode.Replace, new SyncCompletedHandler(DoInstall), null);
+                        _currentTask = newApp == null ? null : newApp.Install(source, InstallLocation.Auto, InstallMode.Replace, new SyncCompletedHandler(DoInstall), null);
                         if (newApp == null || _currentTask == null)
                         {
                             break;

@@ -180,9 +180,9 @@ namespace A
         }
 
         /// <summary>
-        /// Copies every non-smart source playlist into a matching target playlist, then in all
-        /// cases commits or discards the target's library changes in the finally block, so an early
-        /// return or exception still leaves the target library settled.
+        /// Copies every non-smart source playlist into a matching target playlist, then commits the
+        /// target's library changes in the finally block once every playlist was copied and discards
+        /// them otherwise, so an early return or exception still leaves the target library settled.
         /// </summary>
         private void TransferMedia() {
             PL = FYP.LL;
@@ -223,6 +223,7 @@ namespace A
             int batchCount = 0;
             int position = base.SL;
             bool specialCopied = false;
+            bool finished = false;
             try {
                 foreach (RAP sourcePlaylist in source.HZ) {
                     if (sourcePlaylist.Category != HNP.Smart) {
@@ -360,10 +361,11 @@ namespace A
                 if (tracksCopies) {
                     PL(inBatch);
                 }
+                finished = true;
             } finally {
-                // Only when the low two bits of WL equal exactly 1 does the target get an explicit
-                // sync commit; a value of 3 falls through to the batch path.
-                if (((int)hj.HL.WL & 3) == 1) {
+                // Only after a full pass, and only when the low two bits of WL equal exactly 1, does
+                // the target get an explicit sync commit; a value of 3 falls through to the batch path.
+                if (finished && ((int)hj.HL.WL & 3) == 1) {
                     XJN commit = ((DRN)hj.HL).LL(new WMM.Device.SyncCompletedHandler(PL), null, AFP.I);
                     if (commit != null) {
                         hl = commit;
@@ -380,7 +382,7 @@ namespace A
                             commit.VB();
                         }
                     }
-                } else if (!inBatch) {
+                } else if (finished) {
                     PL = FYP.QL;
                 }
                 // An open batch is abandoned through PM when the user cancelled and closed through
@@ -438,11 +440,11 @@ namespace A
             bool sourceUsesPaths = ((int)hi.GL.TW & 1) == 1;
             bool bothUsePaths = sourceUsesPaths && targetUsesPaths;
             if (!bothUsePaths) {
-                sourcePath = item.DW + JKP.I(10991) + item.HL;
+                targetPath = item.DW + JKP.I(10991) + item.HL;
             }
             bool needsConversion = !XEP.I(hj.GL.JW, sourcePath);
             if (needsConversion) {
-                targetPath = Path.ChangeExtension(sourcePath, hj.GL.AW.FormatExt);
+                targetPath = Path.ChangeExtension(targetPath, hj.GL.AW.FormatExt);
             }
             targetPath = KEN.I(targetPath, '_');
             targetPath = XEP.I(category, targetPath);

@@ -24,8 +24,7 @@ namespace A
 		}
 
 		/// <summary>
-		/// SubItemCount is 0 when the source has no MusicService, but the loop below still reads
-		/// _oFrom.MusicService.Files.
+		/// SubItemCount is 0 when the source has no MusicService, and then no sub item is built.
 		/// </summary>
 		protected override void BuildSubItems()
 		{
@@ -40,6 +39,10 @@ namespace A
 				nCount = 0;
 			}
 			this.SubItemCount = nCount;
+			if (_oFrom.MusicService == null)
+			{
+				return;
+			}
 			int nIndex = _nIndex + 1;
 			foreach (MusicTrack item in _oFrom.MusicService.Files)
 			{
@@ -238,7 +241,7 @@ namespace A
 						this.Status = PlanItemState.Completed;
 					}
 				}
-				else if (!batchMode)
+				else
 				{
 					this.Status = PlanItemState.Completed;
 				}
@@ -389,19 +392,21 @@ namespace A
 		}
 
 		/// <summary>
-		/// Each clash renames the file through GetUniqueName, but files already passed are not
-		/// checked again against the new name.
+		/// Each clash renames the file through GetUniqueName, and the files are then checked again
+		/// from the first against the new name.
 		/// </summary>
 		private string GetUniqueFileName(MusicFileCollection files, string fileName)
 		{
 			string result = fileName;
 			if (files != null)
 			{
+			checkAgain:
 				foreach (MusicTrack track in files)
 				{
 					if (string.Compare(track.FileName, result, true) == 0)
 					{
 						result = MediaFormatHelper.GetUniqueName(result);
+						goto checkAgain;
 					}
 				}
 			}
