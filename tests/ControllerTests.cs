@@ -179,18 +179,8 @@ namespace Tests
 		public void ErasingAPhoneRemovesItsContent (string platform, int lastStep)
 		{
 			string folder = f.Phone ("Eraser" + platform, platform, "333", 2, 1);
-			CBI phone = ControllerFixture.Plug (folder);
-			KTB.I (phone);
-			var wipe = new WipeDeviceController ();
-			MainLoop.Invoke (() => {
-				f.Delegate.EnterTransferPage (TransMode.kTransMode_Erase, RestoreMode.kRestoreMode_None);
-				NSDictionary picked = f.Controller.GetSelectableDevices ().Items.Cast<NSDictionary> ().First (d => d.Keys.Any (k => d.ObjectForKey (k).ToString () == folder));
-				f.Delegate.ChangeConnectDevice (picked, MobileIdentifier.kMobileIdentifier_Source);
-				typeof (MobileTransController).GetField ("wipeTask", BindingFlags.NonPublic | BindingFlags.Instance).SetValue (f.Controller, wipe);
-				wipe.Setup (phone, f.Window, WipeLevel.TotalWipe);
-				wipe.PrepareWipeDevice ();
-				wipe.OnStartWipe (null, EventArgs.Empty);
-			});
+			WipeDeviceController wipe = PrepareErase (folder);
+			MainLoop.Invoke (() => wipe.OnStartWipe (null, EventArgs.Empty));
 			if (platform == "Android") {
 				Assert.True (Screen.WaitFor ("being set up again", TimeSpan.FromSeconds (20)));
 				MainLoop.Type ("2");
@@ -202,6 +192,58 @@ namespace Tests
 			PhonePage ();
 			MainLoop.Type ("unplug " + folder);
 			Assert.True (Screen.WaitFor ("phone: Eraser" + platform + " unplugged", TimeSpan.FromSeconds (20)));
+		}
+
+		/// <summary>The erase page, behind its licence check, sets an erase up on the phone picked as the source.</summary>
+		WipeDeviceController PrepareErase (string folder)
+		{
+			CBI phone = ControllerFixture.Plug (folder);
+			KTB.I (phone);
+			var wipe = new WipeDeviceController ();
+			MainLoop.Invoke (() => {
+				f.Delegate.EnterTransferPage (TransMode.kTransMode_Erase, RestoreMode.kRestoreMode_None);
+				NSDictionary picked = f.Controller.GetSelectableDevices ().Items.Cast<NSDictionary> ().First (d => d.Keys.Any (k => d.ObjectForKey (k).ToString () == folder));
+				f.Delegate.ChangeConnectDevice (picked, MobileIdentifier.kMobileIdentifier_Source);
+				typeof (MobileTransController).GetField ("wipeTask", BindingFlags.NonPublic | BindingFlags.Instance).SetValue (f.Controller, wipe);
+				wipe.Setup (phone, f.Window, WipeLevel.TotalWipe);
+				wipe.PrepareWipeDevice ();
+			});
+			return wipe;
+		}
+
+		/// <summary>An encrypted iPhone is not erased before the user answers its alert; declining keeps its content.</summary>
+		[Fact]
+		public void AnEncryptedIPhoneAsksBeforeItIsErased ()
+		{
+			string folder = f.Phone ("EraserEncrypted", "iOS", "334", 2, 1);
+			File.AppendAllLines (Path.Combine (folder, "phone.txt"), new [] { "encrypted = yes" });
+			WipeDeviceController wipe = PrepareErase (folder);
+			MainLoop.Post (() => wipe.OnStartWipe (null, EventArgs.Empty));
+			Assert.True (Screen.WaitFor ("Erase: the backup is encrypted", TimeSpan.FromSeconds (10)));
+			MainLoop.Type ("Cancel");
+			Assert.False (Screen.WaitFor ("erase step 1:", TimeSpan.FromSeconds (1)));
+			Assert.Contains ("FN:", File.ReadAllText (Path.Combine (folder, "contacts.vcf")));
+			PhonePage ();
+			MainLoop.Type ("unplug " + folder);
+			Assert.True (Screen.WaitFor ("phone: EraserEncrypted unplugged", TimeSpan.FromSeconds (20)));
+		}
+
+		/// <summary>An Android erase stopped in its final stage ends there, without the clean-up.</summary>
+		[Fact]
+		public void AnAndroidEraseStoppedInItsFinalStageEndsThere ()
+		{
+			string folder = f.Phone ("EraserStopped", "Android", "336", 2, 1);
+			WipeDeviceController wipe = PrepareErase (folder);
+			MainLoop.Invoke (() => wipe.OnStartWipe (null, EventArgs.Empty));
+			Assert.True (Screen.WaitFor ("erase step 5: erasing 1%", TimeSpan.FromSeconds (20)));
+			System.Threading.Thread.Sleep (50);
+			MainLoop.Invoke (() => wipe.AbortWipe ());
+			Assert.False (Screen.WaitFor ("being set up again", TimeSpan.FromSeconds (2)));
+			PhonePage ();
+			MainLoop.Type ("unplug " + folder);
+			Assert.True (Screen.WaitFor ("phone: EraserStopped unplugged", TimeSpan.FromSeconds (20)));
+			Assert.True (Screen.WaitFor ("The phone was disconnected", TimeSpan.FromSeconds (20)));
+			MainLoop.Type ("OK");
 		}
 	}
 }

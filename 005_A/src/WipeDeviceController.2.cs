@@ -151,10 +151,11 @@ namespace A
                     this.InvokeOnMainThread(delegate
                     {
                         NSAlert alert = null;
-                        // Only -35 and an SFB state have alerts; for any other nonzero code alert
-                        // stays null.
+                        // -35 (LFB), -37 (DFB) and an SFB state (-31) each have their alert.
                         if (errorCode == -35)
                             alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_SE_iOSUnkeepPasscodeError);
+                        else if (errorCode == -37)
+                            alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_SE_iOSBackupEncryptError);
                         else if (state.SFB)
                             alert = popupHandler.CommonAlert(TransferAlertID.kTransferAlertID_SE_iOSFindMyiPhoneError);
 
@@ -256,6 +257,7 @@ namespace A
                 }
                 catch (Exception)
                 {
+                    FailWipe();
                 }
             });
         }
@@ -369,7 +371,9 @@ namespace A
         {
             try
             {
-                ((BGK)wipeAsyncBatch).EE -= new ProgressChangedEventHandler(OnProgressChanged);
+                // A cancel may already have released the handle.
+                if (wipeAsyncBatch != null)
+                    ((BGK)wipeAsyncBatch).EE -= new ProgressChangedEventHandler(OnProgressChanged);
                 wipeAsyncBatch = null;
                 if (m_IsCanceled)
                     return;
@@ -434,6 +438,7 @@ namespace A
             }
             catch (Exception)
             {
+                FailWipe();
             }
         }
 
@@ -502,10 +507,12 @@ namespace A
         {
             if (m_IsCanceled)
             {
-                // Does not check for null: a cancel that has already released the handle would
-                // throw here.
-                wipeAsyncBatch.AB();
-                wipeAsyncBatch = null;
+                // A cancel may already have released the handle.
+                if (wipeAsyncBatch != null)
+                {
+                    wipeAsyncBatch.AB();
+                    wipeAsyncBatch = null;
+                }
                 return;
             }
 
@@ -532,6 +539,16 @@ namespace A
 
         private void OnReconnectWipeCompleted(object sender, WMM.Device.SyncCompletedEventArgs e)
         {
+            if (m_IsCanceled)
+                return;
+
+            if (e.Result != IHK.OK)
+            {
+                ShowingProgressDetail((int)m_Phase, WipeStatus.kWipeStatus_Failed, 100);
+                FailWipe();
+                return;
+            }
+
             if (m_IsRunning)
             {
                 m_IsRunning = false;

@@ -753,7 +753,7 @@ namespace Ak.MobiTrans
                     }
                     else if (type == TGI.AB) {
                         m_BackupInfos = JVG.I();
-                        ShowBackupCountAlert(m_BackupInfos.Length);
+                        ShowBackupCountAlert(m_BackupInfos != null ? m_BackupInfos.Length : 0);
                     }
                     if (m_BackupInfos != null) {
                         backupInfos.AddRange(m_BackupInfos);
@@ -882,9 +882,9 @@ namespace Ak.MobiTrans
                 JVG.Z(m_BackupFileStates);
             }
             else {
-                // With no devices, a placeholder entry is added and shown, queued to the main
-                // thread.
-                BeginInvokeOnMainThread(() => {
+                // With no devices, a placeholder entry is added and shown on the main thread
+                // before the first entry is chosen below.
+                InvokeOnMainThread(() => {
                     LGI device = new LGI(m_DevicesObtainResult.Device, new LVG(-1L, MKI.I(22290), HQI.I(0)), true);
                     m_DeviceDataSource.Add(device);
 
@@ -1215,6 +1215,9 @@ namespace Ak.MobiTrans
             if (processes != null) {
                 if (processes.Length > 0) {
                     retval = true;
+                }
+                foreach (Process process in processes) {
+                    process.Dispose();
                 }
             }
             return retval;
