@@ -125,6 +125,21 @@ namespace Tests
 			Assert.Equal ("trip bytes", Read (target, "videos/Trips/trip.mp4"));
 		}
 
+		/// <summary>A calendar copy that stops on an event it cannot read (one that ends at the last
+		/// second of the calendar) shows the calendar failed, not finished.</summary>
+		[Fact]
+		public void AnAbortedCalendarCopyIsShownFailed ()
+		{
+			CBI source = Phone ("source", "calendar.ics", "BEGIN:VCALENDAR\nX-WR-CALNAME:Home\nBEGIN:VEVENT\nUID:1\nDTSTART:20200101T100000\nDTEND:99991231T235959\nSUMMARY:Always\nEND:VEVENT\nEND:VCALENDAR\n");
+			CBI target = Phone ("target");
+			int seen = Screen.Printed.Count;
+
+			Run (Session (target, source, new FGI { Z = true }));
+
+			Assert.Contains (Screen.Printed.Skip (seen), l => l.StartsWith ("transfer group ") && l.EndsWith (": failed"));
+			Assert.DoesNotContain (Screen.Printed.Skip (seen), l => l.StartsWith ("transfer group ") && l.EndsWith (": finished"));
+		}
+
 		/// <summary>A source contact that matches a target one (the same name, given and family names
 		/// swapped or not, a shared number and a shared e-mail) is merged into it, gaining its other
 		/// e-mail; any other contact is added. The pattern that strips separators from numbers is a

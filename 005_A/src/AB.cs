@@ -90,7 +90,7 @@ namespace A
 			// Read once so the check works on a single reference.
 			AGK current = this.task;
 			if (current != null) {
-				this.task.AB ();
+				current.AB ();
 				this.task = null;
 			}
 		}
@@ -216,6 +216,7 @@ namespace A
 			}
 			catch {
 				Console.WriteLine ("NeedInstall impossible syncable: {0}, box: {1}", syncable, this.device);
+				result = false;
 			}
 			return result;
 		}

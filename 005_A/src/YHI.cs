@@ -233,7 +233,7 @@ namespace A
 					}
 					// The bulk save runs only when neither batch nor per-item saving applies;
 					// groups are saved before contacts so the contacts' group ids exist.
-					if (!batchSupported && (sourceInfo & DHK.SaveItem) != DHK.SaveItem)
+					if (!batching && (sourceInfo & DHK.SaveItem) != DHK.SaveItem)
 					{
 						ho = hm.PB.MD.AB((SyncCompletedHandler)null, NLI.I);
 						if (ho != null)
@@ -261,11 +261,14 @@ namespace A
 			catch (Exception ex)
 			{
 				Console.WriteLine(ZKI.I(MKI.I(13264), ex.ToString()));
+				HB = TII.EB;
+				success = false;
 			}
 			finally
 			{
 				// The finally block commits the last partial batch even after an early return or
-				// an exception, but discards it through options.UE() when cancel was requested.
+				// an exception, but discards it through options.UE() when cancel was requested. A copy
+				// that an exception ended stays failed.
 				if (batching)
 				{
 					if (hn.EB)
@@ -277,7 +280,7 @@ namespace A
 						ho = AQK.I(options, new SyncCompletedHandler(OnBatchSaved), NLI.I);
 						if (ho != null)
 						{
-							if (ho.BE())
+							if (ho.BE() && success)
 							{
 								HB = TII.DB;
 								success = true;

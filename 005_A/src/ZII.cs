@@ -568,6 +568,10 @@ namespace A
 			{
 				this.HB = TII.DB;
 			}
+			else if (e.Result == IHK.Failed)
+			{
+				this.HB = TII.EB;
+			}
 		}
 
 		private void ReportWriteError(object sender, SyncCompletedEventArgs e)
@@ -673,7 +677,7 @@ namespace A
 								}
 							}
 						}
-						string fileName = text.Trim(' ');
+						string fileName = (text ?? string.Empty).Trim(' ');
 						HEI targetFile;
 						if (string.IsNullOrEmpty(fileName) || file.PB == (MediaType)16)
 						{

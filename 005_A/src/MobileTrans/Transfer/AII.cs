@@ -228,7 +228,8 @@ namespace A
 		}
 
 		/// <summary>
-		/// Source accounts are keyed by name; when names repeat, the first one is kept.
+		/// Source accounts are keyed by name; when names repeat, the first one is kept. An account
+		/// with no name is not keyed.
 		/// </summary>
 		private void BuildAccountMap()
 		{
@@ -238,7 +239,7 @@ namespace A
 				while (((IEnumerator)enumerator).MoveNext())
 				{
 					CAI account = enumerator.Current;
-					if (!sourceAccounts.ContainsKey(account.BE))
+					if (account.BE != null && !sourceAccounts.ContainsKey(account.BE))
 					{
 						sourceAccounts.Add(account.BE, account);
 					}
@@ -526,7 +527,11 @@ namespace A
 			{
 				accountHasContactsCache = new Dictionary<string, bool>();
 			}
-			// A null account would throw when used as a dictionary key.
+			// A null account cannot be a dictionary key; it has no contacts.
+			if (account == null)
+			{
+				return false;
+			}
 			if (accountHasContactsCache.ContainsKey(account))
 			{
 				return accountHasContactsCache[account];
@@ -1137,7 +1142,7 @@ namespace A
 					if (((FWH)other).FAB != IWH.AB)
 					{
 						bool found = false;
-						string label = MapLabel(hl, ((FAI)other).BE, hm, KZH.SN);
+						string label = MapLabel(hl, ((FAI)other).BE, hm, KZH.FB);
 						if (!string.IsNullOrEmpty(other.WH))
 						{
 							string value = Regex.Replace(other.WH, MKI.I(13674), string.Empty);
@@ -1340,6 +1345,7 @@ namespace A
 							added.EI = address.EI;
 							added.FI = address.FI;
 							added.GI = address.GI;
+							added.HI = address.HI;
 						}
 					}
 				}
