@@ -144,6 +144,13 @@ namespace Tests
 			Assert.Equal (taken, FJI.I (new [] { "png", "jpg" }, file));
 		}
 
+		/// <summary>A registry property the machine does not have (the native call gives no handle) reads empty.</summary>
+		[Fact]
+		public void AMissingRegistryPropertyReadsEmpty ()
+		{
+			Assert.Equal (string.Empty, FJI.I (0u, "serial", MonoMac.CoreFoundation.CFAllocator.Default, 0u));
+		}
+
 		static string Hidden (string pattern) => Regex.Replace (pattern, @"\{(\d+)\}", m => MKI.I (int.Parse (m.Groups [1].Value)));
 	}
 }

@@ -125,6 +125,27 @@ namespace Tests
 			Assert.Equal ("trip bytes", Read (target, "videos/Trips/trip.mp4"));
 		}
 
+		/// <summary>A second file that takes the name of one copied before it into the same target
+		/// folder (a song or clip in another format, a photo of the root folder and of its album)
+		/// gets a name that no file there holds, though its first numbered name is taken.</summary>
+		[Theory]
+		[InlineData ("photos/beach.jpg", "photos/Camera Roll/beach.jpg", "photos/beach", ".jpg")]
+		[InlineData ("music/song.mp3", "music/song.wma", "music/song", ".mp3")]
+		[InlineData ("videos/Clips/clip.mp4", "videos/Clips/clip.wmv", "videos/Clips/clip", ".mp4")]
+		public void ACopyTakesANameNoTargetFileHolds (string first, string second, string name, string extension)
+		{
+			string numbered = name + MKI.I (19159);
+			CBI source = Phone ("source", first, "first bytes", second, "second bytes");
+			CBI target = Phone ("target", numbered + extension, "numbered bytes");
+
+			var options = new FGI { DB = name.StartsWith ("photos"), EB = name.StartsWith ("music"), FB = name.StartsWith ("videos") };
+			Assert.Equal (1, Run (Session (target, source, options)));
+
+			Assert.Equal ("first bytes", Read (target, name + extension));
+			Assert.Equal ("numbered bytes", Read (target, numbered + extension));
+			Assert.Equal ("second bytes", Read (target, numbered + MKI.I (19159) + extension));
+		}
+
 		/// <summary>A source contact that matches a target one (the same name, given and family names
 		/// swapped or not, a shared number and a shared e-mail) is merged into it, gaining its other
 		/// e-mail; any other contact is added. The pattern that strips separators from numbers is a

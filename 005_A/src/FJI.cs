@@ -52,9 +52,11 @@ namespace A
         {
             string value = string.Empty;
             var keyString = new CFString(key);
-            // The property handle is wrapped as a CFString; an empty result gives an empty string.
-            var property = new CFString(FJI.Z(entry, keyString.Handle, allocator.Handle, options));
-            if (property.Length > 0)
+            // The property handle is wrapped as a CFString; a missing (null) or empty property
+            // gives an empty string.
+            IntPtr handle = FJI.Z(entry, keyString.Handle, allocator.Handle, options);
+            var property = handle == IntPtr.Zero ? null : new CFString(handle);
+            if (property != null && property.Length > 0)
             {
                 value = property.ToString();
                 property.Dispose();
@@ -175,15 +177,21 @@ namespace A
 
             if (collection != null)
             {
-                foreach (var fileObject in collection.HBB)
+                bool renamed = true;
+                while (renamed)
                 {
-                    var file = GPI.I(fileObject);
-
-                    if (string.Compare(file.KB, uniqueName, true) == 0)
+                    renamed = false;
+                    foreach (var fileObject in collection.HBB)
                     {
-                        // The name can change part way through the loop, so files already passed
-                        // are not checked against the new name.
-                        uniqueName = qd(uniqueName);
+                        var file = GPI.I(fileObject);
+
+                        if (string.Compare(file.KB, uniqueName, true) == 0)
+                        {
+                            // The name can change part way through the loop, so the files are
+                            // checked again against the new name.
+                            uniqueName = qd(uniqueName);
+                            renamed = true;
+                        }
                     }
                 }
             }
@@ -217,13 +225,19 @@ namespace A
 
             if (collection != null)
             {
-                foreach (var fileObject in collection.HBB)
+                bool renamed = true;
+                while (renamed)
                 {
-                    var file = RPI.I(fileObject);
-
-                    if (string.Compare(file.KB, uniqueName, true) == 0)
+                    renamed = false;
+                    foreach (var fileObject in collection.HBB)
                     {
-                        uniqueName = qd(uniqueName);
+                        var file = RPI.I(fileObject);
+
+                        if (string.Compare(file.KB, uniqueName, true) == 0)
+                        {
+                            uniqueName = qd(uniqueName);
+                            renamed = true;
+                        }
                     }
                 }
             }

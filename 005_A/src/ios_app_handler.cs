@@ -385,13 +385,16 @@ public class XHI : UII
     ((SII) this).Weight = hl.MB != null ? hl.MB.JN.Count : 0;
 
     var index = hf + 1;
-    foreach (IDI file in hl.MB.JN)
+    if (hl.MB != null)
     {
-      WII item = new WII(this, index, QKI.I(file.Title, '.', file.MB), hf, file);
-      hq += file.QB;
+      foreach (IDI file in hl.MB.JN)
+      {
+        WII item = new WII(this, index, QKI.I(file.Title, '.', file.MB), hf, file);
+        hq += file.QB;
 
-      ((ICollection<LII>) ((SII) this).Items).Add(item);
-      ++index;
+        ((ICollection<LII>) ((SII) this).Items).Add(item);
+        ++index;
+      }
     }
   }
 
@@ -590,7 +593,8 @@ public class XHI : UII
     finally
     {
       // Runs even after a cancel or exception: a cancelled batch is aborted, otherwise the items
-      // still pending are flushed before the rollback check below.
+      // still pending are flushed before the rollback check below, and the flush ends the run in
+      // the done state unless the explicit save step above decides it.
       if (inBatch)
       {
         if (hn.EB)
@@ -600,7 +604,8 @@ public class XHI : UII
         else
         {
           ho = AQK.I(batch, null, NLI.I);
-          ho.BE();
+          if (ho.BE() && (hm.MB.BB & (HGK.B | HGK.C)) != HGK.B)
+            ((SII) this).HB = TII.DB;
           ho = MLI.I;
           pending = 0;
 
@@ -656,7 +661,7 @@ public class XHI : UII
           var memberKey = member.KL;
           // Keys are compared first with Equals and then by their string forms, so a member key of
           // a different type with the same text still counts as this file.
-          if (sourceKey.Equals(memberKey) || sourceKey != null && memberKey != null && sourceKey.ToString().Equals(memberKey.ToString()))
+          if (sourceKey != null && (sourceKey.Equals(memberKey) || memberKey != null && sourceKey.ToString().Equals(memberKey.ToString())))
           {
             title = category.Title;
             foreach (LCI existing in targetCategories)
@@ -731,13 +736,21 @@ public class XHI : UII
     var e = name;
     if (files != null)
     {
-        foreach(IDI file in files)
+        bool renamed = true;
+        while (renamed)
         {
-            // Each match alters the name through FJI.qd and the search goes on with the altered
-            // name, but files already passed are not checked again.
-            if (String.Compare(file.KB, e, true) == 0)
-            e = FJI.qd(e);
-        }      
+            renamed = false;
+            foreach(IDI file in files)
+            {
+                // Each match alters the name through FJI.qd and the search goes on with the altered
+                // name; the files are then checked again against it.
+                if (String.Compare(file.KB, e, true) == 0)
+                {
+                    e = FJI.qd(e);
+                    renamed = true;
+                }
+            }
+        }
     }
     return e;
   }
