@@ -28,26 +28,28 @@ namespace A
         {
             Name = BJN.I(MKI.I(18989), MKI.I(15749));
 
-            // A null source library gives a count of 0
-            // here, yet the loop below still reads hl.NB.MW.
+            // A null source library gives a count of 0 and no items.
             Weight = hl.NB == null ? 0 : hl.NB.NM;
 
             var itemIndex = hf + 1;
-            foreach (var collectionObject in hl.NB.MW)
+            if (hl.NB != null)
             {
-                var collection = KPI.I(collectionObject);
-                // Music collections are left out here, so music files never become items or count
-                // toward hq.
-                if (collection.Category != EYH.Music)
+                foreach (var collectionObject in hl.NB.MW)
                 {
-                    foreach (var fileObject in collection.HBB)
+                    var collection = KPI.I(collectionObject);
+                    // Music collections are left out here, so music files never become items or
+                    // count toward hq.
+                    if (collection.Category != EYH.Music)
                     {
-                        var file = RPI.I(fileObject);
-                        WII item = new WII(this, itemIndex++, QKI.I(file.Title, '.', file.MB), hf, file);
+                        foreach (var fileObject in collection.HBB)
+                        {
+                            var file = RPI.I(fileObject);
+                            WII item = new WII(this, itemIndex++, QKI.I(file.Title, '.', file.MB), hf, file);
 
-                        hq += file.QB;
+                            hq += file.QB;
 
-                        Items.Add(item);
+                            Items.Add(item);
+                        }
                     }
                 }
             }
@@ -96,14 +98,17 @@ namespace A
                     ho = null;
                 }
 
-                // target is dereferenced here even when the check above found it null.
-                foreach (var collectionObject in target.MW)
+                // A null target library leaves the size at 0.
+                if (target != null)
                 {
-                    var collection = KPI.I(collectionObject);
-                    foreach (var fileObject in collection.HBB)
+                    foreach (var collectionObject in target.MW)
                     {
-                        var file = RPI.I(fileObject);
-                        targetSize += file.QB;
+                        var collection = KPI.I(collectionObject);
+                        foreach (var fileObject in collection.HBB)
+                        {
+                            var file = RPI.I(fileObject);
+                            targetSize += file.QB;
+                        }
                     }
                 }
             }
@@ -272,6 +277,11 @@ namespace A
                 foreach (var sourceObject in source.MW)
                 {
                     var sourceCollection = KPI.I(sourceObject);
+                    // Music collections have no items (see I), so they are not copied either.
+                    if (sourceCollection.Category == EYH.Music)
+                    {
+                        continue;
+                    }
 
                     CDI targetCollection = OPI.I;
 
@@ -338,7 +348,8 @@ namespace A
                         {
                             ho = targetCollection.AB(null, NLI.I);
                             // When the modified collection fails to save outside a batch, every
-                            // item is marked MII.DB and the loop over source collections stops.
+                            // item of the collection is marked MII.DB and the loop over source
+                            // collections stops.
                             if (ho != null && !inBatch)
                             {
                                 if (!ho.BE())
@@ -352,9 +363,11 @@ namespace A
                                             return;
                                         }
 
-                                        // hs is taken from Items[IB] on each pass, not from the
-                                        // current item index.
-                                        hs = INI.I(Items[IB]);
+                                        if (itemIndex >= Items.Count)
+                                        {
+                                            break;
+                                        }
+                                        hs = INI.I(Items[itemIndex++]);
                                         hs.Z = MII.DB;
                                     }
                                     break;
@@ -420,7 +433,8 @@ namespace A
             finally
             {
                 // The finally block runs on cancel, on error and on normal end: an open batch is
-                // dropped with UE on cancel and committed otherwise.
+                // dropped with UE on cancel and committed otherwise, a committed batch ending in
+                // TII.DB.
                 if (inBatch)
                 {
                     if (hn.EB)
@@ -430,7 +444,10 @@ namespace A
                     else
                     {
                         ho = AQK.I(batch, null, NLI.I);
-                        ho.BE();
+                        if (ho.BE())
+                        {
+                            HB = TII.DB;
+                        }
                         ho = null;
                         batchCount = 0;
                     }

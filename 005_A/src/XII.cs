@@ -300,7 +300,7 @@ namespace A
 			{
 				foreach (QDI sourceFolder in source.MW)
 				{
-					if (sourceFolder.Category != (EYH)8)
+					if (sourceFolder.Category != (EYH)8 && sourceFolder.Category != (EYH)6)
 					{
 						var targetFolder = EPI.I;
 						var title = ((GXH)sourceFolder).Title;
@@ -377,6 +377,11 @@ namespace A
 						        // Tasks are matched to items purely by position, so items here
 						        // must be walked in the same order and with the same filtering as
 						        // when the tasks were built.
+						        var state = ((FWH)item).FAB;
+						        if (state != (IWH)2 && state != (IWH)16)
+						        {
+						            continue;
+						        }
 						        this.hs = (WII)((SII)this).Items[taskIndex];
 						        ((LII)this.hs).IsAsync = batchActive;
 						        ((LII)this.hs).Z = MII.AB;
@@ -477,13 +482,17 @@ namespace A
 			        if (this.hn.EB)
 			        {
 			            // A cancelled run discards the open batch; otherwise the remaining items
-			            // in it are committed.
+			            // in it are committed, and the commit ends the run in TII.DB unless the
+			            // target commit above decides it.
 			            batch.UE();
 			        }
 			        else
 			        {
 			            this.ho = AQK.I(batch, (WMM.Device.SyncCompletedHandler)null, NLI.I);
-			            this.ho.BE();
+			            if (this.ho.BE() && ((int)this.hm.LB.BB & 3) != 1)
+			            {
+			                ((SII)this).HB = TII.DB;
+			            }
 			            this.ho = MLI.I;
 			        }
 			    }
@@ -531,15 +540,16 @@ namespace A
 			var targetHasFolders = ((int)this.hm.NB.IC & 1) == 1;
 			var sourceHasFolders = ((int)this.hl.NB.IC & 1) == 1;
 			var bothHaveFolders = sourceHasFolders && targetHasFolders;
-			// Unless both libraries support folders, the path is rebuilt from title and extension.
+			// Unless both libraries support folders, the target name is rebuilt from title and
+			// extension.
 			if (!bothHaveFolders)
 			{
-				path = ILI.I(((GXH)item).Title, MKI.I(11321), ((JXH)item).MB);
+				targetName = ILI.I(((GXH)item).Title, MKI.I(11321), ((JXH)item).MB);
 			}
 			var convert = !FJI.I(this.hm.NB.GC, path);
 			if (convert)
 			{
-				targetName = System.IO.Path.ChangeExtension(path, this.hm.NB.HC.FormatExt);
+				targetName = System.IO.Path.ChangeExtension(targetName, this.hm.NB.HC.FormatExt);
 			}
 			// Underscore is passed as the replacement character before the name is made unique
 			// within the folder.
