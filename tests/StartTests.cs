@@ -17,6 +17,7 @@ namespace Tests
 	{
 		static readonly object launched = new object ();
 		static TFI app;
+		static string data, workspace;
 
 		/// <summary>
 		/// Launches once per run: program data, defaults and statistics in a temporary folder, the
@@ -29,7 +30,14 @@ namespace Tests
 					return app;
 				var home = Path.Combine (Path.GetTempPath (), "start-" + Guid.NewGuid ().ToString ("N"));
 				Directory.CreateDirectory (home);
-				Environment.SetEnvironmentVariable ("STANDIN_DATA", Path.Combine (home, "data"));
+				// Left by an earlier run: an old backup, a Backup2 folder and an iTunes workspace.
+				data = Path.Combine (home, "data");
+				Directory.CreateDirectory (Path.Combine (data, "Backup", "phone 1", "Backup"));
+				File.WriteAllText (Path.Combine (data, "Backup", "phone 1", "Backup", "contacts.vcf"), "old");
+				Directory.CreateDirectory (Path.Combine (data, "Backup2", "old"));
+				workspace = Path.Combine (Path.GetTempPath (), "DrFoneTool", "itunes_ws_tmp", Guid.NewGuid ().ToString ("N"));
+				Directory.CreateDirectory (workspace);
+				Environment.SetEnvironmentVariable ("STANDIN_DATA", data);
 				Environment.SetEnvironmentVariable ("STANDIN_DEFAULTS", Path.Combine (home, "defaults"));
 				Environment.SetEnvironmentVariable ("STANDIN_STATISTICS", Path.Combine (home, "statistics.log"));
 				Environment.SetEnvironmentVariable ("STANDIN_PHONES", "");
@@ -55,6 +63,16 @@ namespace Tests
 			Assert.Contains ("window 'Connect' opens", Screen.Printed);
 			Assert.Contains (Screen.Printed, l => l.StartsWith ("window 'Registration' opens as a sheet"));
 			Assert.False (app.oh ());
+		}
+
+		[Fact]
+		public void LaunchKeepsTheOldBackupsAsNumberedFoldersAndClearsTheITunesWorkspace ()
+		{
+			Launch ();
+			Assert.Equal ("old", File.ReadAllText (Path.Combine (data, "Dr.Fone_Temp", "Backup1", "contacts.vcf")));
+			Assert.False (Directory.Exists (Path.Combine (data, "Backup")));
+			Assert.True (Directory.Exists (Path.Combine (data, "Backup2", "old")));
+			Assert.False (Directory.Exists (workspace));
 		}
 
 		[Fact]

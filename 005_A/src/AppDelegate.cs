@@ -394,13 +394,14 @@ namespace A
 				processInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				processInfo.WorkingDirectory = tempFolderPath;
 				processInfo.UseShellExecute = true;
-				Process cleanupProcess = Process.Start (processInfo);
-				cleanupProcess.WaitForExit ();
-				var nExitCode = cleanupProcess.ExitCode;
-				JKN.I (string.Concat ("Cleanup exit code: ", nExitCode.ToString ()), MKN.Info);
-				
-				// Only exit code 0 counts as success.
-				return nExitCode == 0 ? true : false;
+				using (Process cleanupProcess = Process.Start (processInfo)) {
+					cleanupProcess.WaitForExit ();
+					var nExitCode = cleanupProcess.ExitCode;
+					JKN.I (string.Concat ("Cleanup exit code: ", nExitCode.ToString ()), MKN.Info);
+					
+					// Only exit code 0 counts as success.
+					return nExitCode == 0 ? true : false;
+				}
 			} catch (Exception ex) {
 				if (System.IO.Directory.Exists (cleanupFolder)) {
 					System.IO.Directory.Delete (cleanupFolder);
@@ -441,11 +442,12 @@ namespace A
 				processInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				processInfo.WorkingDirectory = tempFolderPath;
 				processInfo.UseShellExecute = true;
-				Process cleanupProcess = Process.Start (processInfo);
-				cleanupProcess.WaitForExit ();
-				var nExitCode = cleanupProcess.ExitCode;
-				JKN.I (string.Concat ("Cleanup exit code: ", nExitCode.ToString ()), MKN.Info);
-				return nExitCode == 0 ? true : false;
+				using (Process cleanupProcess = Process.Start (processInfo)) {
+					cleanupProcess.WaitForExit ();
+					var nExitCode = cleanupProcess.ExitCode;
+					JKN.I (string.Concat ("Cleanup exit code: ", nExitCode.ToString ()), MKN.Info);
+					return nExitCode == 0 ? true : false;
+				}
 			} catch (Exception ex) {
 				JKN.I (string.Concat ("Cleanup failed: ", ex.Message), MKN.Info);
 
@@ -459,7 +461,7 @@ namespace A
 			{
 				var key = "MobileTransOpenAppDate";
 				var date = DateTime.Now;
-				OEP.Z (key, date.ToString ("yyyy-mm-dd hh:mm:ss"));
+				OEP.Z (key, date.ToString ("yyyy-MM-dd HH:mm:ss"));
 			}
 			{
 				var key = "MobileTransOpenAppWeek";
@@ -469,7 +471,7 @@ namespace A
 			{
 				var key = "MobileTransOpenAppTime";
 				var date = DateTime.Now;
-				OEP.Z (key, date.ToString ("hh"));
+				OEP.Z (key, date.ToString ("HH"));
 			}
 			
 			{
@@ -482,12 +484,12 @@ namespace A
 				
 				OEP.Z ("MobileTransOpenAppInterval", d.ToString ());
 
-				OEP.Z ("MobileTransOpenAppFirstDate", day.ToString ("yyyy-mm-dd hh:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
-				OEP.Z ("MobileTransOpenAppNowDate", string.Format ("{0}-{1}", DateTime.Today.ToString ("yyyy-mm-dd"), GetWeekOfYear (System.DateTime.Today)));
+				OEP.Z ("MobileTransOpenAppFirstDate", day.ToString ("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+				OEP.Z ("MobileTransOpenAppNowDate", string.Format ("{0}-{1}", DateTime.Today.ToString ("yyyy-MM-dd"), GetWeekOfYear (System.DateTime.Today)));
 				
 				// The second-date statistic is sent only while the LL flag is false.
 				if (!KEP.I.Z.LL) {
-					OEP.Z ("MobileTransOpenApptwonddate", string.Format ("{0}-{1}", DateTime.Today.ToString ("yyyy-mm-dd"), GetWeekOfYear (System.DateTime.Today)));
+					OEP.Z ("MobileTransOpenApptwonddate", string.Format ("{0}-{1}", DateTime.Today.ToString ("yyyy-MM-dd"), GetWeekOfYear (System.DateTime.Today)));
 				}
 				
 				// This reads the same DL member that was used as a date above, now as an int
@@ -729,9 +731,9 @@ namespace A
 		{
 			int majorVersion = AZN.Z ();
 			int minorVersion = AZN.DL ();
-			// Both the major and the minor number must pass. For example, 10.7 and later 10.x
-			// releases qualify.
-			if (majorVersion >= 10 && minorVersion >= 7) {
+			// Version 10.7 or later qualifies: later 10.x releases and every release with a major
+			// number above 10.
+			if (majorVersion > 10 || (majorVersion == 10 && minorVersion >= 7)) {
 				NSUserDefaults.StandardUserDefaults.SetString ("YES", "SystemDefaultsApplied");
 			}
 		}

@@ -58,11 +58,11 @@ namespace A
             LJI.I(new PFI());
             string appDataPath = GMK.Z;
             string logPath = System.IO.Path.Combine(appDataPath, "Log");
-            // The old log and Backup folders are removed on every launch. Failures are ignored by
+            // The old log and Backup folders are removed on every launch, the Backup folder only
+            // after MoveBackupFolders has moved its subfolders. Failures are ignored by
             // DeleteFolder.
             DeleteFolder(logPath);
             string backupPath = System.IO.Path.Combine(appDataPath, "Backup");
-            DeleteFolder(backupPath);
             // MoveBackupFolders returns true when there is nothing to move. Backup2 is deleted
             // only when the move command failed or threw.
             if (!MoveBackupFolders(appDataPath))
@@ -70,6 +70,7 @@ namespace A
                 string backup2Path = System.IO.Path.Combine(appDataPath, "Backup2");
                 DeleteFolder(backup2Path);
             }
+            DeleteFolder(backupPath);
             // The fallback folder is deleted only when clearing the first temp folder reports
             // failure. An absent or empty folder counts as success.
             if (!ClearTempFolder(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DrFoneTool"), "itunes_ws_tmp"))
@@ -441,16 +442,16 @@ namespace A
 			if (System.IO.Directory.GetDirectories(delPath).Length == 0)
 				return true;
 
-            string commandName = "cmd";
+            string commandName = "/bin/sh";
 			string cmdPath = System.IO.Path.Combine(tempPath, "Dr.Fone_Temp");
 			if (System.IO.Directory.Exists(cmdPath) == false)
 				System.IO.Directory.CreateDirectory(cmdPath);
 
 			string cmdArguments = "";
 			// Runs a shell command from inside the "Dr.Fone_Temp" folder. It moves the named
-			// folder out of the parent as "DrFone.Backup" and then removes the parent tree with rd
-			// /S /Q. The process exit code is taken as the result, so 0 means success.
-			cmdArguments = string.Format("/C cd /D %~dp0\\Dr.Fone_Temp && move \"..\\DrFoneTool\\{0}\" DrFone.Backup >nul && rd /S /Q .. >nul"
+			// folder out of the parent as "DrFone.Backup" and then removes what the parent holds
+			// with rm -rf. The process exit code is taken as the result, so 0 means success.
+			cmdArguments = string.Format("-c 'cd Dr.Fone_Temp && mv \"../{0}\" DrFone.Backup && rm -rf ../*'"
 							,dirpath);
 			try
 			{
@@ -459,15 +460,17 @@ namespace A
                 startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 startInfo.WorkingDirectory = tempPath;
                 startInfo.UseShellExecute = true;
-                System.Diagnostics.Process p = System.Diagnostics.Process.Start(startInfo);
-				p.WaitForExit();
-                int ExitCode = p.ExitCode;
-				
-				VPK.I("ExitCode:" + ExitCode.ToString(), UPK.Debug);
-				
-				// The "Dr.Fone_Temp" helper folder is removed again in finally, whatever the
-				// outcome.
-				return (ExitCode==0);
+                using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(startInfo))
+                {
+					p.WaitForExit();
+					int ExitCode = p.ExitCode;
+					
+					VPK.I("ExitCode:" + ExitCode.ToString(), UPK.Debug);
+					
+					// The "Dr.Fone_Temp" helper folder is removed again in finally, whatever the
+					// outcome.
+					return (ExitCode==0);
+                }
 			}
 			catch (Exception e)
 			{
@@ -498,16 +501,16 @@ namespace A
                 return true;
 
             string cmdArguments = "";
-            const string commandName = "cmd";
+            const string commandName = "/bin/sh";
             string cmdPath = System.IO.Path.Combine(path, "Dr.Fone_Temp");
             if (System.IO.Directory.Exists(cmdPath) == false)
                 System.IO.Directory.CreateDirectory(cmdPath);
 
-            // Delayed expansion lets the counter xx change inside the for loop. Each subfolder of
-            // ..\Backup is moved to BackupTmp<n>, its inner Backup folder becomes Backup<n>, and
-            // the temporary folder is removed. With three subfolders this gives Backup1, Backup2
-            // and Backup3.
-            cmdArguments = string.Format("/C @echo off &setlocal EnableDelayedExpansion & cd /D %~dp0\\Dr.Fone_Temp && set /a xx = 0 &  for /d %a in (..\\Backup\\*) do set /a xx+=1  && move %a BackupTmp%xx>nul && move BackupTmp%xx\\Backup Backup%xx  && rd /S /Q BackupTmp%xx >nul");
+            // The counter xx counts the subfolders in the for loop. Each subfolder of ../Backup
+            // is moved to BackupTmp<n>, its inner Backup folder becomes Backup<n>, and the
+            // temporary folder is removed. With three subfolders this gives Backup1, Backup2 and
+            // Backup3.
+            cmdArguments = string.Format("-c 'cd Dr.Fone_Temp && xx=0 && for a in ../Backup/*; do [ -d \"$a\" ] || continue; xx=$((xx+1)); mv \"$a\" BackupTmp$xx && mv BackupTmp$xx/Backup Backup$xx && rm -rf BackupTmp$xx; done'");
             try
             {
                 System.Diagnostics.ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo(commandName, cmdArguments);
@@ -515,13 +518,15 @@ namespace A
                 startInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
                 startInfo.WorkingDirectory = path;
                 startInfo.UseShellExecute = true;
-                System.Diagnostics.Process p = System.Diagnostics.Process.Start(startInfo);
-                p.WaitForExit();
-                int ExitCode = p.ExitCode;
+                using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(startInfo))
+                {
+                    p.WaitForExit();
+                    int ExitCode = p.ExitCode;
 
-                VPK.I("ExitCode:" + ExitCode.ToString(), UPK.Debug);
+                    VPK.I("ExitCode:" + ExitCode.ToString(), UPK.Debug);
 
-                return (ExitCode == 0);
+                    return (ExitCode == 0);
+                }
             }
             catch (Exception e)
             {
@@ -720,11 +725,11 @@ namespace A
         {
             int majorVersion = TransUtils.MacOSXVersionMajor();
             int minorVersion = TransUtils.MacOSXVersionMinor();
-            // The setting is written only on version 10.7 or later by these checks. A major
-            // version above 10 with a minor version below 7 skips it.
+            // The setting is written only on version 10.7 or later, which includes every major
+            // version above 10 whatever its minor version.
             if (majorVersion >= 10)
             {
-                if (minorVersion >= 7)
+                if (majorVersion > 10 || minorVersion >= 7)
                 {
                     NSUserDefaults.StandardUserDefaults.SetString(MKI.I(2368), MKI.I(2395));
                 }
