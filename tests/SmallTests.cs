@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using A;
 using Xunit;
@@ -142,6 +145,72 @@ namespace Tests
 		public void AFileIsTakenWhenItsExtensionIsListedInAnyCase (string file, bool taken)
 		{
 			Assert.Equal (taken, FJI.I (new [] { "png", "jpg" }, file));
+		}
+
+		[Fact]
+		public void AnAnalyticsHitThatFailsOnTheNetworkLeavesLaterHitsToBeSent ()
+		{
+			var collector = new TcpListener (IPAddress.Loopback, 0);
+			collector.Start ();
+			try {
+				var tracker = Tracker (collector);
+				tracker.I ("first", "launched", null);
+				collector.AcceptTcpClient ().Close ();
+				tracker.I ("second", "launched", null);
+				Assert.Contains ("second", NextRequest (collector));
+			} finally {
+				collector.Stop ();
+			}
+		}
+
+		[Fact]
+		public void AnAnalyticsEventIsNotSentWhileTrackingIsOff ()
+		{
+			var collector = new TcpListener (IPAddress.Loopback, 0);
+			collector.Start ();
+			try {
+				var tracker = Tracker (collector);
+				tracker.Enabled = false;
+				tracker.I ("first", "launched", null);
+				tracker.Enabled = true;
+				tracker.I ("second", "launched", null);
+				var request = NextRequest (collector);
+				Assert.Contains ("second", request);
+				Assert.DoesNotContain ("first", request);
+			} finally {
+				collector.Stop ();
+			}
+		}
+
+		/// <summary>A tracker that sends to the collector on this machine.</summary>
+		static GKI Tracker (TcpListener collector)
+		{
+			var saved = Environment.GetEnvironmentVariable ("STANDIN_ANALYTICS_URL");
+			Environment.SetEnvironmentVariable ("STANDIN_ANALYTICS_URL", "http://127.0.0.1:" + ((IPEndPoint) collector.LocalEndpoint).Port + "/collect");
+			try {
+				return new GKI ();
+			} finally {
+				Environment.SetEnvironmentVariable ("STANDIN_ANALYTICS_URL", saved);
+			}
+		}
+
+		/// <summary>The next request to the collector up to its action, answered with 200; empty when none comes in 10 s.</summary>
+		static string NextRequest (TcpListener collector)
+		{
+			var accepted = collector.AcceptTcpClientAsync ();
+			if (!accepted.Wait (TimeSpan.FromSeconds (10)))
+				return string.Empty;
+			using (var client = accepted.Result) {
+				var stream = client.GetStream ();
+				var text = new StringBuilder ();
+				var buffer = new byte [4096];
+				int n;
+				while (!text.ToString ().Contains ("launched") && (n = stream.Read (buffer, 0, buffer.Length)) > 0)
+					text.Append (Encoding.ASCII.GetString (buffer, 0, n));
+				var ok = Encoding.ASCII.GetBytes ("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+				stream.Write (ok, 0, ok.Length);
+				return text.ToString ();
+			}
 		}
 
 		static string Hidden (string pattern) => Regex.Replace (pattern, @"\{(\d+)\}", m => MKI.I (int.Parse (m.Groups [1].Value)));

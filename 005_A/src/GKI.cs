@@ -24,7 +24,7 @@ namespace A
         // TrackingCode/Web Property Id for the view/company/site/resource that the hit will be sent to.
         string _trackingId;
 
-        bool _enabled;
+        bool _enabled = true;
         string _applicationId;
         string _userName;
         string _applicationVersion;
@@ -48,9 +48,12 @@ namespace A
             {
                 if (ni.OperationalStatus == OperationalStatus.Up)
                 {
-                    cid = ni.GetPhysicalAddress().ToString();
-                    if (cid.Length > 0)
+                    string address = ni.GetPhysicalAddress().ToString();
+                    if (address.Length > 0)
+                    {
+                        cid = address;
                         break;
+                    }
                 }
             }
 
@@ -119,6 +122,10 @@ namespace A
 
             if (string.IsNullOrEmpty(Z))
                 throw new ArgumentNullException(MKI.I(22042));
+
+            // While tracking is turned off, the event is dropped.
+            if (!_enabled)
+                return;
 
             // Each read of Payload builds a new collection, so adding fields here never affects
             // other hits.
@@ -229,9 +236,12 @@ namespace A
                     if (worker.AE) {
                         foreach (NameValueCollection i in data) {
                             if (worker.AE) {
-                                // Sends one hit per request. An exception here ends the loop and
-                                // leaves the remaining hits in this batch unsent.
-                                webClient.UploadValues (_endpointUrl, "POST", i);
+                                // Sends one hit per request. A hit that fails on the network is
+                                // dropped, and the loop goes on with the rest.
+                                try {
+                                    webClient.UploadValues (_endpointUrl, "POST", i);
+                                } catch (WebException) {
+                                }
                             }
                         }
                         if (worker.AE)
