@@ -214,6 +214,20 @@ namespace Tests
 			Assert.False (File.Exists (Path.Combine (target.FC.DE.TB, "contacts.vcf")));
 		}
 
+		/// <summary>A session that started no work does not show the items of the next one again.</summary>
+		[Fact]
+		public void ASessionWithNothingToCarryLeavesTheNextAlone ()
+		{
+			CBI source = Phone ("source", "contacts.vcf", Card ("Ann", "Lee", "555-1000"));
+			CBI target = Phone ("target");
+			Assert.Equal (0, Run (Session (target, source, new FGI { BB = true }), "transfer: normal"));
+
+			int seen = Screen.Printed.Count;
+			Assert.Equal (1, Run (Session (target, source, new FGI { I = true })));
+
+			Assert.Single (Screen.Printed.Skip (seen), l => l.StartsWith ("transfer task ") && l.EndsWith (": succeeded"));
+		}
+
 		/// <summary>A backup is a new phone folder under the backup folder, finished as the backup page does.</summary>
 		[Fact]
 		public void ABackupHoldsThePhonesContent ()

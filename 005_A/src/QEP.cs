@@ -577,7 +577,7 @@ namespace A
                 int num = (base.PL * e.ProgressPercentage) / 100;
                 base.PL(num - this.lastProgress, true);
                 this.lastProgress = num;
-                base.OL(this, new ProgressChangedEventArgs(this.lastProgress, this));
+                base.OL(this, new ProgressChangedEventArgs(base.SL, this));
             }
         }
 

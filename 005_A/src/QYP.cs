@@ -57,7 +57,7 @@ namespace A {
             base.PL = FYP.LL;
             Boolean saveEach = (((CIN)hj.KL.TB).WL & UIN.ItemCommit)==UIN.ItemCommit;
             YIP source = hi.KL;
-            foreach(FIP item in source.TB) {
+            if(source!=null) foreach(FIP item in source.TB) {
                 if(hk.BL || !hj.VW.VQ || !hi.VW.VQ) {
                     base.PL = FYP.BL;
                     return false;
@@ -87,7 +87,7 @@ namespace A {
 					if (task.VB()) {
 						// After a successful bulk save, progress is credited for the whole source
 						// count at once.
-						PL(hi.KL.TB.Count,true);
+						PL((source==null) ? 0 : source.TB.Count,true);
 						base.PL = FYP.QL;
 					}
 				}

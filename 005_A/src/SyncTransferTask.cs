@@ -99,6 +99,11 @@ namespace A {
 					kDN = new KSP(source, false);
 				}
 				if ((owner.BL)) {
+					if (isAsync) {
+						// Kept and marked cancelled, so that finally releases it.
+						this.syncSource = kDN;
+						base.State = TYP.BL;
+					}
 					return false;
 				}
 				if ((kDN != null)) {

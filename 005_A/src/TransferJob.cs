@@ -85,13 +85,14 @@ namespace A {
 			});
 		}
 		/// <summary>
-		/// This does not reset anything: the negated count is never positive, and AddCompleted
-		/// drops values that are not positive, so nothing changes and the owner is not notified.
+		/// Sets the completed count back to zero and tells the owner of the negated count.
+		/// AddCompleted drops values that are not positive, so it is not used here.
 		/// </summary>
 		protected void ResetCompleted ()
 		{
 			int num = -this.completedCount;
-			this.AddCompleted(num);
+			this.completedCount = 0;
+			this.OnCompleted(num);
 		}
 		/// <summary>
 		/// Zero and negative counts are ignored completely. With accumulate false the owner is

@@ -63,7 +63,7 @@ namespace A
 						pair[1] = JKP.I(3693);
 						pair[2] = source.AW.Model.ToLower();
 						pair[3] = JKP.I(16324);
-						pair[4] = target.AW.Manufacturer;
+						pair[4] = target.AW.Manufacturer.ToLower();
 						pair[5] = JKP.I(3693);
 						pair[6] = target.AW.Model.ToLower();
 						OEP.Z(JKP.I(16287), GDS.I(pair));
@@ -93,6 +93,7 @@ namespace A
 		{
 			using (new NSAutoreleasePool())
 			{
+				AYP.Z -= OnItemStateChanged;
 				if (target != null)
 				{
 					target.VW.ZQ -= OnTargetDisconnecting;
@@ -665,7 +666,7 @@ namespace A
 						{
 							JKN.I(string.Format(JKP.I(14645), task.PL), MKN.Z);
 							Stopwatch watch = Stopwatch.StartNew();
-							taskSucceeded = task.DL();
+							taskSucceeded = task.DL() && taskSucceeded;
 							watch.Stop();
 							JKN.I(string.Format(JKP.I(14682), task.PL, watch.Elapsed.ToString(JKP.I(14773)), task.PL, XEP.LL(task.LL, 1024L)), MKN.Z);
 							if (taskSucceeded)
@@ -687,9 +688,11 @@ namespace A
 						}
 						catch (Exception ex)
 						{
-							// An exception thrown by a task leaves it in the QL state; only the
-							// log entries record that it failed.
-							task.PL = FYP.QL;
+							// A task that throws before it has finished is failed.
+							if (task.PL != FYP.QL)
+							{
+								task.PL = FYP.BL;
+							}
 							OEP.DL(JKP.I(14794), LFP.I(task.PL, ex.Message));
 							if (source != null)
 							{
@@ -738,7 +741,7 @@ namespace A
 							}
 						}
 					}
-					else
+					else if (task.PL != FYP.BL)
 					{
 						task.PL = FYP.QL;
 					}
@@ -808,6 +811,7 @@ namespace A
 				suppressDisconnect = false;
 				if (disconnectDeferred)
 				{
+					disconnectDeferred = false;
 					suppressDisconnect = false;
 					target.VW.XW(JUQ.nj);
 					try
@@ -1187,10 +1191,11 @@ namespace A
 					break;
 				}
 				RefreshTargetSpace();
-				if (clearBeforeCopy)
+				if (clearBeforeCopy && availableSpace != long.MaxValue)
 				{
 					// With clear-before-copy enabled, the space the tasks would free on the target
-					// counts as available before the requirement is compared.
+					// counts as available before the requirement is compared; space treated as
+					// unlimited stays so.
 					availableSpace += GetReclaimableSize();
 				}
 				long required = 0L;

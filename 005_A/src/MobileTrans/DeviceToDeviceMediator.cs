@@ -92,7 +92,7 @@ namespace MobileTrans
 						MKI.I(3616),
 						source.SC.Model.ToLower(),
 						MKI.I(17003),
-						target.SC.Manufacturer,
+						target.SC.Manufacturer.ToLower(),
 						MKI.I(3616),
 						target.SC.Model.ToLower()
 					}));
@@ -121,6 +121,7 @@ namespace MobileTrans
 		{
 			using (new NSAutoreleasePool())
 			{
+				LII.StateChanged -= OnItemStateChanged;
 				if (_targetDevice != null)
 				{
 					_targetDevice.FC.RD -= OnDeviceActionRequested;
@@ -602,13 +603,13 @@ namespace MobileTrans
 					if (!IsTransferCanceled && !IsFailed)
 					{
 						// This is set to true before Execute. OnItemStateChanged clears it from
-						// the main thread when any item fails.
+						// the main thread when any item fails, and Execute's result keeps that.
 						_taskSucceeded = true;
 						try
 						{
 							VPK.I(string.Format(MKI.I(15138), task.Name), UPK.Info);
 							Stopwatch watch = Stopwatch.StartNew();
-							_taskSucceeded = task.AB();
+							_taskSucceeded = task.AB() && _taskSucceeded;
 							watch.Stop();
 							VPK.I(string.Format(MKI.I(15175), task.Name, watch.Elapsed.ToString(MKI.I(15266)), task.IB, FJI.BB(task.hq, 1024L)), UPK.Info);
 							if (_taskSucceeded)
@@ -630,7 +631,11 @@ namespace MobileTrans
 						}
 						catch (Exception ex)
 						{
-							task.HB = TII.DB;
+							// A task that throws before it has finished is failed.
+							if (task.HB != TII.DB)
+							{
+								task.HB = TII.EB;
+							}
 							CJI.AB(MKI.I(15287), task.Name + ex.Message);
 							if (_sourceDevice != null && _targetDevice.SC != null && _sourceDevice.SC != null)
 							{
@@ -787,6 +792,7 @@ namespace MobileTrans
 				// Run the device action that was held back during the transfer.
 				if (_hasDeferredAction)
 				{
+					_hasDeferredAction = false;
 					// The exclusive lock keeps other device work out while the target restarts and
 					// reconnects. EndExclusive in finally releases it even if the wait throws.
 					_targetDevice.FC.BeginExclusive(LockFlags.All);
@@ -1208,10 +1214,11 @@ namespace MobileTrans
 					break;
 				}
 				RefreshTargetFreeSpace();
-				if (_isClearData)
+				if (_isClearData && _availableSpace != long.MaxValue)
 				{
 					// When the target is cleared first, the space held by existing data counts as
-					// free. This sum is taken before the required sizes are compared.
+					// free. This sum is taken before the required sizes are compared; free space
+					// taken as unlimited stays so.
 					_availableSpace += GetClearableSize();
 				}
 				long required = 0L;
