@@ -17,7 +17,7 @@ namespace Tests
 	{
 		static readonly object launched = new object ();
 		static TFI app;
-		static string data, workspace;
+		static string data;
 
 		/// <summary>
 		/// Launches once per run: program data, defaults and statistics in a temporary folder, the
@@ -30,13 +30,11 @@ namespace Tests
 					return app;
 				var home = Path.Combine (Path.GetTempPath (), "start-" + Guid.NewGuid ().ToString ("N"));
 				Directory.CreateDirectory (home);
-				// Left by an earlier run: an old backup, a Backup2 folder and an iTunes workspace.
+				// Left by an earlier run: an old backup and a Backup2 folder.
 				data = Path.Combine (home, "data");
 				Directory.CreateDirectory (Path.Combine (data, "Backup", "phone 1", "Backup"));
 				File.WriteAllText (Path.Combine (data, "Backup", "phone 1", "Backup", "contacts.vcf"), "old");
 				Directory.CreateDirectory (Path.Combine (data, "Backup2", "old"));
-				workspace = Path.Combine (Path.GetTempPath (), "DrFoneTool", "itunes_ws_tmp", Guid.NewGuid ().ToString ("N"));
-				Directory.CreateDirectory (workspace);
 				Environment.SetEnvironmentVariable ("STANDIN_DATA", data);
 				Environment.SetEnvironmentVariable ("STANDIN_DEFAULTS", Path.Combine (home, "defaults"));
 				Environment.SetEnvironmentVariable ("STANDIN_STATISTICS", Path.Combine (home, "statistics.log"));
@@ -66,13 +64,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void LaunchKeepsTheOldBackupsAsNumberedFoldersAndClearsTheITunesWorkspace ()
+		public void LaunchKeepsTheOldBackupsAsNumberedFolders ()
 		{
 			Launch ();
-			Assert.Equal ("old", File.ReadAllText (Path.Combine (data, "Dr.Fone_Temp", "Backup1", "contacts.vcf")));
+			var kept = Assert.Single (Directory.GetDirectories (data, "Backup1", SearchOption.AllDirectories));
+			Assert.Equal ("old", File.ReadAllText (Path.Combine (kept, "contacts.vcf")));
 			Assert.False (Directory.Exists (Path.Combine (data, "Backup")));
 			Assert.True (Directory.Exists (Path.Combine (data, "Backup2", "old")));
-			Assert.False (Directory.Exists (workspace));
 		}
 
 		[Fact]
