@@ -30,26 +30,27 @@ namespace A
 
             // A null source library gives a count of 0 and no items.
             Weight = hl.NB == null ? 0 : hl.NB.NM;
+            if (hl.NB == null)
+            {
+                return;
+            }
 
             var itemIndex = hf + 1;
-            if (hl.NB != null)
+            foreach (var collectionObject in hl.NB.MW)
             {
-                foreach (var collectionObject in hl.NB.MW)
+                var collection = KPI.I(collectionObject);
+                // Music collections are left out here, so music files never become items or count
+                // toward hq.
+                if (collection.Category != EYH.Music)
                 {
-                    var collection = KPI.I(collectionObject);
-                    // Music collections are left out here, so music files never become items or
-                    // count toward hq.
-                    if (collection.Category != EYH.Music)
+                    foreach (var fileObject in collection.HBB)
                     {
-                        foreach (var fileObject in collection.HBB)
-                        {
-                            var file = RPI.I(fileObject);
-                            WII item = new WII(this, itemIndex++, QKI.I(file.Title, '.', file.MB), hf, file);
+                        var file = RPI.I(fileObject);
+                        WII item = new WII(this, itemIndex++, QKI.I(file.Title, '.', file.MB), hf, file);
 
-                            hq += file.QB;
+                        hq += file.QB;
 
-                            Items.Add(item);
-                        }
+                        Items.Add(item);
                     }
                 }
             }

@@ -384,17 +384,17 @@ public class XHI : UII
     ((SII) this).Name = BJN.I(MKI.I(12945), MKI.I(12978));
     ((SII) this).Weight = hl.MB != null ? hl.MB.JN.Count : 0;
 
-    var index = hf + 1;
-    if (hl.MB != null)
-    {
-      foreach (IDI file in hl.MB.JN)
-      {
-        WII item = new WII(this, index, QKI.I(file.Title, '.', file.MB), hf, file);
-        hq += file.QB;
+    if (hl.MB == null)
+      return;
 
-        ((ICollection<LII>) ((SII) this).Items).Add(item);
-        ++index;
-      }
+    var index = hf + 1;
+    foreach (IDI file in hl.MB.JN)
+    {
+      WII item = new WII(this, index, QKI.I(file.Title, '.', file.MB), hf, file);
+      hq += file.QB;
+
+      ((ICollection<LII>) ((SII) this).Items).Add(item);
+      ++index;
     }
   }
 
