@@ -148,6 +148,45 @@ namespace Tests
 			Assert.True (Shows (() => f.Delegate.SwapSourceAndDestination (), "contacts: 3 items"));
 		}
 
+		/// <summary>A swap waits for the work in hand on the main thread: the sides do not change under it.</summary>
+		[Fact]
+		public void SwappingWaitsForTheWorkInHand ()
+		{
+			FieldInfo source = typeof (MobileTransController).GetField ("sourceSlot", BindingFlags.NonPublic | BindingFlags.Instance);
+			object before = null, meanwhile = null;
+			Assert.True (Shows (() => {
+				before = source.GetValue (f.Controller);
+				f.Delegate.SwapSourceAndDestination ();
+				System.Threading.Thread.Sleep (1000);
+				meanwhile = source.GetValue (f.Controller);
+			}, "contacts: 0 items"));
+			Assert.True (Shows (() => f.Delegate.SwapSourceAndDestination (), "contacts: 3 items"));
+			Assert.Same (before, meanwhile);
+		}
+
+		/// <summary>A phone plugged in is counted on the main thread, after another listener of the hub is done there, not in the middle of it.</summary>
+		[Fact]
+		public void APluggedPhoneIsCountedAfterTheWorkInHand ()
+		{
+			string folder = f.Phone ("Third", "Android", "777", 1, 0);
+			bool countedMeanwhile = true;
+			Action<CBI> busy = phone => {
+				int from = Screen.Printed.Count;
+				System.Threading.Thread.Sleep (1000);
+				countedMeanwhile = Screen.Printed.Skip (from).Contains ("phones connected: 3");
+			};
+			int seen = Screen.Printed.Count;
+			XHE.I.DeviceConnected += busy;
+			ControllerFixture.Plug (folder);
+			XHE.I.DeviceConnected -= busy;
+			for (int i = 0; i < 200 && !Screen.Printed.Skip (seen).Contains ("phones connected: 3"); i++)
+				System.Threading.Thread.Sleep (50);
+			MainLoop.Type ("unplug " + folder);
+			Assert.True (Screen.WaitFor ("phone: Third unplugged", TimeSpan.FromSeconds (10)));
+			Assert.Contains ("phones connected: 3", Screen.Printed.Skip (seen));
+			Assert.False (countedMeanwhile);
+		}
+
 		/// <summary>An iPhone whose backups are encrypted gives its contacts to the content loader only after its backup password is typed.</summary>
 		[Theory]
 		[InlineData ("secret", 2)]

@@ -75,6 +75,11 @@ namespace A
 		{
 			this.selected = value;
 			JVG.I(value, this.item.I);
+			EventHandler<MGI> handler = this.selectionChanged;
+			if (handler != null)
+			{
+				handler(this, new MGI(value, this.item));
+			}
 		}
 
 		public void Z()

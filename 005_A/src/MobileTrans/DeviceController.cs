@@ -1154,7 +1154,7 @@ namespace MobileTrans
 				}
 				string model = OJI.ql(string.Concat(m_device.SC.Manufacturer, MKI.I(3409), m_device.SC.Model));
 				CJI.Z(MKI.I(5050), model.ToUpper());
-				CJI.Z(MKI.I(5083), m_device.SC.Manufacturer.ToUpper());
+				CJI.Z(MKI.I(5083), (m_device.SC.Manufacturer ?? string.Empty).ToUpper());
 				if (!string.IsNullOrEmpty(m_device.SC.Carrier))
 				{
 					CJI.Z(MKI.I(5106), m_device.SC.Carrier.ToUpper());

@@ -509,12 +509,12 @@ namespace MobileTrans {
         }
 
         /// <summary>
-        /// The check runs on the thread pool and reads shared flags without locking.
+        /// The check is handed to the main thread, like the window that it may show.
         /// </summary>
         private void OnConnectionAdded(LVD connection) {
             if (connection != null) {
                 if (((SUD)connection).KU == TUD.IQ) {
-                    System.Threading.ThreadPool.QueueUserWorkItem(this.CheckSpecialConnections);
+                    base.BeginInvokeOnMainThread(() => this.CheckSpecialConnections(NLI.I));
                 }
             }
         }
@@ -569,21 +569,21 @@ namespace MobileTrans {
         }
 
         /// <summary>
-        /// Devices that already sit in a slot are ignored; the rest is handled on the thread pool
-        /// so the connect callback returns quickly.
+        /// Devices that already sit in a slot are ignored; the rest is handed to the main thread, as
+        /// the slots and the window are, so the connect callback returns quickly.
         /// </summary>
         private void OnDeviceConnected(CBI device) {
             System.Console.WriteLine(ZKI.I(MKI.I(8427), device.SC.SerialNumber));
             if (this.destinationSlot.Device != device) {
                 if (this.sourceSlot.Device != device) {
-                    System.Threading.ThreadPool.QueueUserWorkItem(this.HandleDeviceConnected, device);
+                    base.BeginInvokeOnMainThread(() => this.HandleDeviceConnected(device));
                 }
             }
         }
 
         private void OnDeviceDisconnected(CBI device) {
             System.Console.WriteLine(MKI.I(8468));
-            System.Threading.ThreadPool.QueueUserWorkItem(this.HandleDeviceDisconnected, device);
+            base.BeginInvokeOnMainThread(() => this.HandleDeviceDisconnected(device));
         }
 
         /// <summary>
@@ -925,8 +925,8 @@ namespace MobileTrans {
         }
 
         /// <summary>
-        /// For TUD.CQ sources whose version has major at most 4 and minor below 4, the VQ count is
-        /// added to the UQ total; for example 3.2 adds it and 4.5 does not. Errors are swallowed.
+        /// For TUD.CQ sources whose version is below 4.4, the VQ count is added to the UQ total; for
+        /// example 3.5 adds it and 4.5 does not. Errors are swallowed.
         /// </summary>
         private void OnSourceSyncCompleted(object sender, SyncCompletedEventArgs e) {
             try {
@@ -934,10 +934,8 @@ namespace MobileTrans {
                     VEI contacts = this.sourceSlot.Device.CC;
                     long total = contacts.UQ.I;
                     if (this.sourceSlot.Device.SC.KU == TUD.CQ) {
-                        if (this.sourceSlot.Device.SC.IU.Major <= 4) {
-                            if (this.sourceSlot.Device.SC.IU.Minor < 4) {
-                                total += ((contacts.VQ != null) ? contacts.VQ.I : 0L);
-                            }
+                        if (this.sourceSlot.Device.SC.IU < new System.Version(4, 4)) {
+                            total += ((contacts.VQ != null) ? contacts.VQ.I : 0L);
                         }
                     }
 
@@ -1046,7 +1044,7 @@ namespace MobileTrans {
         }
 
         public void OnSwapClicked(object sender, System.EventArgs e) {
-            System.Threading.ThreadPool.QueueUserWorkItem(this.SwapDevices, NLI.I);
+            base.BeginInvokeOnMainThread(() => this.SwapDevices(NLI.I));
         }
 
         public void ActivatePanel(VFI side) {
@@ -1758,7 +1756,7 @@ namespace MobileTrans {
                         }
                     }
 
-                    names.Add(new NSString(name));
+                    names.Add(new NSString(name ?? string.Empty));
                 }
             }
 

@@ -530,7 +530,7 @@ namespace MobileTrans
 						base.InvokeOnMainThread (new NSAction (MarkMusicLoading));
 						AppleScriptHrefVersion controller = Find (this.Source);
 						if (controller != null) {
-							controller.ReloadMusic (false);
+							controller.ReloadMusic (enabled);
 						}
 					}
 				}
