@@ -127,7 +127,7 @@ namespace MacMobileTrans
             dataManager = new XGP();
             monitor = new KZP();
             monitor.VL = this;
-            srcSlotView.VL = DZP.I;
+            srcSlotView.ae = DZP.I;
             dstSlotView.ae = DZP.Z;
         }
 
@@ -548,7 +548,8 @@ namespace MacMobileTrans
         }
 
         /// <summary>
-        /// The recovery check runs on the thread pool, so the connect notification returns at once.
+        /// The recovery check is handed to the main thread, so the connect notification returns at
+        /// once.
         /// </summary>
         private void OnRecoveryDeviceConnected(DPB device)
         {
@@ -556,7 +557,10 @@ namespace MacMobileTrans
             {
                 if (((TOB)device).PH == (HOB)16)
                 {
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(CheckRecoveryDevice));
+                    BeginInvokeOnMainThread(delegate
+                    {
+                        CheckRecoveryDevice(null);
+                    });
                 }
             }
         }
@@ -623,8 +627,8 @@ namespace MacMobileTrans
         }
 
         /// <summary>
-        /// Devices already in either slot are ignored. Slot assignment for new devices runs on the
-        /// thread pool.
+        /// Devices already in either slot are ignored. Slot assignment for new devices is handed to
+        /// the main thread.
         /// </summary>
         private void OnDeviceConnected(YMP device)
         {
@@ -633,7 +637,10 @@ namespace MacMobileTrans
             {
                 if (device != srcSlot.LL)
                 {
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(AddDevice), device);
+                    BeginInvokeOnMainThread(delegate
+                    {
+                        AddDevice(device);
+                    });
                 }
             }
         }
@@ -641,11 +648,14 @@ namespace MacMobileTrans
         private void OnDeviceDisconnected(YMP device)
         {
             Console.WriteLine(JKP.I(8138));
-            ThreadPool.QueueUserWorkItem(new WaitCallback(RemoveDevice), device);
+            BeginInvokeOnMainThread(delegate
+            {
+                RemoveDevice(device);
+            });
         }
 
         /// <summary>
-        /// Runs on a worker thread. Any exception is swallowed, so a failure here leaves the slots
+        /// Runs on the main thread. Any exception is swallowed, so a failure here leaves the slots
         /// unchanged and shows no error.
         /// </summary>
         private void AddDevice(object state)
@@ -766,7 +776,7 @@ namespace MacMobileTrans
         }
 
         /// <summary>
-        /// Runs on a worker thread. While a wipe is in progress on a HOB 2 source the removal is
+        /// Runs on the main thread. While a wipe is in progress on a HOB 2 source the removal is
         /// ignored, because that device is expected to reconnect during the wipe.
         /// </summary>
         private void RemoveDevice(object state)
@@ -1039,9 +1049,8 @@ namespace MacMobileTrans
         }
 
         /// <summary>
-        /// The reported size is QA.I. For HOB 1 devices with a version major of at most 4 and a
-        /// minor below 4, BA.I is added when BA exists. Example: 4.3 adds it, while 4.4 and 5.0 do
-        /// not. Failures are swallowed.
+        /// The reported size is QA.I. For HOB 1 devices with a version below 4.4, BA.I is added when
+        /// BA exists. Example: 4.3 and 3.5 add it, while 4.4 and 5.0 do not. Failures are swallowed.
         /// </summary>
         private void OnSourceSyncCompleted(object sender, WMM.Device.SyncCompletedEventArgs e)
         {
@@ -1055,7 +1064,7 @@ namespace MacMobileTrans
                         long size = data.QA.I;
                         if (srcSlot.LL.AW.PH == (HOB)1)
                         {
-                            if (srcSlot.LL.AW.VH.Major <= 4 && srcSlot.LL.AW.VH.Minor < 4)
+                            if (srcSlot.LL.AW.VH.Major < 4 || (srcSlot.LL.AW.VH.Major == 4 && srcSlot.LL.AW.VH.Minor < 4))
                             {
                                 size += data.BA != null ? data.BA.I : 0L;
                             }
@@ -1118,7 +1127,7 @@ namespace MacMobileTrans
         }
 
         /// <summary>
-        /// Runs on a worker thread. The slot objects are swapped, and each one's handlers are moved
+        /// Runs on the main thread. The slot objects are swapped, and each one's handlers are moved
         /// to the role it now plays, so source events keep reaching the source handlers. The views
         /// then get their new sides, and the data is reloaded for the new direction. Clearing the
         /// target before copying is reset, because it applied to the old target.
@@ -1188,7 +1197,10 @@ namespace MacMobileTrans
 
         public void OnSwapClicked(object sender, EventArgs e)
         {
-            ThreadPool.QueueUserWorkItem(new WaitCallback(SwapSlots), null);
+            BeginInvokeOnMainThread(delegate
+            {
+                SwapSlots(null);
+            });
         }
 
         public void ShowSlotDetail(DZP side)
@@ -1956,7 +1968,7 @@ namespace MacMobileTrans
                             name = ((IList<VMP>)item.VO)[0].KO;
                         }
                     }
-                    names.Add(new NSString(name));
+                    names.Add(new NSString(name ?? string.Empty));
                 }
             }
             return names;
