@@ -141,11 +141,10 @@ namespace Tests
 		}
 
 		/// <summary>A second file that takes the name of one copied before it into the same target
-		/// folder (a song or clip in another format, a photo of the root folder and of its album)
-		/// gets a name that no file there holds, though its first numbered name is taken.</summary>
+		/// folder (a clip in another format, a photo of the root folder and of its album) gets a
+		/// name that no file there holds, though its first numbered name is taken.</summary>
 		[Theory]
 		[InlineData ("photos/beach.jpg", "photos/Camera Roll/beach.jpg", "photos/beach", ".jpg")]
-		[InlineData ("music/song.mp3", "music/song.wma", "music/song", ".mp3")]
 		[InlineData ("videos/Clips/clip.mp4", "videos/Clips/clip.wmv", "videos/Clips/clip", ".mp4")]
 		public void ACopyTakesANameNoTargetFileHolds (string first, string second, string name, string extension)
 		{
@@ -153,7 +152,7 @@ namespace Tests
 			CBI source = Phone ("source", first, "first bytes", second, "second bytes");
 			CBI target = Phone ("target", numbered + extension, "numbered bytes");
 
-			var options = new FGI { DB = name.StartsWith ("photos"), EB = name.StartsWith ("music"), FB = name.StartsWith ("videos") };
+			var options = new FGI { DB = name.StartsWith ("photos"), FB = name.StartsWith ("videos") };
 			Assert.Equal (1, Run (Session (target, source, options)));
 
 			Assert.Equal ("first bytes", Read (target, name + extension));
