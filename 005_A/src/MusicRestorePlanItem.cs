@@ -400,13 +400,17 @@ namespace A
 			string result = fileName;
 			if (files != null)
 			{
-			checkAgain:
-				foreach (MusicTrack track in files)
+				bool renamed = true;
+				while (renamed)
 				{
-					if (string.Compare(track.FileName, result, true) == 0)
+					renamed = false;
+					foreach (MusicTrack track in files)
 					{
-						result = MediaFormatHelper.GetUniqueName(result);
-						goto checkAgain;
+						if (string.Compare(track.FileName, result, true) == 0)
+						{
+							result = MediaFormatHelper.GetUniqueName(result);
+							renamed = true;
+						}
 					}
 				}
 			}
